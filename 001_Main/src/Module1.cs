@@ -1,0 +1,1609 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.IO.Ports;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Diagnostics;
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static int uninitialized;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State vtablesState;
+
+	[FixedAddressValueType]
+	internal static bool isDefaultDomain;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State nativeState;
+
+	[FixedAddressValueType]
+	internal static int initialized;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State perProcessState;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State perAppDomainState;
+
+	[FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe delegate*<void>* __onexitend_app_domain;
+
+	[FixedAddressValueType]
+	internal static unsafe void* lockHandle;
+
+	[FixedAddressValueType]
+	internal static int lockRefCount;
+
+	[DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* DecodePointer(void* Ptr);
+
+	[DllImport("MSVCR100.dll", EntryPoint = "_encoded_null", CallingConvention = CallingConvention.Cdecl)]
+	[SecurityCritical]
+	[SuppressUnmanagedCodeSecurity]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	public static extern unsafe void* _encoded_null();
+
+	[DllImport("KERNEL32.dll", EntryPoint = "EncodePointer")]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* EncodePointer(void* Ptr);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void comSetFlags(CCom_Interface* p0, void* p1, [MarshalAs(UnmanagedType.U1)] bool p2, [MarshalAs(UnmanagedType.U1)] bool p3);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe test_info* comGetTestInfo(CCom_Interface* p0, test_info* p1, void* p2);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static extern unsafe bool comTryRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int comRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void comConfigure(CCom_Interface* p0, void* p1, int p2, int p3, int p4, int p5);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void comRelease(CCom_Interface* p0, void* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* comCreate(CCom_Interface* p0, sbyte* p1, int p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void delete(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* @new(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void facetIncref(std.locale.facet* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void raiseLengthError(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void raiseOutOfRange(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern int __CxxQueryExceptionSize();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int __CxxDetectRethrow(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe std.exception* exceptionConstruct(std.exception* p0, std.exception* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void freeBlock(void* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void exceptionDestroy(std.exception* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe std.exception* exceptionConstruct(std.exception* p0, sbyte** p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void getpacketid(FUR_CMD_NAME p0, byte* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe uint parsefur(byte* p0, uint p1, FUR_DATA* p2);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void genfurcmd(FUR_CMD_NAME p0, uint p1, FUR_HEADER* p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe double atof(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int atoi(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* memchr(void* p0, int p1, uint p2);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int _itoa_s(int p0, sbyte* p1, uint p2, int p3);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe sbyte* strtok_s(sbyte* p0, sbyte* p1, sbyte** p2);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe void* _getFiberPtrId();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _amsg_exit(int p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void __security_init_cookie();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void Sleep(uint p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _cexit();
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void terminate();
+
+	[SpecialName]
+	internal static unsafe std._Exception_ptr* exceptionPtrAssign(std._Exception_ptr* s, std._Exception_ptr* _Rhs)
+	{
+		__ExceptionPtrCopy(s, _Rhs);
+		return s;
+	}
+
+	unsafe internal static char* wmemmove(char* _S1, char* _S2, uint _N)
+	{
+		return (char*)memmove(_S1, _S2, _N << 1);
+	}
+
+	unsafe internal static char* wcharMove(char* _First1, char* _First2, uint _Count)
+	{
+		return (char*)memmove(_First1, _First2, _Count << 1);
+	}
+
+	unsafe internal static void wcharAssign(char* _Left, char* _Right)
+	{
+		*(ushort*)_Left = *(ushort*)_Right;
+	}
+
+	unsafe internal static void charAssign(sbyte* _Left, sbyte* _Right)
+	{
+		*_Left = *_Right;
+	}
+
+	internal unsafe static void iteratorAdopt(std._Iterator_base12* s, std._Container_base12* _Parent)
+	{
+		if (_Parent != null)
+		{
+			*(int*)s = *(int*)_Parent;
+		}
+	}
+
+	[SpecialName]
+	internal unsafe static std.ax* badCastAssign(std.ax* s, std.ax* t)
+	{
+		return s;
+	}
+
+	unsafe internal static void runtimeErrorDestroy(std.runtime_error* s)
+	{
+		exceptionDestroy((std.exception*)s);
+	}
+
+	[SpecialName]
+	internal unsafe static std.locale* localeAssign(std.locale* s, std.locale* _Right)
+	{
+		int num = *(int*)_Right;
+		*(int*)s = num;
+		facetIncref((std.locale.facet*)num);
+		return s;
+	}
+
+	unsafe internal static void systemErrorDestroy(std.system_error* s)
+	{
+		exceptionDestroy((std.exception*)s);
+	}
+
+	unsafe internal static void ioFailureDestroy(std.ios_base.failure* s)
+	{
+		exceptionDestroy((std.exception*)s);
+	}
+
+	unsafe internal static void* devConfigsDelete(DevConfigs* s, uint t)
+	{
+		mo(s);
+		if ((t & 1U) != 0U)
+		{
+			delete(s);
+		}
+		return s;
+	}
+
+	unsafe internal static void* comConfigsDelete(ComConfigs* s, uint t)
+	{
+		mr(s);
+		if ((t & 1U) != 0U)
+		{
+			delete(s);
+		}
+		return s;
+	}
+
+	unsafe internal static std.ay* stringConstruct(std.ay* s)
+	{
+		*(int*)((sbyte*)s + 20) = 15;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(sbyte*)s = 0;
+		return s;
+	}
+
+	unsafe internal static void stringTidy(std.ay* s)
+	{
+		if (16U <= (uint)(*(int*)((sbyte*)s + 20)))
+		{
+			delete((void*)(*(int*)s));
+		}
+		*(int*)((sbyte*)s + 20) = 15;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(sbyte*)s = 0;
+	}
+
+	[SpecialName]
+	unsafe internal static std.bi* wstringConstruct(std.bi* s, std.bi* _Right)
+	{
+		*(int*)((sbyte*)s + 20) = 7;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(short*)s = 0;
+		nj(s, _Right, 0U, uint.MaxValue);
+		return s;
+	}
+
+	unsafe internal static void wstringTidy(std.bi* s)
+	{
+		if (8U <= (uint)(*(int*)((sbyte*)s + 20)))
+		{
+			delete((void*)(*(int*)s));
+		}
+		*(int*)((sbyte*)s + 20) = 7;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(short*)s = 0;
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	unsafe internal static cf* fwDownRootCreate(cf* s)
+	{
+		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
+		*(int*)s = (int)handle;
+		return s;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static void fwDownRootFree(cf* s)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		gchandle.Free();
+		*(int*)s = 0;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static cf* fwDownRootSet(cf* s, FirmwareDll.FwDown t)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		gchandle.Target = t;
+		return s;
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static FirmwareDll.FwDown fwDownRootGet(cf* s)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		return (FirmwareDll.FwDown)gchandle.Target;
+	}
+
+	unsafe internal static std.cl* listValConstruct(std.cl* s, std.cg* _Al)
+	{
+		return s;
+	}
+
+	unsafe internal static void listValDestroy(std.cl* s) {}
+
+	unsafe internal static std.cg* charAllocatorConstruct(std.cg* s)
+	{
+		return s;
+	}
+
+	[SpecialName]
+	unsafe internal static std.cg* charAllocatorConstruct(std.cg* s, std.cg* t)
+	{
+		return s;
+	}
+
+	unsafe internal static uint wstringSize(std.bi* s)
+	{
+		return (uint)(*(int*)((sbyte*)s + 16));
+	}
+
+	unsafe internal static std.co* vectorValConstruct(std.co* s, std.ci* _Al)
+	{
+		return s;
+	}
+
+	unsafe internal static void vectorValDestroy(std.co* s) {}
+
+	[SpecialName]
+	unsafe internal static std.ci* wcharAllocatorAssign(std.ci* s, std.ci* t)
+	{
+		return s;
+	}
+
+	unsafe internal static void charAllocatorDeallocate(std.cg* s, sbyte* _Ptr, uint __unnamed001)
+	{
+		delete(_Ptr);
+	}
+
+	unsafe internal static void wstringEos(std.bi* s, uint _Newsize)
+	{
+		*(int*)((sbyte*)s + 16) = (int)_Newsize;
+		char* ptr;
+		if (8U <= (uint)(*(int*)((sbyte*)s + 20)))
+		{
+			ptr = (char*)(*(int*)s);
+		}
+		else
+		{
+			ptr = (char*)s;
+		}
+		*(short*)((sbyte*)ptr + _Newsize * 2U) = 0;
+	}
+
+	unsafe internal static void wcharAllocatorDeallocate(std.ci* s, char* _Ptr, uint __unnamed001)
+	{
+		delete(_Ptr);
+	}
+
+	unsafe internal static uint wstringMaxSize(std.bi* s)
+	{
+		return 2147483646U;
+	}
+
+	unsafe internal static char* wcharAllocatorAllocate(std.ci* s, uint _Count)
+	{
+		return od(_Count, 0);
+	}
+
+	unsafe internal static uint wcharAllocatorMaxSize(std.ci* s)
+	{
+		return 2147483647U;
+	}
+
+	unsafe internal static int charCompare(sbyte* _First1, sbyte* _First2, uint _Count)
+	{
+		int result = 0;
+		if (_Count != 0U)
+		{
+			byte left = *(byte*)_First1;
+			byte right = *(byte*)_First2;
+			sbyte* ptr = _First2;
+			uint count = _Count;
+			int offset = (int)(_First1 - _First2);
+			while (true)
+			{
+				if (left < right)
+				{
+					result = -1;
+					break;
+				}
+				if (left > right)
+				{
+					result = 1;
+					break;
+				}
+				if (count == 1U)
+				{
+					break;
+				}
+				count -= 1U;
+				ptr++;
+				left = *(byte*)(ptr + offset);
+				right = *(byte*)ptr;
+			}
+		}
+		return result;
+	}
+
+	unsafe internal static uint charLength(sbyte* _First)
+	{
+		sbyte* ptr = _First;
+		if ((int)(*_First) != 0)
+		{
+			do
+			{
+				ptr++;
+			}
+			while ((int)(*(ptr)) != 0);
+		}
+		return (uint)(int)(ptr - _First);
+	}
+
+	unsafe internal static sbyte* charFind(sbyte* _First, uint _Count, sbyte* _Ch)
+	{
+		return (sbyte*)memchr(_First, (int)(*_Ch), _Count);
+	}
+
+	unsafe internal static sbyte* charMove(sbyte* _First1, sbyte* _First2, uint _Count)
+	{
+		return (sbyte*)memmove(_First1, _First2, _Count);
+	}
+
+	unsafe internal static GLL* gllConstruct(GLL* s)
+	{
+		*(double*)s = 0.0;
+		*(double*)((sbyte*)s + 8) = 0.0;
+		*(int*)((sbyte*)s + 24) = 0;
+		*(sbyte*)((sbyte*)s + 28) = 0;
+		return s;
+	}
+
+	unsafe internal static GSA* gsaConstruct(GSA* s)
+	{
+		*(sbyte*)s = 0;
+		*(int*)((sbyte*)s + 4) = 1;
+		*(int*)((sbyte*)s + 8) = 1;
+		*(int*)((sbyte*)s + 652) = 0;
+		*(double*)((sbyte*)s + 656) = 0.0;
+		*(double*)((sbyte*)s + 664) = 0.0;
+		*(double*)((sbyte*)s + 672) = 0.0;
+		return s;
+	}
+
+	unsafe internal static GSV* gsvConstruct(GSV* s)
+	{
+		*(int*)((sbyte*)s + 1280) = 0;
+		*(int*)((sbyte*)s + 1284) = 0;
+		*(int*)((sbyte*)s + 1288) = 0;
+		*(int*)((sbyte*)s + 1292) = 0;
+		return s;
+	}
+
+	unsafe internal static RMC* rmcConstruct(RMC* s)
+	{
+		*(double*)((sbyte*)s + 16) = 0.0;
+		*(double*)((sbyte*)s + 24) = 0.0;
+		*(int*)((sbyte*)s + 8) = 0;
+		*(double*)((sbyte*)s + 32) = 0.0;
+		*(double*)((sbyte*)s + 40) = 0.0;
+		*(double*)((sbyte*)s + 64) = 0.0;
+		*(int*)((sbyte*)s + 48) = 1;
+		*(int*)((sbyte*)s + 52) = 1;
+		*(int*)((sbyte*)s + 56) = 1;
+		*(sbyte*)s = 0;
+		*(sbyte*)((sbyte*)s + 1) = 0;
+		*(sbyte*)((sbyte*)s + 2) = 0;
+		*(short*)((sbyte*)s + 4) = 0;
+		return s;
+	}
+
+	unsafe internal static VTG* vtgConstruct(VTG* s)
+	{
+		*(double*)s = 0.0;
+		*(double*)((sbyte*)s + 8) = 0.0;
+		*(double*)((sbyte*)s + 16) = 0.0;
+		*(sbyte*)((sbyte*)s + 24) = 0;
+		return s;
+	}
+
+	unsafe internal static void ggaDestroy(GGA* s)
+	{
+		std.ay* ptr = (std.ay*)((sbyte*)s + 60);
+		if (16u <= (uint)(*(int*)((sbyte*)ptr + 20)))
+		{
+			delete((void*)(*(int*)ptr));
+		}
+		*(int*)((sbyte*)ptr + 20) = 15;
+		*(int*)((sbyte*)ptr + 16) = 0;
+		*(sbyte*)ptr = 0;
+	}
+
+	unsafe internal static void nmeaDestroy(NMEA* s)
+	{
+		std.ay* ptr = (std.ay*)((sbyte*)s + 60);
+		if (16u <= (uint)(*(int*)((sbyte*)ptr + 20)))
+		{
+			delete((void*)(*(int*)ptr));
+		}
+		*(int*)((sbyte*)ptr + 20) = 15;
+		*(int*)((sbyte*)ptr + 16) = 0;
+		*(sbyte*)ptr = 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool isMessageEnabled(NMEA* s, NMEA.MsgType type)
+	{
+		return ((*(int*)((sbyte*)s + 2896)) & 1 << (int)type) != 0;
+	}
+	unsafe internal static void enableMessage(NMEA* s, NMEA.MsgType type)
+	{
+		*(int*)((sbyte*)s + 2896) |= 1 << (int)type;
+	}
+	unsafe internal static void disableMessage(NMEA* s, NMEA.MsgType type)
+	{
+		*(int*)((sbyte*)s + 2896) &= ~(1 << (int)type);
+	}
+	unsafe internal static void disableAllMessages(NMEA* s)  { *(int*)((sbyte*)s + 2896) = 0; }
+	unsafe internal static uint receivedMessages(NMEA* s)  { return (uint)(*(int*)((sbyte*)s + 2892)); }
+	unsafe internal static void clearReceivedMessages(NMEA* s)  { *(int*)((sbyte*)s + 2892) = 0; }
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool isMessageReceived(NMEA* s, NMEA.MsgType type)
+	{
+		return 0 != ((uint)(*(int*)((sbyte*)s + 2892)) >> (int)type & 1);
+	}
+
+	unsafe internal static NMEA.MsgType txtParse(TXT* Obj, std.ay* SeparatedFields, int NumOfFields)
+	{
+		return NMEA.MsgType.TXT;
+	}
+
+	unsafe internal static GGA* getGga(NMEA* s)  { return (GGA*)s; }
+	unsafe internal static GLL* getGll(NMEA* s)  { return (GLL*)((sbyte*)s + 88); }
+	unsafe internal static GSA* getGsa(NMEA* s)  { return (GSA*)((sbyte*)s + 776); }
+	unsafe internal static GSV* getGsv(NMEA* s)  { return (GSV*)((sbyte*)s + 1456); }
+	unsafe internal static RMC* getRmc(NMEA* s)  { return (RMC*)((sbyte*)s + 2752); }
+	unsafe internal static VTG* getVtg(NMEA* s)  { return (VTG*)((sbyte*)s + 2832); }
+	unsafe internal static ZDA* getZda(NMEA* s)  { return (ZDA*)((sbyte*)s + 2864); }
+
+	unsafe internal static string ggaTime(NMEA* s)
+	{
+		int num = (int)(*(short*)((sbyte*)s + 4)) / 100;
+		sbyte b = *(sbyte*)((sbyte*)s + 2);
+		sbyte b2 = *(sbyte*)((sbyte*)s + 1);
+		sbyte b3 = *(sbyte*)((sbyte*)s);
+		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+	}
+
+	unsafe internal static double ggaLatitude(NMEA* s) { return *(double*)((sbyte*)s + 8); }
+	unsafe internal static double ggaLongitude(NMEA* s) { return *(double*)((sbyte*)s + 16); }
+	unsafe internal static GGA.GGAQuality ggaQuality(NMEA* s)  { return (GGA.GGAQuality)(*(int*)((sbyte*)s + 24)); }
+	unsafe internal static int ggaSatellites(NMEA* s)  { return *(int*)((sbyte*)s + 28); }
+	unsafe internal static double ggaHdop(NMEA* s) { return *(double*)((sbyte*)s + 32); }
+	unsafe internal static double ggaAltitude(NMEA* s) { return *(double*)((sbyte*)s + 40); }
+	unsafe internal static double ggaGeoidSeparation(NMEA* s) { return *(double*)((sbyte*)s + 48); }
+	unsafe internal static int ggaStationId(NMEA* s)  { return *(int*)((sbyte*)s + 56); }
+	unsafe internal static double gllLatitude(NMEA* s) { return *(double*)((sbyte*)s + 88); }
+	unsafe internal static double gllLongitude(NMEA* s) { return *(double*)((sbyte*)s + 96); }
+
+	unsafe internal static string gllTime(NMEA* s)
+	{
+		int num = (int)(*(short*)((sbyte*)s + 104 + 4)) / 100;
+		sbyte b = *(sbyte*)((sbyte*)s + 104 + 2);
+		sbyte b2 = *(sbyte*)((sbyte*)s + 104 + 1);
+		sbyte b3 = *(sbyte*)((sbyte*)s + 104);
+		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+	}
+
+	unsafe internal static GLL.GLLQuality gllQuality(NMEA* s) { return (GLL.GLLQuality)(*(int*)((sbyte*)s + 112)); }
+	unsafe internal static sbyte gllMode(NMEA* s)  { return *(sbyte*)((sbyte*)s + 116); }
+
+	unsafe internal static string gllFixTime(NMEA* s)
+	{
+		int num = (int)(*(short*)((sbyte*)s + 120 + 4)) / 100;
+		sbyte b = *(sbyte*)((sbyte*)s + 120 + 2);
+		sbyte b2 = *(sbyte*)((sbyte*)s + 120 + 1);
+		sbyte b3 = *(sbyte*)((sbyte*)s + 120);
+		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+	}
+
+	unsafe internal static GSA.GSAMode gsaMode(NMEA* s) { return (GSA.GSAMode)(*(int*)((sbyte*)s + 780)); }
+	unsafe internal static GSA.GSAFix gsaFix(NMEA* s)  { return (GSA.GSAFix)(*(int*)((sbyte*)s + 784)); }
+	unsafe internal static int gsaSatelliteCount(NMEA* s)  { return *(int*)((sbyte*)s + 1428); }
+
+	unsafe internal static int[] gsaSatellites(NMEA* s)
+	{
+		int[] array = new int[*(int*)((sbyte*)s + 1428)];
+		int num = 0;
+		if (0 < array.Length)
+		{
+			do
+			{
+				array[num] = *(int*)((sbyte*)s + 788 + num * 4);
+				num++;
+			}
+			while (num < array.Length);
+		}
+		return array;
+	}
+
+	unsafe internal static double gsaPdop(NMEA* s) { return *(double*)((sbyte*)s + 1432); }
+	unsafe internal static double gsaHdop(NMEA* s) { return *(double*)((sbyte*)s + 1440); }
+	unsafe internal static double gsaVdop(NMEA* s) { return *(double*)((sbyte*)s + 1448); }
+	unsafe internal static int gsvMessageCount(NMEA* s) { return *(int*)((sbyte*)s + 2740); }
+	unsafe internal static int gsvMessageIndex(NMEA* s) { return *(int*)((sbyte*)s + 2744); }
+
+	unsafe internal static int gsvPrn(NMEA* s, int Index)
+	{
+		return *(int*)((sbyte*)s + (Index + 91) * 16);
+	}
+
+	unsafe internal static int gsvElevation(NMEA* s, int Index) { return *(int*)((sbyte*)s + Index * 16 + 1460); }
+	unsafe internal static int gsvAzimuth(NMEA* s, int Index) { return *(int*)((sbyte*)s + Index * 16 + 1464); }
+	unsafe internal static int gsvSnr(NMEA* s, int Index) { return *(int*)((sbyte*)s + Index * 16 + 1468); }
+	unsafe internal static int gsvSatellitesInView(NMEA* s) { return *(int*)((sbyte*)s + 2748); }
+
+	unsafe internal static string rmcDateTime(NMEA* s)
+	{
+		int num = (int)(*(short*)((sbyte*)s + 2752 + 4)) / 100;
+		string str = "/";
+		sbyte b = *(sbyte*)((sbyte*)s + 2752 + 2);
+		sbyte b2 = *(sbyte*)((sbyte*)s + 2752 + 1);
+		sbyte b3 = *(sbyte*)((sbyte*)s + 2752);
+		int num2 = *(int*)((sbyte*)s + 2800);
+		return (*(int*)((sbyte*)s + 2800 + 8)).ToString() + str + (*(int*)((sbyte*)s + 2800 + 4)) + str + num2.ToString("D4") + " " + b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+	}
+
+	unsafe internal static double rmcLatitude(NMEA* s) { return *(double*)((sbyte*)s + 2768); }
+	unsafe internal static double rmcLongitude(NMEA* s) { return *(double*)((sbyte*)s + 2776); }
+	unsafe internal static RMC.RMCQuality rmcQuality(NMEA* s) { return (RMC.RMCQuality)(*(int*)((sbyte*)s + 2760)); }
+	unsafe internal static double rmcSpeed(NMEA* s) { return *(double*)((sbyte*)s + 2784); }
+	unsafe internal static double rmcCourse(NMEA* s) { return *(double*)((sbyte*)s + 2792); }
+	unsafe internal static double rmcMagneticVariation(NMEA* s) { return *(double*)((sbyte*)s + 2816); }
+	unsafe internal static double vtgTrueCourse(NMEA* s) { return *(double*)((sbyte*)s + 2832); }
+	unsafe internal static double vtgMagneticCourse(NMEA* s) { return *(double*)((sbyte*)s + 2840); }
+	unsafe internal static double vtgSpeed(NMEA* s) { return *(double*)((sbyte*)s + 2848); }
+
+	unsafe internal static string zdaDateTime(NMEA* s)
+	{
+		int num = (int)(*(short*)((sbyte*)s + 2864 + 4)) / 100;
+		string str = "/";
+		sbyte b = *(sbyte*)((sbyte*)s + 2864 + 2);
+		sbyte b2 = *(sbyte*)((sbyte*)s + 2864 + 1);
+		sbyte b3 = *(sbyte*)((sbyte*)s + 2864);
+		int num2 = *(int*)((sbyte*)s + 2872);
+		return (*(int*)((sbyte*)s + 2872 + 8)).ToString() + str + (*(int*)((sbyte*)s + 2872 + 4)) + str + num2.ToString("D4") + " " + b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+	}
+
+	[SpecialName]
+	unsafe internal static std.ay* stringConstruct(std.ay* s, std.ay* _Right)
+	{
+		*(int*)((sbyte*)s + 20) = 15;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(sbyte*)s = 0;
+		rx(s, _Right, 0U, uint.MaxValue);
+		return s;
+	}
+
+	unsafe internal static std.ay* stringConstruct(std.ay* s, sbyte* _Ptr)
+	{
+		*(int*)((sbyte*)s + 20) = 15;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(sbyte*)s = 0;
+		sbyte* ptr = _Ptr;
+		if ((int)(*_Ptr) != 0)
+		{
+			do
+			{
+				ptr++;
+			}
+			while ((int)(*(ptr)) != 0);
+		}
+		int count = (int)(ptr - _Ptr);
+		rx(s, _Ptr, (uint)count);
+		return s;
+	}
+
+	unsafe internal static std.ay* stringAssignOperator(std.ay* s, std.ay* _Right)
+	{
+		return stringAssign(s, _Right);
+	}
+
+	unsafe internal static std.ay* stringCopyAssign(std.ay* s, std.ay* _Right)
+	{
+		return rx(s, _Right, 0U, uint.MaxValue);
+	}
+
+	unsafe internal static std.ay* stringAssignOperator(std.ay* s, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if ((int)(*_Ptr) != 0)
+		{
+			do
+			{
+				ptr++;
+			}
+			while ((int)(*(ptr)) != 0);
+		}
+		int count = (int)(ptr - _Ptr);
+		return rx(s, _Ptr, (uint)count);
+	}
+
+	unsafe internal static uint stringSize(std.ay* s)
+	{
+		return (uint)(*(int*)((sbyte*)s + 16));
+	}
+
+	unsafe internal static int stringCompare(std.ay* s, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if ((int)(*_Ptr) != 0)
+		{
+			do
+			{
+				ptr++;
+			}
+			while ((int)(*(ptr)) != 0);
+		}
+		int count = (int)(ptr - _Ptr);
+		return rw(s, 0U, (uint)(*(int*)((sbyte*)s + 16)), _Ptr, (uint)count);
+	}
+
+	unsafe internal static std.ay* stringConstruct(std.ay* s, std.ay* _Right, uint _Roff, uint _Count, std.cg* _Al)
+	{
+		*(int*)((sbyte*)s + 20) = 15;
+		*(int*)((sbyte*)s + 16) = 0;
+		*(sbyte*)s = 0;
+		rx(s, _Right, _Roff, _Count);
+		return s;
+	}
+
+	unsafe internal static std.ay* stringAssign(std.ay* s, std.ay* _Right)
+	{
+		if (s != _Right)
+		{
+			if (16U <= (uint)(*(int*)((sbyte*)s + 20)))
+			{
+				delete((void*)(*(int*)s));
+			}
+			*(int*)((sbyte*)s + 20) = 15;
+			*(int*)((sbyte*)s + 16) = 0;
+			*(sbyte*)s = 0;
+			if ((uint)(*(int*)((sbyte*)_Right + 20)) < 16U)
+			{
+				memmove(s, _Right, (uint)(*(int*)((sbyte*)_Right + 16) + 1));
+			}
+			else
+			{
+				*(int*)s = *(int*)_Right;
+				*(int*)_Right = 0;
+			}
+			*(int*)((sbyte*)s + 16) = *(int*)((sbyte*)_Right + 16);
+			*(int*)((sbyte*)s + 20) = *(int*)((sbyte*)_Right + 20);
+			*(int*)((sbyte*)_Right + 16) = 0;
+			*(int*)((sbyte*)_Right + 20) = 0;
+		}
+		return s;
+	}
+
+	unsafe internal static std.ay* stringCopyAssignOperator(std.ay* s, std.ay* _Right)
+	{
+		return rx(s, _Right, 0U, uint.MaxValue);
+	}
+
+	unsafe internal static std.ay* stringAssign(std.ay* s, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if ((int)(*_Ptr) != 0)
+		{
+			do
+			{
+				ptr++;
+			}
+			while ((int)(*(ptr)) != 0);
+		}
+		int count = (int)(ptr - _Ptr);
+		return rx(s, _Ptr, (uint)count);
+	}
+
+	unsafe internal static uint stringLength(std.ay* s)
+	{
+		return (uint)(*(int*)((sbyte*)s + 16));
+	}
+
+	unsafe internal static std.cg* stringGetAllocator(std.ay* s, std.cg* t)
+	{
+		return t;
+	}
+
+	unsafe internal static uint stringMaxSize(std.ay* s)
+	{
+		return 4294967294U;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool stringInside(std.ay* s, sbyte* _Ptr)
+	{
+		if (_Ptr != null)
+		{
+			uint num = (uint)(*(int*)((sbyte*)s + 20));
+			sbyte* ptr;
+			if (16u <= num)
+			{
+				ptr = (sbyte*)(*(int*)s);
+			}
+			else
+			{
+				ptr = (sbyte*)s;
+			}
+			if ((nuint)_Ptr >= (nuint)ptr)
+			{
+				sbyte* ptr2;
+				if (16u <= num)
+				{
+					ptr2 = (sbyte*)(*(int*)s);
+				}
+				else
+				{
+					ptr2 = (sbyte*)s;
+				}
+				if ((nuint)(ptr2 + *(int*)((sbyte*)s + 16)) > (nuint)_Ptr)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	unsafe internal static uint charAllocatorMaxSize(std.cg* s)
+	{
+		return 4294967295U;
+	}
+
+	unsafe internal static std.ay* stringMove(std.ay* _Arg)
+	{
+		return _Arg;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool allocatorNotEqual(std.cg* _Left, std.cg* _Right)
+	{
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool allocatorEqual(std.cg* s, std.cg* t)
+	{
+		return true;
+	}
+
+	unsafe internal static Ymodem* ymodemConstruct(Ymodem* s)
+	{
+		*(int*)s = -1;
+		*(int*)((sbyte*)s + 4) = 0;
+		*(int*)((sbyte*)s + 8) = -1;
+		*(short*)((sbyte*)s + 12) = 0;
+		*(sbyte*)((sbyte*)s + 14) = 0;
+		return s;
+	}
+
+	unsafe internal static int ymodemCrc16(sbyte* s, int t)
+	{
+		int num = 0;
+		t--;
+		if (t >= 0)
+		{
+			do
+			{
+				num ^= (int)(*s) << 8;
+				s++;
+				for (int bit = 0; bit < 8; bit++)
+				{
+					if ((num & 32768) != 0)
+					{
+						num = (num << 1 ^ 4129);
+					}
+					else
+					{
+						num *= 2;
+					}
+				}
+				t--;
+			}
+			while (t >= 0);
+		}
+		return num & 65535;
+	}
+
+	unsafe internal static MemoryStream ymodemUnpackFirmware(Ymodem* s, FileStream File)
+	{
+		GZipStream gzipStream = new GZipStream(File, CompressionMode.Decompress);
+		MemoryStream memoryStream = new MemoryStream();
+		long limit = File.Length * 100L;
+		MemoryStream decompressed = new MemoryStream();
+		byte[] chunk = new byte[4096];
+		int read;
+		while ((read = gzipStream.Read(chunk, 0, chunk.Length)) > 0)
+		{
+			if (decompressed.Length + read > limit)
+			{
+				gzipStream.Close();
+				return null;
+			}
+			decompressed.Write(chunk, 0, read);
+		}
+		byte[] array = decompressed.GetBuffer();
+		int num = (int)decompressed.Length;
+		if (num < 16)
+		{
+			gzipStream.Close();
+			return null;
+		}
+		byte[] array3 = new MD5CryptoServiceProvider().ComputeHash(array, 16, num - 16);
+		for (int num2 = 0; num2 < 16; num2++)
+		{
+			if (array3[num2] != array[num2])
+			{
+				return null;
+			}
+		}
+		memoryStream.Write(array, 16, num - 16);
+		gzipStream.Close();
+		memoryStream.Position = 0L;
+		return memoryStream;
+	}
+
+	unsafe internal static void ymodemCancel(Ymodem* s, FIFOStream t)
+	{
+		byte[] array = new byte[1];
+		array[0] = 24;
+		uint num = 5U;
+		do
+		{
+			t.SendCmd(array, 0, 1);
+			num -= 1U;
+		}
+		while (num > 0U);
+	}
+
+	unsafe internal static void ymodemCancel(Ymodem* s, SerialPort t)
+	{
+		int num = 0;
+		byte[] array = new byte[1];
+		array[0] = 24;
+		try
+		{
+			while (num < 5)
+			{
+				t.Write(array, 0, 1);
+				num++;
+			}
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	unsafe internal static int intToString(int _Value, a.el* _Dest, int _Radix)
+	{
+		return _itoa_s(_Value, (sbyte*)_Dest, 20u, _Radix);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool hasDllMainReason()
+	{
+		return __native_dllmain_reason != uint.MaxValue;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool isProcessAttach()
+	{
+		return __native_dllmain_reason == 1U;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool isProcessDetach()
+	{
+		return __native_dllmain_reason == 0U;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool hasVcclritReason()
+	{
+		return __native_vcclrit_reason != uint.MaxValue;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool canInitializeManaged()
+	{
+		return __native_dllmain_reason == uint.MaxValue || __native_vcclrit_reason != uint.MaxValue || (__native_dllmain_reason != 1U && __native_dllmain_reason != 0U);
+	}
+
+	internal static void throwNestedModuleLoadException(Exception innerException, Exception nestedException)
+	{
+	  throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+	}
+
+	internal static void throwModuleLoadException(string errorMessage)
+	{
+	  throw new b.ModuleLoadException(errorMessage);
+	}
+
+	internal static void throwModuleLoadException(string errorMessage, Exception innerException)
+	{
+	  throw new b.ModuleLoadException(errorMessage, innerException);
+	}
+
+	internal static void registerModuleUninitializer(EventHandler handler)
+	{
+		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static Guid toGuid(_GUID* guid)
+	{
+		return new Guid((uint)(*(int*)guid), *(ushort*)((sbyte*)guid + 4), *(ushort*)((sbyte*)guid + 6), *(byte*)((sbyte*)guid + 8), *(byte*)((sbyte*)guid + 9), *(byte*)((sbyte*)guid + 10), *(byte*)((sbyte*)guid + 11), *(byte*)((sbyte*)guid + 12), *(byte*)((sbyte*)guid + 13), *(byte*)((sbyte*)guid + 14), *(byte*)((sbyte*)guid + 15));
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static int defaultDomainCallback(void* cookie)
+	{
+		GC.KeepAlive(int.MaxValue);
+		return 0;
+	}
+
+	[SecuritySafeCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool needsInitialization()
+	{
+		return tg() && !ku || th() && !kw && __native_startup_state == __enative_startup_state.__uninitialized;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool hasNative()
+	{
+		return kv;
+	}
+
+	internal static void resetInitialized()
+	{
+		initialized = 0;
+	}
+
+	internal static void resetUninitialized()
+	{
+		uninitialized = 0;
+	}
+
+	internal static void resetIsDefaultDomain()
+	{
+		isDefaultDomain = false;
+	}
+
+	internal static void resetPerProcessState()
+	{
+		perProcessState = b.Progress.State.Uninitialized;
+	}
+
+	internal static void resetNativeState()
+	{
+		nativeState = b.Progress.State.Uninitialized;
+	}
+
+	internal static void resetPerAppDomainState()
+	{
+		perAppDomainState = b.Progress.State.Uninitialized;
+	}
+
+	internal static void resetVtablesState()
+	{
+		vtablesState = b.Progress.State.Uninitialized;
+	}
+
+	[SecurityCritical]
+	internal unsafe static void initializeDefaultDomain(b.LanguageSupport* s)
+	{
+		stringRootSet((er*)s, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		tk();
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal unsafe static void initializeUninitializer(b.LanguageSupport* s)
+	{
+		stringRootSet((er*)s, "The C++ module failed to load during registration for the unload events.\n");
+		EventHandler handler = new EventHandler(domainUnload);
+		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+	}
+
+	[SecurityCritical]
+	internal static void appExitCallback()
+	{
+		_app_exit_callback();
+	}
+
+	[SecurityCritical]
+	internal unsafe static int exitCallbackForDomain(void* cookie)
+	{
+		_exit_callback();
+		ku = false;
+		if (lf)
+		{
+			_cexit();
+			__native_startup_state = __enative_startup_state.__uninitialized;
+			lf = false;
+		}
+		kw = false;
+		return 0;
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[PrePrepareMethod]
+	internal static void domainUnload(object source, EventArgs arguments)
+	{
+		if (initialized == 0)
+		{
+			return;
+		}
+		if (Interlocked.Exchange(ref uninitialized, 1) != 0)
+		{
+			return;
+		}
+		bool flag = Interlocked.Decrement(ref kx) == 0;
+		_app_exit_callback();
+		if (flag)
+		{
+			uc();
+		}
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void cleanup(b.LanguageSupport* s, Exception innerException)
+	{
+		try
+		{
+			bool flag = Interlocked.Decrement(ref kx) == 0;
+			appExitCallback();
+			if (flag)
+			{
+				uc();
+			}
+		}
+		catch (Exception nestedException)
+		{
+			throwNestedModuleLoadException(innerException, nestedException);
+		}
+		catch
+		{
+			throwNestedModuleLoadException(innerException, null);
+		}
+	}
+
+	[SecurityCritical]
+	internal unsafe static b.LanguageSupport* languageSupportConstruct(b.LanguageSupport* s)
+	{
+		stringRootCreate((er*)s);
+		return s;
+	}
+
+	[SecurityCritical]
+	internal unsafe static void languageSupportDestroy(b.LanguageSupport* s)
+	{
+		stringRootFree((er*)s);
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void languageSupportInitialize(b.LanguageSupport* s)
+	{
+		bool flag = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			stringRootSet((er*)s, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				Interlocked.Increment(ref kx);
+				flag = true;
+			}
+			tz(s);
+		}
+		catch (Exception ex)
+		{
+			if (flag)
+			{
+				cleanup(s, ex);
+			}
+			throw new b.ModuleLoadException(stringRootGet((er*)s), ex);
+		}
+		catch
+		{
+			if (flag)
+			{
+				cleanup(s, null);
+			}
+			throw new b.ModuleLoadException(stringRootGet((er*)s), (Exception)null);
+		}
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	internal unsafe static er* stringRootCreate(er* s)
+	{
+		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
+		*(int*)s = (int)handle;
+		return s;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void stringRootFree(er* s)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		gchandle.Free();
+		*(int*)s = 0;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static er* stringRootSet(er* s, string t)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		gchandle.Target = t;
+		return s;
+	}
+
+	[SecuritySafeCritical]
+	internal unsafe static string stringRootGet(er* s)
+	{
+		IntPtr pointer = new IntPtr(*(int*)s);
+		GCHandle gchandle = (GCHandle)pointer;
+		return (string)gchandle.Target;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static ValueType getLockHandle()
+	{
+		if (lockHandle != null)
+		{
+			return (ValueType)GCHandle.FromIntPtr(new IntPtr(lockHandle));
+		}
+		return null;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void setLockObject(object value)
+	{
+		lockHandle = null;
+		up(value);
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool isLockInitialized()
+	{
+		return uq() != null;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static void addLockRef()
+	{
+		if (!isLockInitialized())
+		{
+			lockHandle = null;
+			up(new object());
+			lockRefCount = 0;
+		}
+		lockRefCount++;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static void removeLockRef()
+	{
+		lockRefCount--;
+		if (lockRefCount == 0)
+		{
+			ur();
+		}
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static void enterLock()
+	{
+		Monitor.Enter(uq());
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static void exitLock()
+	{
+		Monitor.Exit(uq());
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool tryEnterLock()
+	{
+		bool result = false;
+		if (isLockInitialized())
+		{
+			Monitor.Enter(uq());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool tryExitLock()
+	{
+		bool result = false;
+		if (isLockInitialized())
+		{
+			Monitor.Exit(uq());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool initializeLock()
+	{
+		addLockRef();
+		return isLockInitialized();
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void releaseLockRef()
+	{
+		lockRefCount--;
+		if (lockRefCount == 0)
+		{
+			ur();
+		}
+	}
+
+	[SecurityCritical]
+	internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
+	{
+		bool flag = true;
+		delegate*<void> registered = null;
+		if (func == null)
+		{
+			return -1;
+		}
+		if (tryEnterLock() == flag)
+		{
+			try
+			{
+				try
+				{
+					delegate*<void>* begin = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
+					delegate*<void>* end = (delegate*<void>*)DecodePointer(*__ponexitend_e);
+					int usedBytes = (int)((nint)end - (nint)begin);
+					if (*__pexit_list_size - 1U < (uint)usedBytes >> 2)
+					{
+						try
+						{
+							uint currentBytes = *__pexit_list_size * 4U;
+							uint growBytes;
+							if (currentBytes < 2048U)
+							{
+								growBytes = currentBytes;
+							}
+							else
+							{
+								growBytes = 2048U;
+							}
+							IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(currentBytes + growBytes)));
+							end = (delegate*<void>*)((byte*)newBlock.ToPointer() + usedBytes);
+							begin = (delegate*<void>*)newBlock.ToPointer();
+							uint listSize = *__pexit_list_size;
+							uint growCount;
+							if (512U < listSize)
+							{
+								growCount = 512U;
+							}
+							else
+							{
+								growCount = listSize;
+							}
+							*__pexit_list_size = listSize + growCount;
+						}
+						catch (OutOfMemoryException)
+						{
+							IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(*__pexit_list_size * 4U) + 8));
+							end = (delegate*<void>*)((nint)newBlock.ToPointer() - (nint)begin + (nint)end);
+							begin = (delegate*<void>*)newBlock.ToPointer();
+							*__pexit_list_size = *__pexit_list_size + 4U;
+						}
+					}
+					*end = func;
+					end++;
+					registered = func;
+					*__ponexitbegin_e = (delegate*<void>*)EncodePointer(begin);
+					*__ponexitend_e = (delegate*<void>*)EncodePointer(end);
+				}
+				catch (OutOfMemoryException)
+				{
+				}
+			}
+			finally
+			{
+				tryExitLock();
+			}
+			if (registered != null)
+			{
+				return 0;
+			}
+		}
+		return -1;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_m()
+	{
+		bool flag = true;
+		int result = 0;
+		if (initializeLock() == flag)
+		{
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
+			lk = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			ll = lk;
+			lj = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_app_domain()
+	{
+		bool flag = true;
+		if (initializeLock() == flag)
+		{
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+		}
+		return 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle getModuleHandle()
+	{
+		return typeof(b.ThisModule).Module.ModuleHandle;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal unsafe static delegate*<void*> resolveFunctionPointer(delegate*<void*> methodToken)
+	{
+		RuntimeMethodHandle handle = getModuleHandle().ResolveMethodHandle((int)methodToken);
+		IntPtr pointer = handle.GetFunctionPointer();
+		return (delegate*<void*>)pointer.ToPointer();
+	}
+}

@@ -1,0 +1,11 @@
+namespace ObnoNor
+{
+	partial class MainForm
+	{
+
+		private System.Windows.Forms.ProgressBar progressBar1;
+		private System.Windows.Forms.ProgressBar progressBar2;
+		private System.Windows.Forms.ProgressBar progressBar4;
+		private System.Windows.Forms.ProgressBar progressBar3;
+	}
+}
