@@ -38,7 +38,7 @@ public class Com_Port : IDisposable
 	/// </summary>
 	public unsafe void * Open_Com(SByte * name, System.Int32 baud)
 		{
-		return Module1.Open_Com((CCom_Interface *)this.dllHandle, name, baud);
+		return Module1.comCreate((CCom_Interface *)this.dllHandle, name, baud);
 		}
 
 
@@ -47,7 +47,7 @@ public class Com_Port : IDisposable
 	/// </summary>
 	public unsafe void Close_Com(void * hCom)
 		{
-		Module1.Close_Com((CCom_Interface *)this.dllHandle, hCom);
+		Module1.comRelease((CCom_Interface *)this.dllHandle, hCom);
 		}
 
 
@@ -58,7 +58,7 @@ public class Com_Port : IDisposable
 		{
 		// Only the baud rate varies; the other three arguments are always the fixed values 8, 0
 		// and 1.
-		Module1.Set_Com((CCom_Interface *)this.dllHandle, hCom, BaudRate, 8, 0, 1);
+		Module1.comConfigure((CCom_Interface *)this.dllHandle, hCom, BaudRate, 8, 0, 1);
 		}
 
 
@@ -67,7 +67,7 @@ public class Com_Port : IDisposable
 	/// </summary>
 	public unsafe test_info * GetTest_Com(test_info * s, void * hCom)
 		{
-		Module1.GetTest_Com((CCom_Interface *)this.dllHandle, s, hCom);
+		Module1.comGetTestInfo((CCom_Interface *)this.dllHandle, s, hCom);
 		// Returns the caller's own pointer s rather than a new allocation, so the call can be used
 		// inline.
 		return s;
@@ -79,7 +79,7 @@ public class Com_Port : IDisposable
 	/// </summary>
 	public unsafe void SetTest_Com(void * hCom, [MarshalAs(UnmanagedType.U1)]System.Boolean Dtr, [MarshalAs(UnmanagedType.U1)]System.Boolean Rts)
 		{
-		Module1.SetTest_Com((CCom_Interface *)this.dllHandle, hCom, Dtr, Rts);
+		Module1.comSetFlags((CCom_Interface *)this.dllHandle, hCom, Dtr, Rts);
 		}
 		
 

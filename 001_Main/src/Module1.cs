@@ -66,116 +66,209 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void* EncodePointer(void* Ptr);
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void comSetFlags(CCom_Interface* p0, void* p1, [MarshalAs(UnmanagedType.U1)] bool p2, [MarshalAs(UnmanagedType.U1)] bool p3);
+	// The CCom_Interface functions: the handle they pass around is a GCHandle to the
+	// System.IO.Ports.SerialPort that stands behind it.
+	private static unsafe SerialPort comPort(void* hCom)
+	{
+		return (SerialPort)GCHandle.FromIntPtr((IntPtr)hCom).Target;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe test_info* comGetTestInfo(CCom_Interface* p0, test_info* p1, void* p2);
+	internal static unsafe void comSetFlags(CCom_Interface* p0, void* p1, [MarshalAs(UnmanagedType.U1)] bool p2, [MarshalAs(UnmanagedType.U1)] bool p3)
+	{
+		SerialPort port = comPort(p1);
+		port.DtrEnable = p2;
+		port.RtsEnable = p3;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static unsafe test_info* comGetTestInfo(CCom_Interface* p0, test_info* p1, void* p2)
+	{
+		SerialPort port = comPort(p2);
+		p1->Cts = port.CtsHolding;
+		p1->Dsr = port.DsrHolding;
+		p1->Cd = port.CDHolding;
+		p1->Dtr = port.DtrEnable;
+		p1->Rts = port.RtsEnable;
+		p1->BaudRate = port.BaudRate;
+		p1->BytesToRead = port.BytesToRead;
+		return p1;
+	}
+
+	/// <summary>
+	/// Reads what has already arrived, at most p3 bytes, without waiting; false when the port fails.
+	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static extern unsafe bool comTryRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4);
+	internal static unsafe bool comTryRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4)
+	{
+		*p4 = 0;
+		try
+		{
+			SerialPort port = comPort(p1);
+			byte[] data = new byte[Math.Min(p3, port.BytesToRead)];
+			*p4 = data.Length == 0 ? 0 : port.Read(data, 0, data.Length);
+			Marshal.Copy(data, 0, (IntPtr)p2, *p4);
+			return true;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
+	/// <summary>
+	/// Waits up to the port's read timeout and reads at most p3 bytes; gives the count, 0 when
+	/// nothing came, -1 when the port fails.
+	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int comRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4);
+	internal static unsafe int comRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4)
+	{
+		byte[] data = new byte[p3];
+		*p4 = 0;
+		try
+		{
+			*p4 = comPort(p1).Read(data, 0, p3);
+		}
+		catch (TimeoutException)
+		{
+		}
+		catch (Exception)
+		{
+			return -1;
+		}
+		Marshal.Copy(data, 0, (IntPtr)p2, *p4);
+		return *p4;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void comConfigure(CCom_Interface* p0, void* p1, int p2, int p3, int p4, int p5);
+	internal static unsafe int comWrite(CCom_Interface* p0, void* p1, sbyte* p2, int p3)
+	{
+		byte[] data = new byte[p3];
+		Marshal.Copy((IntPtr)p2, data, 0, p3);
+		comPort(p1).Write(data, 0, p3);
+		return p3;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void comRelease(CCom_Interface* p0, void* p1);
+	internal static unsafe void comConfigure(CCom_Interface* p0, void* p1, int p2, int p3, int p4, int p5)
+	{
+		SerialPort port = comPort(p1);
+		port.BaudRate = p2;
+		port.DataBits = p3;
+		port.Parity = (Parity)p4;
+		port.StopBits = (StopBits)p5;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void* comCreate(CCom_Interface* p0, sbyte* p1, int p2);
+	internal static unsafe void comRelease(CCom_Interface* p0, void* p1)
+	{
+		GCHandle handle = GCHandle.FromIntPtr((IntPtr)p1);
+		((SerialPort)handle.Target).Close();
+		handle.Free();
+	}
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	/// <summary>
+	/// Opens the named port at the given rate; a port that cannot be opened gives a null handle.
+	/// </summary>
+	[SuppressUnmanagedCodeSecurity]
+	internal static unsafe void* comCreate(CCom_Interface* p0, sbyte* p1, int p2)
+	{
+		SerialPort port = new SerialPort(new string(p1), p2);
+		port.ReadTimeout = 500;
+		port.WriteTimeout = 500;
+		try
+		{
+			port.Open();
+		}
+		catch (Exception)
+		{
+			return null;
+		}
+		return (void*)GCHandle.ToIntPtr(GCHandle.Alloc(port));
+	}
+
+	[DllImport("msvcrt.dll", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void delete(void* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "malloc", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* @new(uint p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("MSVCP100.dll", EntryPoint = "?_Incref@facet@locale@std@@QAEXXZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void facetIncref(std.locale.facet* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCP100.dll", EntryPoint = "?_Xlength_error@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void raiseLengthError(sbyte* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCP100.dll", EntryPoint = "?_Xout_of_range@std@@YAXPBD@Z", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void raiseOutOfRange(sbyte* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__CxxUnregisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__CxxQueryExceptionSize", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern int __CxxQueryExceptionSize();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__CxxDetectRethrow", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__CxxRegisterExceptionObject", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__CxxExceptionFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "??0exception@std@@QAE@ABV01@@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe std.exception* exceptionConstruct(std.exception* p0, std.exception* p1);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "_CxxThrowException", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void freeBlock(void* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "memmove", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__ExceptionPtrCopy", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void __ExceptionPtrCopy(void* p0, void* p1);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "??1exception@std@@UAE@XZ", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void exceptionDestroy(std.exception* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "??0exception@std@@QAE@ABQBD@Z", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe std.exception* exceptionConstruct(std.exception* p0, sbyte** p1);
@@ -192,27 +285,27 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void genfurcmd(FUR_CMD_NAME p0, uint p1, FUR_HEADER* p2);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "atof", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe double atof(sbyte* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "atoi", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int atoi(sbyte* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "memchr", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* memchr(void* p0, int p1, uint p2);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "_itoa_s", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int _itoa_s(int p0, sbyte* p1, uint p2, int p3);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("msvcrt.dll", EntryPoint = "strtok_s", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe sbyte* strtok_s(sbyte* p0, sbyte* p1, sbyte** p2);
@@ -221,7 +314,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe void* _getFiberPtrId();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "_amsg_exit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _amsg_exit(int p0);
@@ -230,22 +323,22 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void __security_init_cookie();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+	[DllImport("KERNEL32.dll", EntryPoint = "Sleep", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void Sleep(uint p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "_cexit", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _cexit();
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "__FrameUnwindFilter", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[DllImport("MSVCR100.dll", EntryPoint = "?terminate@@YAXXZ", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void terminate();
@@ -333,6 +426,77 @@ internal partial class Module1
 			delete(s);
 		}
 		return s;
+	}
+
+	/// <summary>
+	/// The configs that Store kept, one for each device type; a new config of that type starts
+	/// from it.
+	/// </summary>
+	private static readonly System.Collections.Generic.Dictionary<int, byte[]> storedConfigs = new System.Collections.Generic.Dictionary<int, byte[]>();
+
+	unsafe internal static ComConfigs* ComConfigs(ComConfigs* s)
+	{
+		if (!Restore((DevConfigs*)s, 0, sizeof(ComConfigs)))
+		{
+			*s = default(ComConfigs);
+			s->BaudRate = Main.ComConfigsWrapper.Baudlist[Main.ComConfigsWrapper.BaudlistDefaultIndex];
+			s->DataBits = 8;
+			s->StopBits = 1;
+		}
+		return s;
+	}
+
+	unsafe internal static LogConfigs* LogConfigs(LogConfigs* s)
+	{
+		if (!Restore((DevConfigs*)s, 1, sizeof(LogConfigs)))
+		{
+			*s = default(LogConfigs);
+		}
+		return s;
+	}
+
+	unsafe private static bool Restore(DevConfigs* s, int devType, int size)
+	{
+		byte[] stored;
+		lock (storedConfigs)
+		{
+			if (!storedConfigs.TryGetValue(devType, out stored))
+			{
+				return false;
+			}
+		}
+		Marshal.Copy(stored, 0, (IntPtr)s, size);
+		return true;
+	}
+
+	/// <summary>
+	/// Keeps a copy of the whole config, a ComConfigs or a LogConfigs as its device type says.
+	/// </summary>
+	unsafe internal static void Store(DevConfigs* s)
+	{
+		byte[] copy = new byte[s->mDevType == 0 ? sizeof(ComConfigs) : sizeof(LogConfigs)];
+		Marshal.Copy((IntPtr)s, copy, 0, copy.Length);
+		lock (storedConfigs)
+		{
+			storedConfigs[s->mDevType] = copy;
+		}
+	}
+
+	/// <summary>
+	/// A config owns no memory or port beyond itself, so releasing and destroying one frees
+	/// nothing; the memory goes with delete.
+	/// </summary>
+	unsafe internal static void Release(ComConfigs* s)
+	{
+	}
+
+	unsafe internal static void mo(DevConfigs* s)
+	{
+	}
+
+	unsafe internal static void mr(ComConfigs* s)
+	{
+		mo((DevConfigs*)s);
 	}
 
 	unsafe internal static std.ay* stringConstruct(std.ay* s)

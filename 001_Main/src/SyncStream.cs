@@ -38,6 +38,77 @@ public partial class SyncStream : IDisposable
 	/// </summary>
 	private static int BufferSize = 65536;
 
+	/// <summary>
+	/// Opens nothing yet: Open connects portName at baudRate through Com_Port, and each buffer from
+	/// GetReadBuffer recognises the binary frames of brand.
+	/// </summary>
+	public unsafe SyncStream(string portName, int baudRate, DevConfigs.ReceiverBrand brand)
+		{
+		this.ComInterface = new Com_Port();
+		this.ComName = (SByte*)Marshal.StringToHGlobalAnsi(portName);
+		this.mBaudRate = baudRate;
+		this.brand = brand;
+		this.comExist = true;
+		this.StreamArr = new FIFOStream[0];
+		this.FillBufferMut = new Mutex();
+		this.readBuf = new byte[BufferSize];
+		}
+
+	/// <summary>
+	/// Sends bytes to the port; the read buffers' SendCmd comes here.
+	/// </summary>
+	public unsafe void Write(byte[] buf, int offset, int count)
+		{
+		if (this.IsOpen)
+			{
+			fixed (byte* data = buf)
+				{
+				Module1.comWrite((CCom_Interface*)this.ComInterface.dllHandle, this.ComhPort, (sbyte*)(data + offset), count);
+				}
+			}
+		}
+
+	/// <summary>
+	/// Hands what the port has received to every read buffer and to the log file; a buffer without
+	/// room for it misses that data. A read buffer's LowBuffer comes here.
+	/// </summary>
+	public unsafe void FillBuffer(object sender, EventArgs e)
+		{
+		if (!this.IsOpen || !this.FillBufferMut.WaitOne(0))
+			{
+			return;
+			}
+		try
+			{
+			int count = 0;
+			fixed (byte* data = this.readBuf)
+				{
+				Module1.comTryRead((CCom_Interface*)this.ComInterface.dllHandle, this.ComhPort, (sbyte*)data, this.readBuf.Length, &count);
+				}
+			if (count > 0)
+				{
+				foreach (FIFOStream f in this.StreamArr)
+					{
+					try
+						{
+						f.Write(this.readBuf, 0, count);
+						}
+					catch (OverflowException)
+						{
+						}
+					}
+				if (this.bw != null)
+					{
+					this.bw.Write(this.readBuf, 0, count);
+					}
+				}
+			}
+		finally
+			{
+			this.FillBufferMut.ReleaseMutex();
+			}
+		}
+
 	private void RemoveReadBufferDummy(object sender, EventArgs e)
 		{
 		RemoveReadBuffer((FIFOStream) sender);

@@ -2,8 +2,9 @@
  * Pairs a native ComConfigs object with the base DevConfigs wrapper and keeps the table of baud
  * rates offered for serial links. The constructor builds the native object, stores it in
  * comConfigs and sets the device type to 0. If anything throws, base disposal runs so the
- * DevConfigs side is still stored and deleted. Disposal releases and deletes comConfigs first,
- * then runs the base class cleanup in a finally block.
+ * DevConfigs side is still stored and deleted. comConfigs and devConfigs point at the same native
+ * object, which starts with its DevConfigs part: disposal releases comConfigs first, then the base
+ * class cleanup, in a finally block, stores and deletes that object.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -60,6 +61,7 @@ namespace Main
 						}
 					}
 				this.comConfigs = result;
+				this.devConfigs = (DevConfigs *)result;
 				this.devConfigs->mDevType = 0;
 				Success = true;
 				}
@@ -78,7 +80,7 @@ namespace Main
 			if (h != null)
 				{
 				Module1.Release(h);
-				Module1.delete(h);
+				this.comConfigs = null;
 				}
 			}
 		[HandleProcessCorruptedStateExceptions]

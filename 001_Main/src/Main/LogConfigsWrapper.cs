@@ -54,6 +54,7 @@ namespace Main
 						}
 					}
 				this.logConfigs = result;
+				this.devConfigs = (DevConfigs *)result;
 				// Device type 1 is what distinguishes this wrapper's configs from the com
 				// wrapper's type 0.
 				this.devConfigs->mDevType = 1;
@@ -66,6 +67,13 @@ namespace Main
 					base.Dispose(true);
 					}
 				}
+			}
+
+		private unsafe void Finalise()
+			{
+			// logConfigs and devConfigs point at the same native object, which the base stores
+			// and deletes.
+			this.logConfigs = null;
 			}
 
 		[HandleProcessCorruptedStateExceptions]
