@@ -159,6 +159,19 @@ namespace ObnoNor
             WRITEFLASHDATA_CATCH_ERROR = new string[] { "", "" };
         }
 
+        /// <summary>
+        /// Bytes of the firmware image sent so far, and the image's size (0 until the firmware is
+        /// loaded); the progress monitors divide the one by the other.
+        /// </summary>
+        public int DownLoadCounter { get; protected set; }
+
+        public int FileSize { get; protected set; }
+
+        public int m_GetDownloadFileSize
+        {
+            get => this.FileSize;
+        }
+
         public int DLProgressNow
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,10 +5,24 @@ namespace ObnoNor
     public class ClassCommon
     {
         /// <summary>
-        /// Lookup table for the reflected CRC-32 byte step; it is never filled here, so every
-        /// checksum call depends on it being assigned elsewhere first.
+        /// Lookup table for the reflected CRC-32 byte step (polynomial 0xEDB88320).
         /// </summary>
-        private static uint[] crc32_tab;
+        private static uint[] crc32_tab = MakeCrc32Table();
+
+        private static uint[] MakeCrc32Table()
+        {
+            uint[] table = new uint[256];
+            for (uint n = 0; n < 256; n++)
+            {
+                uint c = n;
+                for (int k = 0; k < 8; k++)
+                {
+                    c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+                }
+                table[n] = c;
+            }
+            return table;
+        }
         public static uint calculate_ether_crc32(uint crc32val, byte[] s, int len)
         {
             int i = default(int);

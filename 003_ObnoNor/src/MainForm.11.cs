@@ -2,14 +2,10 @@ using System;
 using System.IO.Ports;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using APP;
 using NLog;
-using AUTOMIC;
-using ObnoNor.Set_File_Select;
 using System.Media;
 
 
-using Header_Ver_ChangeDacode;
 
 namespace ObnoNor
 {
@@ -246,9 +242,9 @@ namespace ObnoNor
 			{
 				// Fills the flash properties only while the label is empty, so later reports in
 				// the same run leave the first one shown.
-				if (AreEqual(NormalizeText(GetText(form.flashPropStatusLabel)), string.Empty))
+				if (TextHelpers.TextEquals(TextHelpers.TrimText(TextHelpers.GetItemText(form.flashPropStatusLabel)), string.Empty))
 				{
-					SetText(form.flashPropStatusLabel, FormatText("", daInfo.flash_size, daInfo.ext_sram_size));
+					TextHelpers.SetItemText(form.flashPropStatusLabel, TextHelpers.FormatText("", daInfo.flash_size, daInfo.ext_sram_size));
 				}
 			}
 		}

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using FBupdate;
 
-using ObnoNor.Mediatek;
 using MyNI;
 using System.Runtime.CompilerServices;
 using NLog;

@@ -3,9 +3,6 @@ using System.Threading;
 using System.Windows.Forms;
 using FBupdate;
 
-using ObnoNor.DataStructure;
-using ObnoNor.lib;
-using ObnoNor.protocol;
 using MyNI;
 using NLog;
 
@@ -18,7 +15,7 @@ namespace ObnoNor
         {
             // Clicking a station's button starts or stops the whole group of stations; the caption
             // text decides which of the two it does.
-            if (startButton1.Text == "START_CAPTION")
+            if (startButton1.Text == Strings.STR_START)
             {
                 // Station 1's environment check guards the whole group; if it fails, no thread is
                 // started and no label is cleared.
@@ -181,28 +178,28 @@ namespace ObnoNor
 
         private int DLProgressFunc1(int rate)
         {
-            // The bar is set through BeginInvoke because the callback runs off the UI thread. A
-            // rate outside the bar's Minimum to Maximum range makes the Value setter throw inside
-            // that queued call.
-            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[0].Value = rate; progressBarsList[0].Invalidate(); }));
+            // The bar and the jig's progress label are set through BeginInvoke, so the callback
+            // may run on any thread. A rate outside the bar's Minimum to Maximum range makes the
+            // Value setter throw inside that queued call.
+            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[0].Value = rate; progressBarsList[0].Invalidate(); romProcessLabel1.Text = rate.ToString() + "%"; }));
             return 0;
         }
 
         private int DLProgressFunc2(int rate)
         {
-            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[1].Value = rate; progressBarsList[1].Invalidate(); }));
+            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[1].Value = rate; progressBarsList[1].Invalidate(); romProcessLabel2.Text = rate.ToString() + "%"; }));
             return 0;
         }
 
         private int DLProgressFunc3(int rate)
         {
-            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[2].Value = rate; progressBarsList[2].Invalidate(); }));
+            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[2].Value = rate; progressBarsList[2].Invalidate(); romProcessLabel3.Text = rate.ToString() + "%"; }));
             return 0;
         }
 
         private int DLProgressFunc4(int rate)
         {
-            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[3].Value = rate; progressBarsList[3].Invalidate(); }));
+            BeginInvoke(new MethodInvoker(delegate() { progressBarsList[3].Value = rate; progressBarsList[3].Invalidate(); romProcessLabel4.Text = rate.ToString() + "%"; }));
             return 0;
         }
 
@@ -380,7 +377,7 @@ namespace ObnoNor
             {
                 // The Goke path updates the bar and label itself through the controls passed in,
                 // so it starts no monitor thread. The status flag is still cleared in finally.
-                ret = dl.FlashProgress(FilePath, portName, dlBaud.ToString(), progressBarsList[jigID - 1], showLabelList[jigID - 1], richTextBox);
+                ret = dl.Download(FilePath, portName, dlBaud.ToString(), progressBarsList[jigID - 1], showLabelList[jigID - 1], richTextBox);
             }
             catch (Exception ex)
             {

@@ -4,13 +4,11 @@ using System.Windows.Forms;
 using System.Threading;
 using NLog;
 using System.IO;
-using NMEAPQX;
 using System.Runtime.CompilerServices;
 using System.Reflection;
-using ObnoNor.Model;
 using System.Resources;
+using FBupdate;
 
-using Common;
 
 
 namespace ObnoNor
@@ -159,7 +157,7 @@ namespace ObnoNor
             string descInfo = string.Empty;                    //附加的描述信息
             if (gpsPlatform == MyEnum.GPSPlatform.UC6226)
             {
-                // UC6226 return codes are mapped here instead of through GetDLFailDesc. Codes 1, 4
+                // UC6226 return codes are mapped here instead of through GetReturnCodeMessage. Codes 1, 4
                 // and 32 are connection failures, 64 is a firmware error and 128 is a flash erase
                 // error. Anything else is reported as a format error, and the raw code is always
                 // appended.
@@ -184,7 +182,7 @@ namespace ObnoNor
             }
             else
             {
-                descInfo = GetDLFailDesc(ret);
+                descInfo = MTKHelper.GetReturnCodeMessage(ret);
                 // When a code has no description, the message falls back to the raw error code so
                 // the failure is never shown blank.
                 if (string.IsNullOrEmpty(descInfo))
@@ -250,12 +248,12 @@ namespace ObnoNor
                 // lock, so fixtures flash in parallel.
                 lock (lockThis)
                 {
-                    mtkHelper.SetDAFilePath(daFilePath);
-                    mtkHelper.SetConfigFilePath(Path.Combine(Application.StartupPath, daConfigFileName));
-                    mtkHelper.SetBlockSize(256);
-                    mtkHelper.SetLoadRootFile(romFilePath);
+                    mtkHelper.DALoad(daFilePath);
+                    mtkHelper.DLLoadScatter(Path.Combine(Application.StartupPath, daConfigFileName));
+                    mtkHelper.DLSetPacketLength(256);
+                    mtkHelper.DLLoad(romFilePath);
 
-                    comportPara = mtkHelper.InitializeComportPara(portNum, baud);
+                    comportPara = mtkHelper.SetComPara(portNum, baud);
 
                     _bromWriteBufInitDelegate = ds.bromWriteBufInitDelegate;
                     _bromWriteBufDelegate = ds.bromWriteBufDelegate;
@@ -263,7 +261,7 @@ namespace ObnoNor
                     _inBromStageDelegate = ds.inBromStageDelegate;
 
                     //DA 默认连接模式
-                    _argFlashtool = mtkHelper.InitializeMTKHelper(BBCHIP_TYPE.MT3301,
+                    _argFlashtool = mtkHelper.SetFlashArg(BBCHIP_TYPE.MT3301,
                             _bromWriteBufInitDelegate, _bromWriteBufDelegate,
                             _beforeProcessDelegate, new MTKHelper.CALLBACK_SET_HIGHSPEED_BAUDRATE(SetHighSpeedBaudrateFunc), _inBromStageDelegate);
 
@@ -272,7 +270,7 @@ namespace ObnoNor
                     _flashFormatInitDelegate = ds.flashFormatInitDelegate;
                     _flashFormatDelegate = ds.flashFormatDelegate;
 
-                    downloadArg = mtkHelper.InitializeDOWNLOAD_ARG(_flashDownloadInitDelegate, _flashDownloadDelegate, _flashFormatInitDelegate, _flashFormatDelegate);
+                    downloadArg = mtkHelper.SetDownloadArg(_flashDownloadInitDelegate, _flashDownloadDelegate, _flashFormatInitDelegate, _flashFormatDelegate);
                     // The one-second pause is taken while still holding the lock, so each
                     // fixture's setup delays the next fixture's setup by at least a second.
                     System.Threading.Thread.Sleep(1000);

@@ -28,7 +28,7 @@ namespace ObnoNor
                 if (DialogResult.OK == openFileDialog.ShowDialog())
                 {
                     daFilePathText.Text = openFileDialog.FileName;
-                    SoftFun.UpDateXmlValueOpen("daFilePath", openFileDialog.FileName, parasConfigFilePath);
+                    CommonFunction.UpdateAppConfig("daFile", openFileDialog.FileName, parasConfigFilePath);
                 }
             }
 
@@ -49,7 +49,7 @@ namespace ObnoNor
                 if (DialogResult.OK == openFileDialog.ShowDialog())
                 {
                     romFilePathText.Text = openFileDialog.FileName;
-                    SoftFun.UpDateXmlValueOpen("romFilePath", openFileDialog.FileName, parasConfigFilePath);
+                    CommonFunction.UpdateAppConfig("romFile", openFileDialog.FileName, parasConfigFilePath);
                 }
             }
 
@@ -72,7 +72,7 @@ namespace ObnoNor
                 portCombo3.Items.AddRange(Spts);
                 portCombo4.Items.AddRange(Spts);
 
-                var lastPort1 = ((string)SoftFun.ReadXmlValue("SerialPort_1", parasConfigFilePath));
+                var lastPort1 = (CommonFunction.GetAppConfig("SerialPort_1", parasConfigFilePath));
 
                 //若默认配置的串口在当前电脑中存在，则载入
                 if (Spts.Contains(lastPort1)) 
@@ -85,7 +85,7 @@ namespace ObnoNor
                     portCombo1.SelectedIndex = 0;
                 }
 
-                var lastPort2 = ((string)SoftFun.ReadXmlValue("SerialPort_2", parasConfigFilePath));
+                var lastPort2 = (CommonFunction.GetAppConfig("SerialPort_2", parasConfigFilePath));
 
                 if (Spts.Contains(lastPort2))
                 {
@@ -96,7 +96,7 @@ namespace ObnoNor
                     portCombo2.SelectedIndex = 0;
                 }
 
-                var lastPort3 = ((string)SoftFun.ReadXmlValue("SerialPort_3", parasConfigFilePath));
+                var lastPort3 = (CommonFunction.GetAppConfig("SerialPort_3", parasConfigFilePath));
 
                 if (Spts.Contains(lastPort3))
                 {
@@ -107,7 +107,7 @@ namespace ObnoNor
                     portCombo3.SelectedIndex = 0;
                 }
 
-                var lastPort4 = ((string)SoftFun.ReadXmlValue("SerialPort_4", parasConfigFilePath));
+                var lastPort4 = (CommonFunction.GetAppConfig("SerialPort_4", parasConfigFilePath));
 
                 if (Spts.Contains(lastPort4))
                 {
@@ -157,7 +157,7 @@ namespace ObnoNor
                 return false;
             }
 
-            if (gpsPlatform == MyEnum.GPSPlatform.None)
+            if (gpsPlatform == MyEnum.GPSPlatform.UDF)
             {
                 MessageBox.Show("未选择GPS平台!");
 
@@ -206,7 +206,7 @@ namespace ObnoNor
         private void SavePortConfig(string key, String value)
         {
             //写入当前配置文件
-            SoftFun.UpDateXmlValueOpen(key, value, parasConfigFilePath);
+            CommonFunction.UpdateAppConfig(key, value, parasConfigFilePath);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -217,7 +217,7 @@ namespace ObnoNor
 
             if (1 == optionID)
             {
-                if (this.startButton1.Text == "开始")
+                if (this.startButton1.Text == Strings.STR_START)
                 {
                     this.startAllButton.Enabled = true;
                 }
@@ -228,9 +228,9 @@ namespace ObnoNor
             }
             else if (2 == optionID)
             {
-                if (this.startButton1.Text == "开始")
+                if (this.startButton1.Text == Strings.STR_START)
                 {
-                    if (this.startButton2.Text == "开始")
+                    if (this.startButton2.Text == Strings.STR_START)
                     {
                         this.startAllButton.Enabled = true;
                     }                                    
@@ -246,9 +246,9 @@ namespace ObnoNor
             }
             else if (3 == optionID)
             {
-                if (this.startButton1.Text == "开始"
-                    && this.startButton2.Text == "开始"
-                    && this.startButton3.Text == "开始")
+                if (this.startButton1.Text == Strings.STR_START
+                    && this.startButton2.Text == Strings.STR_START
+                    && this.startButton3.Text == Strings.STR_START)
                 {
                     this.startAllButton.Enabled = true;
                 }
@@ -259,10 +259,10 @@ namespace ObnoNor
             }
             else
             {
-                if (this.startButton1.Text == "开始"
-                    && this.startButton2.Text == "开始"
-                    && this.startButton3.Text == "开始"
-                    && this.startButton4.Text == "开始")
+                if (this.startButton1.Text == Strings.STR_START
+                    && this.startButton2.Text == Strings.STR_START
+                    && this.startButton3.Text == Strings.STR_START
+                    && this.startButton4.Text == Strings.STR_START)
                 {
                     this.startAllButton.Enabled = true;
                 }

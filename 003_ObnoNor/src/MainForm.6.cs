@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;
 using System.Media;
-using MyApp.Model;
-using MyApp.Extern;
 using MyNI;
-using PMTool_2;
-using LinkItCommonPool;
 
 using NLog;
 
@@ -29,11 +25,10 @@ namespace ObnoNor
                 if (form.ShowDialog() == DialogResult.OK)
                 {
                     optionID = form.startOptionID;
-                    gpsPlatform = form.gpsPlatform;
-                    dlType = form.dlType;
-                    // Reads the first checked item, so the dialog must return with at least one
-                    // item checked or this indexer throws.
-                    model = (string)form.checkedListBox1.CheckedItems[0];
+                    gpsPlatform = form.GpsPlatForm;
+                    dlType = form.DLType;
+                    // The module the dialog's OK accepted; OK needs one chosen.
+                    model = form.Model;
                     this.typeLabel.Text = (model);
                     if (dlType == 1)
                     {

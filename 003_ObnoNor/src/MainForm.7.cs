@@ -33,7 +33,7 @@ namespace ObnoNor
                 romProcessLabel.Text = string.Empty;
                 // The port choice is saved before the thread exists, so it is kept even if the
                 // later steps throw.
-                SavePortConfig("jig" + jigID, portCombo.SelectedItem.ToString());
+                SavePortConfig("SerialPort_" + jigID, portCombo.SelectedItem.ToString());
 
                 dfp = new DownloadFuncPara();
                 dfp.portNum = FilterPortNum(portCombo.SelectedItem.ToString());
@@ -90,7 +90,7 @@ namespace ObnoNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         void startButton4_Click(object sender, EventArgs e)
         {
-            if (startButton4.Text.Equals("连续测试"))
+            if (startButton4.Text.Equals(Strings.STR_START))
             {
                 if (!CheckEnvironment(4))
                 {
@@ -110,7 +110,7 @@ namespace ObnoNor
                 if (th4.IsAlive)
                 {
                     th4.Abort();
-                    startButton4.Text = "连续测试";
+                    startButton4.Text = Strings.STR_START;
                 }
             }
         }
@@ -135,13 +135,13 @@ namespace ObnoNor
         private void ShowBeforeTips(string message)
         {
             // Invoke blocks the calling worker until the UI thread has set the label.
-            this.Invoke(new MethodInvoker(() => { labelWarnBefore.Text = "警告信息：" + message; }));
+            this.Invoke(new MethodInvoker(() => { tipBeforeLabel.Text = "警告信息：" + message; }));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ShowAfterTips(string message)
         {
-            this.Invoke(new MethodInvoker(() => { labelWarning.Text = "警告信息：" + message; }));
+            this.Invoke(new MethodInvoker(() => { tipAfterLabel.Text = "警告信息：" + message; }));
         }
         /// <summary>
         /// This marshals to the UI thread and waits. A jigID outside 1 to 4 does nothing.
@@ -218,14 +218,14 @@ namespace ObnoNor
         }
 
         /// <summary>
-        /// Workers hand a button back by setting its text to "连续测试". That text change restarts the
+        /// Workers hand a button back by setting its text to the idle caption (Strings.STR_START). That text change restarts the
         /// fixture when loop mode is on and its stop flag is clear, which is how looping runs
         /// continue.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         void startButton1_TextChanged(object sender, EventArgs e)
         {
-            if (startButton1.Text.Equals("连续测试") && loopExecutionCheckBox.Checked && !isStopLoop1)
+            if (startButton1.Text.Equals(Strings.STR_START) && loopExecutionCheckBox.Checked && !isStopLoop1)
             {
                 StartButton1Func();
             }
@@ -234,7 +234,7 @@ namespace ObnoNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         void startButton2_TextChanged(object sender, EventArgs e)
         {
-            if (startButton2.Text.Equals("连续测试") && loopExecutionCheckBox.Checked && !isStopLoop2)
+            if (startButton2.Text.Equals(Strings.STR_START) && loopExecutionCheckBox.Checked && !isStopLoop2)
             {
                 StartButton2Func();
             }
@@ -243,7 +243,7 @@ namespace ObnoNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         void startButton3_TextChanged(object sender, EventArgs e)
         {
-            if (startButton3.Text.Equals("连续测试") && loopExecutionCheckBox.Checked && !isStopLoop3)
+            if (startButton3.Text.Equals(Strings.STR_START) && loopExecutionCheckBox.Checked && !isStopLoop3)
             {
                 StartButton3Func();
             }
@@ -252,7 +252,7 @@ namespace ObnoNor
         [MethodImpl(MethodImplOptions.NoInlining)]
         void startButton4_TextChanged(object sender, EventArgs e)
         {
-            if (startButton4.Text.Equals("连续测试") && loopExecutionCheckBox.Checked && !isStopLoop4)
+            if (startButton4.Text.Equals(Strings.STR_START) && loopExecutionCheckBox.Checked && !isStopLoop4)
             {
                 StartButton4Func();
             }
@@ -347,7 +347,7 @@ namespace ObnoNor
                     {
                         // The new option and instrument are already stored when GPIB init fails,
                         // so a failure leaves them in place.
-                        if (!GPSInstrumentHelper.InitGPIB(gpibNum, gpibAddr, 0, new GPSInstrumentHelper.ShowInitMessage(fun), 0))
+                        if (!GPSInstrumentHelper.InitGPSTester(gpibNum, gpibAddr, 0, new GPSInstrumentHelper.ShowInitMessage(fun), IntPtr.Zero))
                         {
                             MessageBox.Show("选择LTE测试仪器未插GPIB卡！请插入GPIB USB后重试!", "警告", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return;

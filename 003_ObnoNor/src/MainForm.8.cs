@@ -32,9 +32,10 @@ namespace ObnoNor
         private void CountDLTotal(int id)
         {
             // Invoke blocks the calling thread until the delegate has run on the UI thread, so a
-            // station worker thread waits here; the body is empty, so the id changes nothing.
+            // station worker thread waits here until the jig's counter and its label are updated.
             Invoke(new MethodInvoker(delegate
             {
+                Increase(id, ref dlTotalCount1, ref dlTotalCount2, ref dlTotalCount3, ref dlTotalCount4, new[] { dlTotalLabel1, dlTotalLabel2, dlTotalLabel3, dlTotalLabel4 });
             }));
         }
 
@@ -45,6 +46,7 @@ namespace ObnoNor
         {
             Invoke(new MethodInvoker(delegate
             {
+                Increase(id, ref testTotalCount1, ref testTotalCount2, ref testTotalCount3, ref testTotalCount4, new[] { testTotalLabel1, testTotalLabel2, testTotalLabel3, testTotalLabel4 });
             }));
         }
 
@@ -55,6 +57,7 @@ namespace ObnoNor
         {
             Invoke(new MethodInvoker(delegate
             {
+                Increase(id, ref dlFailCount1, ref dlFailCount2, ref dlFailCount3, ref dlFailCount4, new[] { dlFailLabel1, dlFailLabel2, dlFailLabel3, dlFailLabel4 });
             }));
         }
 
@@ -65,16 +68,20 @@ namespace ObnoNor
         {
             Invoke(new MethodInvoker(delegate
             {
+                Increase(id, ref testFailCount1, ref testFailCount2, ref testFailCount3, ref testFailCount4, new[] { testFailLabel1, testFailLabel2, testFailLabel3, testFailLabel4 });
             }));
         }
 
         /// <summary>
         /// 统计下载失败率
+        /// Shows the jig's pass rate: the share of its downloads that did not fail.
         /// </summary>
         private void CountDLRate(int id)
         {
             Invoke(new MethodInvoker(delegate
             {
+                ShowRate(id, new[] { dlTotalCount1, dlTotalCount2, dlTotalCount3, dlTotalCount4 }, new[] { dlFailCount1, dlFailCount2, dlFailCount3, dlFailCount4 },
+                    new[] { dlPassRateLabel1, dlPassRateLabel2, dlPassRateLabel3, dlPassRateLabel4 });
             }));
         }
 
@@ -85,7 +92,30 @@ namespace ObnoNor
         {
             Invoke(new MethodInvoker(delegate
             {
+                ShowRate(id, new[] { testTotalCount1, testTotalCount2, testTotalCount3, testTotalCount4 }, new[] { testFailCount1, testFailCount2, testFailCount3, testFailCount4 },
+                    new[] { testPassRateLabel1, testPassRateLabel2, testPassRateLabel3, testPassRateLabel4 });
             }));
+        }
+
+        /// <summary>
+        /// Adds one to the counter of jig id (1 to 4) and shows it in the jig's label; any other id
+        /// changes nothing.
+        /// </summary>
+        private static void Increase(int id, ref int count1, ref int count2, ref int count3, ref int count4, Label[] labels)
+        {
+            int count = id == 1 ? ++count1 : id == 2 ? ++count2 : id == 3 ? ++count3 : id == 4 ? ++count4 : 0;
+            if (id >= 1 && id <= 4)
+            {
+                labels[id - 1].Text = count.ToString();
+            }
+        }
+
+        private static void ShowRate(int id, int[] totals, int[] fails, Label[] labels)
+        {
+            if (id >= 1 && id <= 4 && totals[id - 1] > 0)
+            {
+                labels[id - 1].Text = ((totals[id - 1] - fails[id - 1]) * 100.0 / totals[id - 1]).ToString("0.0") + "%";
+            }
         }
 
         /// <summary>

@@ -10,8 +10,6 @@ namespace ObnoNor
 	public partial class MainForm : Form,IMessageFilter
 	{
 		#region 参数
-		private int dlType ;
-		
 		/// <summary>
 		/// These settings are static, so every MainForm instance shares one instrument, server
 		/// address and signal flag.

@@ -21,13 +21,10 @@ namespace ObnoNor
         private string model = string.Empty;                        //型号
         private int optionID;                                       //夹具编号
         private int testOptionID;                                   //测试方案编号                       
-        public static int testInstrument;                           //测试仪器编号
-        public static string serverIP;                              //服务器IP
         private object lockThis = new Object();                     //线程锁
         private object lockPLCBefore = new Object();                //线程锁
         private object lockPLCAfter = new Object();                 //线程锁
         private string waveFilePath = string.Empty;                 //波形文件的地址
-        public static bool isGPSSignalOpen;                         //GPS测试仪器信号已经开启标志
         private volatile int stopFlag1 = 0;                         //中止线程的标志1
         private volatile int stopFlag2 = 0;                         //中止线程的标志2
         private volatile int stopFlag3 = 0;                         //中止线程的标志3
@@ -76,7 +73,6 @@ namespace ObnoNor
         private FBupdate.FBupdate fbu3 = new FBupdate.FBupdate();   //下载工具fbu3
         private FBupdate.FBupdate fbu4 = new FBupdate.FBupdate();   //下载工具fbu4
 
-        private System.ComponentModel.IContainer components;
         private Button startAllButton;
         private GroupBox groupBox1;
         private GroupBox jigGroup1;
@@ -226,6 +222,7 @@ namespace ObnoNor
         {
 
             InitializeComponent();
+            modPublic.form = this;
             baudCombo1.SelectedIndex = 1;
             baudCombo2.SelectedIndex = 1; 
             baudCombo3.SelectedIndex = 1; 
@@ -234,6 +231,8 @@ namespace ObnoNor
 
         /// <summary>
         /// 消息过滤函数,拦截鼠标滚轮消息
+        /// This is the application-wide message filter. Any message it returns true for never
+        /// reaches the window it was meant for, so each match has to stay narrow.
         /// </summary>
         /// <param name="m"></param>
         /// <returns></returns>
@@ -241,6 +240,19 @@ namespace ObnoNor
         {
             if (m.Msg == 0x20A)//拦截鼠标滚轮消息
             {
+                return true;
+            }
+            // 256 is WM_KEYDOWN and 13 is VK_RETURN, so this catches Enter before the focused
+            // control sees it. Returning true consumes the key, so the control gets no Enter of
+            // its own.
+            if (m.Msg == 256 && (int)m.WParam == 13 && ActiveControl != null && ActiveControl.Name.Equals("RWNVPath"))
+            {
+                ReadNVButtonClick(null, null);
+                return true;
+            }
+            if (m.Msg == 256 && (int)m.WParam == 13 && ActiveControl != null && ActiveControl.Name.Equals("pathSelectionButton123"))
+            {
+                FileButtonClick(this.ActiveControl, null);
                 return true;
             }
             else
@@ -256,17 +268,18 @@ namespace ObnoNor
             this.Text = AboutForm.version;                                  //工具版本
             Application.AddMessageFilter(this);                             //注册消息过滤
             parasConfigFilePath = Directory.GetCurrentDirectory() + @"\ObnoNor.ini";
-            optionID = int.Parse((string)IniTool.GetKeyValueFromFile("optionID", parasConfigFilePath));                    //夹具编号
-            serverIP = (string)IniTool.GetKeyValueFromFile("serverIP", parasConfigFilePath);                              //服务器IP
-            testOptionID = int.Parse((string)IniTool.GetKeyValueFromFile("testOptionID", parasConfigFilePath));            //测试方案编号
-            testInstrument = int.Parse((string)IniTool.GetKeyValueFromFile("testInstrument", parasConfigFilePath));        //测试仪器编号
-            scanTriggerCmd = (string)IniTool.GetKeyValueFromFile("scanTriggerCmd", parasConfigFilePath);    //条码扫描触发命令
-            scanCmdFooter = ((string)IniTool.GetKeyValueFromFile("scanCmdFooter", parasConfigFilePath))
+            optionID = int.Parse(CommonFunction.GetAppConfig("optionID", parasConfigFilePath));                    //夹具编号
+            serverIP = CommonFunction.GetAppConfig("serverIP", parasConfigFilePath);                              //服务器IP
+            testOptionID = int.Parse(CommonFunction.GetAppConfig("testOptionID", parasConfigFilePath));            //测试方案编号
+            testInstrument = int.Parse(CommonFunction.GetAppConfig("testInstrument", parasConfigFilePath));        //测试仪器编号
+            scanTriggerCmd = CommonFunction.GetAppConfig("scanTriggerCmd", parasConfigFilePath);    //条码扫描触发命令
+            scanCmdFooter = (CommonFunction.GetAppConfig("scanCmdFooter", parasConfigFilePath))
                 .Replace("\\r", "\r")
                 .Replace("\\n", "\n");                                                                     //条码扫描字符结尾符
-            waveFilePath = (string)IniTool.GetKeyValueFromFile("waveFilePath", parasConfigFilePath);        //波形文件路径
-            int.Parse((string)IniTool.GetKeyValueFromFile("gpsPlatform", parasConfigFilePath));
-            int.Parse((string)IniTool.GetKeyValueFromFile("dlType", parasConfigFilePath));
+            waveFilePath = CommonFunction.GetAppConfig("waveFilePath", parasConfigFilePath);        //波形文件路径
+            comPortPrefix = CommonFunction.GetAppConfig("comPortPrefix", parasConfigFilePath);      //串口名前缀
+            int.Parse(CommonFunction.GetAppConfig("gpsPlatform", parasConfigFilePath));
+            int.Parse(CommonFunction.GetAppConfig("dlType", parasConfigFilePath));
             showLabelList = new Label[] { romProcessLabel1, romProcessLabel2, romProcessLabel3, romProcessLabel4 };       //供显示信息Label集合
             progressBarsList = new ProgressBar[] { progressBar1, progressBar2, progressBar3, progressBar4 };              //供显示进度ProgressBar集合
             testOptionID = 1;
@@ -308,8 +321,8 @@ namespace ObnoNor
         //加载DA文件和ROM固件文件
         private void LoadFile()
         {
-            daFilePathText.Text = (string)IniTool.GetKeyValueFromFile("daFile", parasConfigFilePath);      //加载DA文件
-            romFilePathText.Text = (string)IniTool.GetKeyValueFromFile("romFile", parasConfigFilePath);    //加载ROM固件文件
+            daFilePathText.Text = CommonFunction.GetAppConfig("daFile", parasConfigFilePath);      //加载DA文件
+            romFilePathText.Text = CommonFunction.GetAppConfig("romFile", parasConfigFilePath);    //加载ROM固件文件
         }
     }
 }

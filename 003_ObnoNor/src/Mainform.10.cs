@@ -4,9 +4,6 @@ using System.ComponentModel;
 using System.IO.Ports;
 using System.Threading;
 using System.Windows.Forms;
-using ObnoNor.FBupdate1;
-using ObnoNor.Utilities;
-using ObnoNor.PortInterface;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Resources;
@@ -60,6 +57,7 @@ namespace ObnoNor
         void InitializeComponent()
         {
 
+            components = new System.ComponentModel.Container();
             BaseLogClass.LogInfo(-1, "[InitializeComponent] - InitializeComponent() is running\n");
             ComponentResourceManager resources = new ComponentResourceManager(typeof(MainForm));
             labelFWStudio = new Label();
@@ -902,7 +900,7 @@ namespace ObnoNor
             MinimumSize = new Size(400, 300);
             Name = "MainForm";
             FormClosing += ObnoNorClosing;
-            Load += MainForm_Load;
+            Load += Form1_Load;
             GroupControlPort.ResumeLayout(false);
             GroupControlPort.PerformLayout();
             groupBoxFileInfo.ResumeLayout(false);
@@ -921,62 +919,10 @@ namespace ObnoNor
             ((System.ComponentModel.ISupportInitialize)(pictureBoxLogo)).EndInit();
             ResumeLayout(false);
             PerformLayout();
-        }
-
-        /// <summary>
-        /// This is the application-wide message filter. Any message it returns 1 for never reaches
-        /// the window it was meant for, so each match has to stay narrow.
-        /// </summary>
-        public int PreFilterMessage(ref Message m)
-        {
-            // 256 is WM_KEYDOWN and 13 is VK_RETURN, so this catches Enter before the focused
-            // control sees it. Returning 1 consumes the key, so the control gets no Enter of its
-            // own.
-            if (m.Msg == 256 && (int)m.WParam == 13 && ActiveControl != null && ActiveControl.Name.Equals("RWNVPath"))
-            {
-                ReadNVButtonClick(null, null);
-                return 1;
-            }
-            if (m.Msg == 256 && (int)m.WParam == 13 && ActiveControl != null && ActiveControl.Name.Equals("pathSelectionButton123"))
-            {
-                FileButtonClick(this.ActiveControl, null);
-                return 1;
-            }
-            return 0;
+            InitializeJigView();
         }
 
         #region 线程操作
-        /// <summary>
-        /// This must run on the UI thread. The value has to lie within the progress bar's
-        /// Minimum..Maximum range, or setting Value throws ArgumentOutOfRangeException.
-        /// </summary>
-        void DLProgressFunc1(int iProcessValue)
-        {
-            int rate = iProcessValue;
-            progressBar1.Value = rate;
-            romProcessLabel1.Text = rate.ToString() + "%";
-        }
-
-        void DLProgressFunc2(int iProcessValue)
-        {
-            int rate = iProcessValue;
-            progressBar2.Value = rate;
-            romProcessLabel2.Text = rate.ToString() + "%";
-        }
-
-        void DLProgressFunc3(int iProcessValue)
-        {
-            int rate = iProcessValue;
-            progressBar3.Value = rate;
-            romProcessLabel3.Text = rate.ToString() + "%";
-        }
-
-        void DLProgressFunc4(int iProcessValue)
-        {
-            int rate = iProcessValue;
-            progressBar4.Value = rate;
-            romProcessLabel4.Text = rate.ToString() + "%";
-        }
         /// <summary>
         /// This is a BackgroundWorker body. It polls channel 1 once a second until that channel's
         /// end flag is set, and it reads shared counters without locking.
@@ -988,13 +934,13 @@ namespace ObnoNor
             // Each thread must have its own Index (iChannelNumber).
             // The Delegate is used to access the UI objects of the main thread.
 
-            for (; !DLStatusClass.bEndDLStatus[1]; Thread.Sleep(1000))
+            for (; !DLStatusClass.bEndDLStatus[0]; Thread.Sleep(1000))
             {
                 // The counter is cast to double so the division is not integer division. For
                 // example, 512 of 2048 bytes gives 25.0, which rounds to 25. Without the cast the
                 // result would stay 0 until the download finished.
-                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[1].DownLoadCounter
-                    / DLStatusClass.BaseDownLoadClass[1].FileSize * 100)));
+                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[0].DownLoadCounter
+                    / DLStatusClass.BaseDownLoadClass[0].FileSize * 100)));
 
                 try
                 {
@@ -1031,10 +977,10 @@ namespace ObnoNor
             // Each thread must have its own Index (iChannelNumber).
             // The Delegate is used to access the UI objects of the main thread.
 
-            for (; !DLStatusClass.bEndDLStatus[2]; Thread.Sleep(1000))
+            for (; !DLStatusClass.bEndDLStatus[1]; Thread.Sleep(1000))
             {
-                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[2].DownLoadCounter
-                    / DLStatusClass.BaseDownLoadClass[2].FileSize * 100)));
+                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[1].DownLoadCounter
+                    / DLStatusClass.BaseDownLoadClass[1].FileSize * 100)));
 
                 try
                 {
@@ -1066,10 +1012,10 @@ namespace ObnoNor
 
             // Each thread must have its own Index (iChannelNumber).
             // The Delegate is used to access the UI objects of the main thread.
-            for (; !DLStatusClass.bEndDLStatus[3]; Thread.Sleep(1000))
+            for (; !DLStatusClass.bEndDLStatus[2]; Thread.Sleep(1000))
             {
-                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[3].DownLoadCounter
-                    / DLStatusClass.BaseDownLoadClass[3].FileSize * 100)));
+                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[2].DownLoadCounter
+                    / DLStatusClass.BaseDownLoadClass[2].FileSize * 100)));
 
                 try
                 {
@@ -1101,10 +1047,10 @@ namespace ObnoNor
 
             // Each thread must have its own Index (iChannelNumber).
             // The Delegate is used to access the UI objects of the main thread.
-            for (; !DLStatusClass.bEndDLStatus[4]; Thread.Sleep(1000))
+            for (; !DLStatusClass.bEndDLStatus[3]; Thread.Sleep(1000))
             {
-                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[4].DownLoadCounter
-                    / DLStatusClass.BaseDownLoadClass[4].FileSize * 100)));
+                int rate = Convert.ToInt32(System.Math.Round(((double)DLStatusClass.BaseDownLoadClass[3].DownLoadCounter
+                    / DLStatusClass.BaseDownLoadClass[3].FileSize * 100)));
 
                 try
                 {
@@ -1175,5 +1121,273 @@ namespace ObnoNor
                 });
             }
         }
-    }
+    
+        #region 升级工具
+        /// <summary>
+        /// Shows or hides the upgrade tool; its port and rate lists are filled as it opens.
+        /// </summary>
+        private void ObnoNorButtonClick(object sender, EventArgs e)
+        {
+            panelDLTool.Visible = !panelDLTool.Visible;
+            if (panelDLTool.Visible)
+            {
+                panelDLTool.BringToFront();
+                QcomportToolButtonDoubleClick(sender, e);
+                if (comboBoxBaudRate.Items.Count == 0)
+                {
+                    foreach (int rate in Main.ComConfigsWrapper.Baudlist)
+                    {
+                        comboBoxBaudRate.Items.Add(rate.ToString());
+                    }
+                    comboBoxBaudRate.SelectedIndex = Main.ComConfigsWrapper.BaudlistDefaultIndex;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Picks the file of the DownloadN button into the path box beside it.
+        /// </summary>
+        private void FileButtonClick(object sender, EventArgs e)
+        {
+            Button[] buttons = { pathSelectionButton1, pathSelectionButton2, pathSelectionButton3, pathSelectionButton4 };
+            TextBox[] paths = { pathSelectionTextBox1, pathSelectionTextBox2, pathSelectionTextBox3, pathSelectionTextBox4 };
+            int index = Array.IndexOf(buttons, sender);
+            if (index < 0)
+            {
+                return;
+            }
+            using (OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "固件文件|*.bin|所有文件|*.*" })
+            {
+                if (openFileDialog.ShowDialog() == DialogResult.OK)
+                {
+                    paths[index].Text = openFileDialog.FileName;
+                }
+            }
+        }
+
+        private void buttonAbout_Click(object sender, EventArgs e)
+        {
+            关于ToolStripMenuItem_Click(sender, e);
+        }
+
+        private void ClickExitObnoNorButton(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void comboBoxTargetType_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            labelTargetInfo.Text = "TARGET TYPE: " + comboBoxTargetType.Text;
+        }
+
+        /// <summary>
+        /// Upgrades the module on the chosen port with the Download1 file at the chosen rate.
+        /// </summary>
+        private void buttonNextDL_Click(object sender, EventArgs e)
+        {
+            StartUpgrade(0, comboBoxDLComPort.Text, pathSelectionTextBox1.Text, UpdateProgressThread1);
+        }
+
+        /// <summary>
+        /// Upgrades the module on jig N's port with the DownloadN file, for every DownloadN with a path.
+        /// </summary>
+        private void buttonMultiDL_Click(object sender, EventArgs e)
+        {
+            TextBox[] paths = { pathSelectionTextBox1, pathSelectionTextBox2, pathSelectionTextBox3, pathSelectionTextBox4 };
+            ComboBox[] ports = { portCombo1, portCombo2, portCombo3, portCombo4 };
+            for (int channel = 0; channel < 4; channel++)
+            {
+                int channelNo = channel;
+                if (paths[channel].Text != string.Empty)
+                {
+                    StartUpgrade(channel, ports[channel].Text, paths[channel].Text, (s, a) => OnGetPortsProcess(channelNo, s, a));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs one upgrade through ClassL89H_DL on a worker thread, with its progress shown by the
+        /// monitor, and labelFLASHType tells how it ended.
+        /// </summary>
+        private void StartUpgrade(int channel, string portName, string filePath, DoWorkEventHandler monitor)
+        {
+            int rate = ChosenRate();
+            labelFLASHType.Text = "Downloading " + portName;
+            BackgroundWorker upgrade = new BackgroundWorker();
+            upgrade.DoWork += (s, e) => e.Result = Upgrade(channel, portName, filePath, rate, monitor);
+            upgrade.RunWorkerCompleted += (s, e) => labelFLASHType.Text = e.Error != null ? "FAIL " + portName + ": " + e.Error.Message : (string)e.Result;
+            upgrade.RunWorkerAsync();
+        }
+
+        private string Upgrade(int channel, string portName, string filePath, int rate, DoWorkEventHandler monitor)
+        {
+            string errorString = string.Empty;
+            main_regionStruct region = new main_regionStruct();
+            DLStatusClass.bEndDLStatus[channel] = false;
+            try
+            {
+                ClassL89H_DL download = new ClassL89H_DL(portName, filePath, 0, rate);
+                if (!download.LoadDownLoadFirmware(ref region, ref errorString))
+                {
+                    return "FAIL " + portName + ": load firmware " + errorString;
+                }
+                DLStatusClass.BaseDownLoadClass[channel] = download;
+                BackgroundWorker progress = new BackgroundWorker();
+                progress.DoWork += monitor;
+                progress.RunWorkerAsync();
+                if (!download.SyncWithDeviceAndDownLoadDA(ref errorString))
+                {
+                    return "FAIL " + portName + ": sync " + errorString;
+                }
+                if (!download.FormnatArgProcess(ref errorString))
+                {
+                    return "FAIL " + portName + ": format " + errorString;
+                }
+                if (!download.DownloadArgProcess(ref errorString))
+                {
+                    return "FAIL " + portName + ": download " + errorString;
+                }
+                DLProgressFunc(channel, 100);
+                return "PASS " + portName;
+            }
+            finally
+            {
+                DLStatusClass.bEndDLStatus[channel] = true;
+            }
+        }
+
+        private void DLProgressFunc(int channel, int rate)
+        {
+            FBupdate.pdelegate[] progress = { DLProgressFunc1, DLProgressFunc2, DLProgressFunc3, DLProgressFunc4 };
+            progress[channel](rate);
+        }
+
+        /// <summary>
+        /// Shows the line state of the chosen port, read through Com_Port.
+        /// </summary>
+        private unsafe void QcomportToolButtonClick(object sender, EventArgs e)
+        {
+            labelOpenCOMInfo.Text = WithPort((com, port) =>
+            {
+                test_info info;
+                com.GetTest_Com(&info, (void*)port);
+                return string.Format("{0} {1}: CTS={2} DSR={3} CD={4} DTR={5} RTS={6}", comboBoxDLComPort.Text, info.BaudRate, info.Cts, info.Dsr, info.Cd, info.Dtr, info.Rts);
+            });
+        }
+
+        private void GpsQcomportInfo_Click(object sender, EventArgs e)
+        {
+            QcomportToolButtonClick(sender, e);
+        }
+
+        private void QcomportToolButtonDoubleClick(object sender, EventArgs e)
+        {
+            comboBoxDLComPort.Items.Clear();
+            comboBoxDLComPort.Items.AddRange(MyNI.LinkItEntry.GetPorts());
+            if (comboBoxDLComPort.Items.Count > 0)
+            {
+                comboBoxDLComPort.SelectedIndex = 0;
+            }
+        }
+
+        /// <summary>
+        /// Restarts the module on the chosen port: DTR and RTS drop for half a second, then rise.
+        /// </summary>
+        private unsafe void toolStripRebootModem_Click(object sender, EventArgs e)
+        {
+            labelOpenCOMInfo.Text = WithPort((com, port) =>
+            {
+                com.SetTest_Com((void*)port, false, false);
+                Thread.Sleep(500);
+                com.SetTest_Com((void*)port, true, true);
+                return "Reboot " + comboBoxDLComPort.Text;
+            });
+        }
+
+        /// <summary>
+        /// Opens the chosen port at the chosen rate through Com_Port for one action.
+        /// </summary>
+        private unsafe string WithPort(Func<Com_Port, IntPtr, string> action)
+        {
+            using (Com_Port com = new Com_Port())
+            {
+                IntPtr name = Marshal.StringToHGlobalAnsi(comboBoxDLComPort.Text);
+                void* port = com.Open_Com((sbyte*)name, ChosenRate());
+                Marshal.FreeHGlobal(name);
+                if (port == null)
+                {
+                    return "Open " + comboBoxDLComPort.Text + " fail";
+                }
+                try
+                {
+                    return action(com, (IntPtr)port);
+                }
+                finally
+                {
+                    com.Close_Com(port);
+                }
+            }
+        }
+
+        private int ChosenRate()
+        {
+            return comboBoxBaudRate.SelectedIndex < 0 ? Main.ComConfigsWrapper.Baudlist[Main.ComConfigsWrapper.BaudlistDefaultIndex] : Convert.ToInt32(comboBoxBaudRate.Text);
+        }
+
+        /// <summary>
+        /// Reads the GPS software version of the module on the chosen port.
+        /// </summary>
+        private void GpsRefreshButton_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                using (ModuleSerialPort module = new ModuleSerialPort(comboBoxDLComPort.Text, 9600, "mtk"))
+                {
+                    labelVersion.Text = "GPS 软件版本: " + module.ReadGPSKernelVersion(MyEnum.GPSPlatform.MTK);
+                }
+            }
+            catch (Exception ex)
+            {
+                labelVersion.Text = "读取 " + comboBoxDLComPort.Text + " 失败 " + ex.Message;
+            }
+        }
+
+        private void DLSWVersionToolStripDropDownButton_Click(object sender, EventArgs e)
+        {
+            GpsRefreshButton_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Reads from the module on the chosen port what the version read gives.
+        /// </summary>
+        private void ReadNVButtonClick(object sender, EventArgs e)
+        {
+            GpsRefreshButton_Click(sender, e);
+        }
+
+        private void DLCOMPortNum_Click(object sender, EventArgs e)
+        {
+            DLCOMPortNum.Text = "Port:  " + (comboBoxDLComPort.Text == string.Empty ? "none" : comboBoxDLComPort.Text);
+            GPSCOMPortNum.Text = "Port: " + comboBoxDLComPort.Text;
+        }
+
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            DLCOMPortNum_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Before the window closes, stops every jig and upgrade that runs.
+        /// </summary>
+        private void ObnoNorClosing(object sender, FormClosingEventArgs e)
+        {
+            stopFlag1 = stopFlag2 = stopFlag3 = stopFlag4 = 9876;
+            isStopLoop1 = isStopLoop2 = isStopLoop3 = isStopLoop4 = true;
+            for (int channel = 0; channel < 4; channel++)
+            {
+                DLStatusClass.bEndDLStatus[channel] = true;
+            }
+        }
+        #endregion
+}
 }

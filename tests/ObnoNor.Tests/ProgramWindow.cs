@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ObnoNor;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// The program's main window, started as Program.Main starts it, on a thread of its own. The
+// settings files beside the program are given back as they were when the window is disposed.
+sealed class ProgramWindow : IDisposable
+{
+	private static readonly string[] settings = { "ObnoNor.ini", "BasicConfig.ini" };
+	private readonly Dictionary<string, string> saved = settings.ToDictionary(f => f, File.ReadAllText);
+	private readonly Thread ui;
+	public readonly MainForm Form;
+
+	public ProgramWindow(Dictionary<string, string> ini = null)
+	{
+		foreach (KeyValuePair<string, string> setting in ini ?? new Dictionary<string, string>())
+		{
+			CommonFunction.UpdateAppConfig(setting.Key, setting.Value, "ObnoNor.ini");
+		}
+		ui = new Thread(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null));
+		ui.SetApartmentState(ApartmentState.STA);
+		ui.Start();
+		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible));
+		Do(() => { });
+	}
+
+	public static object Wait(Func<object> found, int milliseconds = 20000)
+	{
+		for (int waited = 0; waited < milliseconds; waited += 50)
+		{
+			object value = found();
+			if (value != null && !false.Equals(value))
+			{
+				return value;
+			}
+			Thread.Sleep(50);
+		}
+		throw new TimeoutException("waited " + milliseconds + " ms");
+	}
+
+	public T Get<T>(string member)
+	{
+		const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+		FieldInfo field = typeof(MainForm).GetField(member, any);
+		return (T)(field != null ? field.GetValue(Form) : typeof(MainForm).GetProperty(member, any).GetValue(Form));
+	}
+
+	public void Set(string member, object value)
+	{
+		typeof(MainForm).GetField(member, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).SetValue(Form, value);
+	}
+
+	public T Do<T>(Func<T> action)
+	{
+		return (T)Form.Invoke(action);
+	}
+
+	public void Do(Action action)
+	{
+		Form.Invoke(action);
+	}
+
+	public string Text(string control)
+	{
+		return Do(() => Get<Control>(control).Text);
+	}
+
+	public void Click(string control)
+	{
+		Do(() => { object item = Get<object>(control); item.GetType().GetMethod("PerformClick").Invoke(item, null); });
+	}
+
+	// Answers the next message box with the given caption and gives back its text.
+	public static string Answer(string caption)
+	{
+		Form box = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.GetType().Name == "MessageBoxForm"));
+		string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+		box.Invoke(new Action(box.Close));
+		return text;
+	}
+
+	public void Dispose()
+	{
+		if (Form.IsHandleCreated)
+		{
+			Do(Form.Close);
+		}
+		ui.Join(10000);
+		foreach (KeyValuePair<string, string> file in saved)
+		{
+			File.WriteAllText(file.Key, file.Value);
+		}
+	}
+}
