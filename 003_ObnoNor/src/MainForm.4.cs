@@ -105,8 +105,8 @@ namespace ObnoNor
         }
         /// <summary>
         /// finishedPercentage comes from the library as a byte. The (int) cast makes the string
-        /// show it as a number, for example 42 becomes "42% Done". sentBytes and totalBytes are not
-        /// used, so the text depends only on the library's own percentage.
+        /// show it as a number, for example 42 becomes "42% Done". The jig's bar follows the
+        /// percentage, and its DA label gets sentBytes and totalBytes.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         int BromWriteBufFunc(byte finishedPercentage, uint sentBytes, uint totalBytes, IntPtr usrArg)
@@ -116,6 +116,7 @@ namespace ObnoNor
 
 
                 Update1("Bootloader download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new DaProgressClosure { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.UpdateProgress();
             }));
             return 0;
         }
@@ -171,6 +172,7 @@ namespace ObnoNor
             {
 
                 Update1("Download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig1RomProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -208,6 +210,7 @@ namespace ObnoNor
             {
 
                 Update1("SBL download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig2DaProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -245,6 +248,7 @@ namespace ObnoNor
             {
 
                 Update1("Download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig2RomProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -279,6 +283,7 @@ namespace ObnoNor
             {
 
                 Update1("FAT download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig3DaProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -317,6 +322,7 @@ namespace ObnoNor
             {
 
                 Update1("Download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig3RomProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -351,6 +357,7 @@ namespace ObnoNor
             {
 
                 Update1("DATA_DOWNLOAD_V1 download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig4DaProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }
@@ -385,6 +392,7 @@ namespace ObnoNor
             {
 
                 Update1("Download in progress:" + (int)finishedPercentage + "% Done", Color.Black, false);
+                new Jig4RomProgress { form = this, finishedPercentage = finishedPercentage, sentBytes = sentBytes, totalBytes = totalBytes }.Update();
             }));
             return 0;
         }

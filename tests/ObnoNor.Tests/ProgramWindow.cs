@@ -24,10 +24,11 @@ sealed class ProgramWindow : IDisposable
 		{
 			CommonFunction.UpdateAppConfig(setting.Key, setting.Value, "ObnoNor.ini");
 		}
+		MainForm[] before = Application.OpenForms.OfType<MainForm>().ToArray();
 		ui = new Thread(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null));
 		ui.SetApartmentState(ApartmentState.STA);
 		ui.Start();
-		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible));
+		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible && !before.Contains(f)));
 		Do(() => { });
 	}
 
@@ -69,12 +70,51 @@ sealed class ProgramWindow : IDisposable
 
 	public string Text(string control)
 	{
-		return Do(() => Get<Control>(control).Text);
+		return Do(() => { object item = Get<object>(control); return (string)item.GetType().GetProperty("Text").GetValue(item); });
 	}
 
+	// Clicks without waiting for the click to end, as it may open a dialog.
 	public void Click(string control)
 	{
-		Do(() => { object item = Get<object>(control); item.GetType().GetMethod("PerformClick").Invoke(item, null); });
+		Form.BeginInvoke(new Action(() => { object item = Get<object>(control); item.GetType().GetMethod("PerformClick").Invoke(item, null); }));
+	}
+
+	public void Key(Keys keys)
+	{
+		Form.BeginInvoke(new Action(() =>
+		{
+			Message message = new Message();
+			object[] arguments = { message, keys };
+			typeof(MainForm).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, arguments);
+		}));
+	}
+
+	// Chooses the module and upgrade mode (single, two, three, four) in 启动选项, as the operator
+	// does, and waits for the dialog to close.
+	public void ChooseModule(string model, string mode = "four")
+	{
+		Click("启动选项ToolStripMenuItem");
+		Form dialog = (Form)Wait(() => Application.OpenForms.OfType<StartOptionsForm>().FirstOrDefault(f => f.Visible));
+		dialog.Invoke(new Action(() =>
+		{
+			((ComboBox)dialog.Controls.Find("comboBoxToolOptions", true)[0]).SelectedItem = model;
+			((RadioButton)dialog.Controls.Find(mode + "ModeRadioButton", true)[0]).Checked = true;
+			((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+		}));
+		Wait(() => !dialog.Visible);
+	}
+
+	// Waits until the control shows the text.
+	public void WaitFor(string control, Func<string, bool> shows, int milliseconds = 30000)
+	{
+		Wait(() => shows(Text(control)), milliseconds);
+	}
+
+	public static string Firmware(int size)
+	{
+		string file = Path.GetTempFileName();
+		File.WriteAllBytes(file, Enumerable.Range(0, size).Select(i => (byte)(i * 7)).ToArray());
+		return file;
 	}
 
 	// Answers the next message box with the given caption and gives back its text.
@@ -88,6 +128,10 @@ sealed class ProgramWindow : IDisposable
 
 	public void Dispose()
 	{
+		foreach (string thread in new[] { "th1", "th2", "th3", "th4" })
+		{
+			Get<Thread>(thread)?.Join(30000);
+		}
 		if (Form.IsHandleCreated)
 		{
 			Do(Form.Close);

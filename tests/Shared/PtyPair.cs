@@ -17,7 +17,9 @@ sealed class PtyPair : IDisposable
 		int n = Interlocked.Add(ref next, 2);
 		A = "/dev/ttyS" + n;
 		B = "/dev/ttyS" + (n + 1);
-		socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + A + " pty,raw,echo=0,link=" + B) { UseShellExecute = false });
+		File.Delete(A);
+		File.Delete(B);
+		socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + A + " pty,raw,echo=0,link=" + B) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
 		for (int i = 0; i < 100 && !(File.Exists(A) && File.Exists(B)); i++)
 		{
 			Thread.Sleep(50);
@@ -28,5 +30,7 @@ sealed class PtyPair : IDisposable
 	{
 		socat.Kill();
 		socat.WaitForExit();
+		File.Delete(A);
+		File.Delete(B);
 	}
 }
