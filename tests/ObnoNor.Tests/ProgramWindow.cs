@@ -110,6 +110,14 @@ sealed class ProgramWindow : IDisposable
 		Wait(() => shows(Text(control)), milliseconds);
 	}
 
+	// Every text the control shows from now on.
+	public List<string> Record(string control)
+	{
+		List<string> texts = new List<string>();
+		Do(() => Get<Control>(control).TextChanged += (s, e) => { lock (texts) texts.Add(((Control)s).Text); });
+		return texts;
+	}
+
 	public static string Firmware(int size)
 	{
 		string file = Path.GetTempFileName();
