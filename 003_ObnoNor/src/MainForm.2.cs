@@ -342,9 +342,11 @@ namespace ObnoNor
             // The 2-second delay gives the caller time to set the status flag before it is polled.
             Thread.Sleep(2000);
             ALLYSTARHelper.ALLYSTARStruct objectparaC = (ALLYSTARHelper.ALLYSTARStruct)objectpara;
-            // The bar is set to 100 once the flag drops, whether the download succeeded or failed.
+            // While the flag stays up the bar follows the library's progress; it is set to 100 once
+            // the flag drops, whether the download succeeded or failed.
             while (DLStatusClass.bStartDLStatus[objectparaC.jigId - 1])
             {
+                new AllystarProgressClosure { allystar = objectparaC.allystar, dltype = objectparaC.dlType, iChannelNo = objectparaC.jigId - 1, form = this }.UpdateProgress();
                 Thread.Sleep(990);
             }
             switch (objectparaC.jigId - 1)

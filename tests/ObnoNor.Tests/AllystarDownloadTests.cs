@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using ObnoNor;
+using Xunit;
+
+public class AllystarDownloadTests
+{
+	private static ProgramWindow Window(PtyPair pair, string model, string rom)
+	{
+		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "romFile", rom }, { "SerialPort_1", pair.A }, { "SerialPort_2", pair.B } });
+		window.ChooseModule(model, "two");
+		return window;
+	}
+
+	[Fact]
+	public void Air202_firmware_downloads_as_download_type_0()
+	{
+		using (PtyPair pair = new PtyPair())
+		using (ProgramWindow window = Window(pair, "合宙AIR202_ALLYSTAR", ProgramWindow.Firmware(40000)))
+		{
+			window.Click("startButton2");
+			window.WaitFor("dlTotalLabel2", t => t == "1");
+			window.WaitFor("romProcessLabel2", t => t == "100%");
+			window.WaitFor("startButton2", t => t == Strings.STR_START);
+			Assert.Equal("--->烧录完成", window.Text("jig2Text"));
+			Assert.Equal(100, window.Do(() => window.Get<ProgressBar>("progressBar2").Value));
+			Assert.Equal(1.0, new ALLYSTARHelper().ALLYSTARCallGetProgress(0, 1));
+			Assert.Equal(0.0, new ALLYSTARHelper().ALLYSTARCallGetProgress(1, 1));
+		}
+	}
+
+	[Fact]
+	public void Missing_pgs18_firmware_fails()
+	{
+		using (PtyPair pair = new PtyPair())
+		using (ProgramWindow window = Window(pair, "易方达PGS18", "/nonexistent/pgs18.bin"))
+		{
+			window.Click("startButton1");
+			window.WaitFor("dlFailLabel1", t => t == "1");
+			Assert.Equal("烧录失败：FT_ERROR", window.Text("resultMessageLabel1"));
+			Assert.Equal("易方达PGS18", window.Text("typeLabel"));
+			window.WaitFor("romProcessLabel1", t => t == "100%");
+		}
+	}
+}
