@@ -18,8 +18,12 @@ sealed class ProgramWindow : IDisposable
 	private readonly Thread ui;
 	public readonly MainForm Form;
 
-	public ProgramWindow(Dictionary<string, string> ini = null)
+	public ProgramWindow(Dictionary<string, string> ini = null, bool restoreSettings = true)
 	{
+		if (!restoreSettings)
+		{
+			saved.Clear();
+		}
 		foreach (KeyValuePair<string, string> setting in ini ?? new Dictionary<string, string>())
 		{
 			CommonFunction.UpdateAppConfig(setting.Key, setting.Value, "ObnoNor.ini");
@@ -29,6 +33,9 @@ sealed class ProgramWindow : IDisposable
 		ui.SetApartmentState(ApartmentState.STA);
 		ui.Start();
 		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible && !before.Contains(f)));
+		// The load step sets the progress bar list before it loads the ports, jigs and files; the
+		// call after it runs once the load step has ended.
+		Wait(() => Get<ProgressBar[]>("progressBarsList")[0] != null);
 		Do(() => { });
 	}
 
@@ -79,6 +86,12 @@ sealed class ProgramWindow : IDisposable
 		Form.BeginInvoke(new Action(() => { object item = Get<object>(control); item.GetType().GetMethod("PerformClick").Invoke(item, null); }));
 	}
 
+	// Raises a control's event through its protected On... method, without waiting.
+	public void Raise(string control, string method, EventArgs arguments)
+	{
+		Form.BeginInvoke(new Action(() => { object item = Get<object>(control); item.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(item, new object[] { arguments }); }));
+	}
+
 	public void Key(Keys keys)
 	{
 		Form.BeginInvoke(new Action(() =>
@@ -94,13 +107,10 @@ sealed class ProgramWindow : IDisposable
 	public void ChooseModule(string model, string mode = "four")
 	{
 		Click("启动选项ToolStripMenuItem");
-		Form dialog = (Form)Wait(() => Application.OpenForms.OfType<StartOptionsForm>().FirstOrDefault(f => f.Visible));
-		dialog.Invoke(new Action(() =>
-		{
-			((ComboBox)dialog.Controls.Find("comboBoxToolOptions", true)[0]).SelectedItem = model;
-			((RadioButton)dialog.Controls.Find(mode + "ModeRadioButton", true)[0]).Checked = true;
-			((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
-		}));
+		Form dialog = Dialog<StartOptionsForm>();
+		On<ComboBox>(dialog, "comboBoxToolOptions", c => c.SelectedItem = model);
+		On<RadioButton>(dialog, mode + "ModeRadioButton", r => r.Checked = true);
+		Press(dialog, "okButton");
 		Wait(() => !dialog.Visible);
 	}
 
@@ -108,6 +118,34 @@ sealed class ProgramWindow : IDisposable
 	public void WaitFor(string control, Func<string, bool> shows, int milliseconds = 30000)
 	{
 		Wait(() => shows(Text(control)), milliseconds);
+	}
+
+	// Picks a file in the open file dialog that comes up next.
+	public static void PickFile(string path)
+	{
+		Form dialog = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Open" && f.Visible));
+		dialog.Invoke(new Action(() =>
+		{
+			dialog.Controls.OfType<ComboBox>().First(c => c.Text == "").Text = path;
+			dialog.Controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+		}));
+	}
+
+	// The dialog of type T that is open now, and its control of the given name.
+	public static T Dialog<T>() where T : Form
+	{
+		return (T)Wait(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
+	}
+
+	public static void On<T>(Form dialog, string name, Action<T> action) where T : Control
+	{
+		dialog.Invoke(new Action(() => action((T)dialog.Controls.Find(name, true)[0])));
+	}
+
+	// Presses a dialog's button without waiting, as it may open a message box.
+	public static void Press(Form dialog, string name)
+	{
+		dialog.BeginInvoke(new Action(() => ((Button)dialog.Controls.Find(name, true)[0]).PerformClick()));
 	}
 
 	// Every text the control shows from now on.
