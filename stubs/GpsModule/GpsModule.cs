@@ -41,7 +41,15 @@ static class GpsModule
 			uint size = 0, crc = 0;
 			while (true)
 			{
-				int head = line.ReadByte();
+				int head;
+				try
+				{
+					head = line.ReadByte();
+				}
+				catch (TimeoutException)
+				{
+					continue;
+				}
 				if (head < 0)
 				{
 					return 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,7 +16,19 @@ sealed class ProgramWindow : IDisposable
 {
 	private static readonly string[] settings = { "ObnoNor.ini", "BasicConfig.ini" };
 	private readonly Dictionary<string, string> saved = settings.ToDictionary(f => f, File.ReadAllText);
-	private readonly Thread ui;
+	// Every window runs on one UI thread, as in the program: Mono's Windows Forms posts
+	// completions (BackgroundWorker's among them) to the first thread that ran a message loop.
+	private static readonly BlockingCollection<Action> starts = new BlockingCollection<Action>();
+	private static readonly Thread ui = StartUiThread();
+	private readonly ManualResetEvent ended;
+
+	private static Thread StartUiThread()
+	{
+		Thread thread = new Thread(() => { foreach (Action start in starts.GetConsumingEnumerable()) start(); }) { IsBackground = true };
+		thread.SetApartmentState(ApartmentState.STA);
+		thread.Start();
+		return thread;
+	}
 	public readonly MainForm Form;
 
 	public ProgramWindow(Dictionary<string, string> ini = null, bool restoreSettings = true)
@@ -29,9 +42,8 @@ sealed class ProgramWindow : IDisposable
 			CommonFunction.UpdateAppConfig(setting.Key, setting.Value, "ObnoNor.ini");
 		}
 		MainForm[] before = Application.OpenForms.OfType<MainForm>().ToArray();
-		ui = new Thread(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null));
-		ui.SetApartmentState(ApartmentState.STA);
-		ui.Start();
+		ended = new ManualResetEvent(false);
+		starts.Add(() => { typeof(MainForm).Assembly.EntryPoint.Invoke(null, null); ended.Set(); });
 		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible && !before.Contains(f)));
 		// The load step sets the progress bar list before it loads the ports, jigs and files; the
 		// call after it runs once the load step has ended.
@@ -182,7 +194,7 @@ sealed class ProgramWindow : IDisposable
 		{
 			Do(Form.Close);
 		}
-		ui.Join(10000);
+		ended.WaitOne(10000);
 		foreach (KeyValuePair<string, string> file in saved)
 		{
 			File.WriteAllText(file.Key, file.Value);
