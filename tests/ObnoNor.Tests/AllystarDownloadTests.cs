@@ -5,18 +5,11 @@ using Xunit;
 
 public class AllystarDownloadTests
 {
-	private static ProgramWindow Window(PtyPair pair, string model, string rom)
-	{
-		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "romFile", rom }, { "SerialPort_1", pair.A }, { "SerialPort_2", pair.B } });
-		window.ChooseModule(model, "two");
-		return window;
-	}
-
 	[Fact]
 	public void Air202_firmware_downloads_as_download_type_0()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "合宙AIR202_ALLYSTAR", ProgramWindow.Firmware(40000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("合宙AIR202_ALLYSTAR", "two", pair, ProgramWindow.Firmware(40000)))
 		{
 			window.Click("startButton2");
 			window.WaitFor("dlTotalLabel2", t => t == "1");
@@ -33,7 +26,7 @@ public class AllystarDownloadTests
 	public void Missing_pgs18_firmware_fails()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "易方达PGS18", "/nonexistent/pgs18.bin"))
+		using (ProgramWindow window = ProgramWindow.ForModule("易方达PGS18", "two", pair, "/nonexistent/pgs18.bin"))
 		{
 			window.Click("startButton1");
 			window.WaitFor("dlFailLabel1", t => t == "1");

@@ -8,13 +8,6 @@ using Xunit;
 
 public class Mt3335DownloadTests
 {
-	private static ProgramWindow Window(PtyPair pair, string rom)
-	{
-		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "romFile", rom }, { "SerialPort_1", pair.A } });
-		window.ChooseModule("中科微MT3335", "single");
-		return window;
-	}
-
 	private static Process Module(PtyPair pair, string image, string option = "")
 	{
 		return Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + pair.B + " " + image + " " + option) { UseShellExecute = false });
@@ -34,7 +27,7 @@ public class Mt3335DownloadTests
 		string rom = ProgramWindow.Firmware(200000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
 		using (Process module = Module(pair, image))
-		using (ProgramWindow window = Window(pair, rom))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, rom))
 		{
 			List<string> box = window.Record("jig1Text");
 			window.Click("startButton1");
@@ -56,7 +49,7 @@ public class Mt3335DownloadTests
 	public void A_module_that_does_not_answer_fails_the_sync()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, ProgramWindow.Firmware(1000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, ProgramWindow.Firmware(1000)))
 		{
 			List<string> box = window.Record("jig1Text");
 			window.Click("startButton1");
@@ -73,7 +66,7 @@ public class Mt3335DownloadTests
 		string image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
 		using (Process module = Module(pair, image, "--line-noise"))
-		using (ProgramWindow window = Window(pair, ProgramWindow.Firmware(5000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, ProgramWindow.Firmware(5000)))
 		{
 			List<string> box = window.Record("jig1Text");
 			window.Click("startButton1");

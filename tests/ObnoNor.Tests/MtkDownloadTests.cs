@@ -6,18 +6,11 @@ using Xunit;
 
 public class MtkDownloadTests
 {
-	private static ProgramWindow MtkWindow(PtyPair pair, string mode, string rom)
-	{
-		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "daFile", ProgramWindow.Firmware(9000) }, { "romFile", rom }, { "SerialPort_1", pair.A }, { "SerialPort_2", pair.B } });
-		window.ChooseModule("中科微MTK6261", mode);
-		return window;
-	}
-
 	[Fact]
 	public void Alt_1_downloads_on_jig_1_counts_it_and_loops_while_asked()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = MtkWindow(pair, "single", ProgramWindow.Firmware(20000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MTK6261", "single", pair, ProgramWindow.Firmware(20000), ProgramWindow.Firmware(9000)))
 		{
 			window.Do(() => window.Get<CheckBox>("loopExecutionCheckBox").Checked = true);
 			window.Key(Keys.Alt | Keys.D1);
@@ -37,7 +30,7 @@ public class MtkDownloadTests
 	public void A_missing_rom_file_fails_with_the_library_message()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = MtkWindow(pair, "single", "/nonexistent/rom.bin"))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MTK6261", "single", pair, "/nonexistent/rom.bin", ProgramWindow.Firmware(9000)))
 		{
 			window.Click("startButton1");
 			window.WaitFor("dlFailLabel1", t => t == "1");
@@ -52,7 +45,7 @@ public class MtkDownloadTests
 	public void A_second_click_stops_the_download()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = MtkWindow(pair, "single", ProgramWindow.Firmware(4000000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MTK6261", "single", pair, ProgramWindow.Firmware(4000000), ProgramWindow.Firmware(9000)))
 		{
 			window.Click("startButton1");
 			window.WaitFor("startButton1", t => t != Strings.STR_START);
@@ -68,7 +61,7 @@ public class MtkDownloadTests
 	public void Start_all_downloads_on_both_jigs_of_a_two_jig_mode()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = MtkWindow(pair, "two", ProgramWindow.Firmware(20000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MTK6261", "two", pair, ProgramWindow.Firmware(20000), ProgramWindow.Firmware(9000)))
 		{
 			window.Click("startAllButton");
 			window.WaitFor("dlTotalLabel2", t => t == "1");

@@ -114,6 +114,15 @@ sealed class ProgramWindow : IDisposable
 		}));
 	}
 
+	// A window whose jigs 1 and 2 use the pair's ports, with the firmware files and the module and
+	// upgrade mode chosen in 启动选项.
+	public static ProgramWindow ForModule(string model, string mode, PtyPair pair, string rom, string da = "unused")
+	{
+		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "daFile", da }, { "romFile", rom }, { "SerialPort_1", pair.A }, { "SerialPort_2", pair.B } });
+		window.ChooseModule(model, mode);
+		return window;
+	}
+
 	// Chooses the module and upgrade mode (single, two, three, four) in 启动选项, as the operator
 	// does, and waits for the dialog to close.
 	public void ChooseModule(string model, string mode = "four")

@@ -5,18 +5,11 @@ using Xunit;
 
 public class UcGokeDownloadTests
 {
-	private static ProgramWindow Window(PtyPair pair, string model, string rom)
-	{
-		ProgramWindow window = new ProgramWindow(new Dictionary<string, string> { { "daFile", "unused" }, { "romFile", rom }, { "SerialPort_1", pair.A } });
-		window.ChooseModule(model, "single");
-		return window;
-	}
-
 	[Fact]
 	public void Uc6226_package_downloads_with_its_progress()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "应达利6226（联发科2502）", ProgramWindow.Firmware(5000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("应达利6226（联发科2502）", "single", pair, ProgramWindow.Firmware(5000)))
 		{
 			window.Click("startButton1");
 			window.WaitFor("dlTotalLabel1", t => t == "1");
@@ -32,7 +25,7 @@ public class UcGokeDownloadTests
 	public void Uc6226_package_that_cannot_be_read_is_a_firmware_error()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "中科微6226（联发科2502）", "/nonexistent/package.pkg"))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微6226（联发科2502）", "single", pair, "/nonexistent/package.pkg"))
 		{
 			window.Click("startButton1");
 			window.WaitFor("dlFailLabel1", t => t == "1");
@@ -44,7 +37,7 @@ public class UcGokeDownloadTests
 	public void Goke_image_burns_with_the_library_log_in_the_jig_box()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "合宙Air202_GOKE", ProgramWindow.Firmware(30000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("合宙Air202_GOKE", "single", pair, ProgramWindow.Firmware(30000)))
 		{
 			window.Click("startButton1");
 			window.WaitFor("jig1Text", t => t.Contains("==We will open FlashToolImg") && t.Contains("==HighBaudrateMode = UART_BAUD_460800, HighBaudrate = 460800"));
@@ -60,7 +53,7 @@ public class UcGokeDownloadTests
 	public void Goke_image_that_cannot_be_read_fails_with_the_library_code()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = Window(pair, "合宙Air202_GOKE", "/nonexistent/image.img"))
+		using (ProgramWindow window = ProgramWindow.ForModule("合宙Air202_GOKE", "single", pair, "/nonexistent/image.img"))
 		{
 			window.Click("startButton1");
 			window.WaitFor("dlFailLabel1", t => t == "1");
