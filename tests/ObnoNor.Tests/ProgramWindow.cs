@@ -45,10 +45,10 @@ sealed class ProgramWindow : IDisposable
 		ended = new ManualResetEvent(false);
 		starts.Add(() => { typeof(MainForm).Assembly.EntryPoint.Invoke(null, null); ended.Set(); });
 		Form = (MainForm)Wait(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f.Visible && !before.Contains(f)));
-		// The load step sets the progress bar list before it loads the ports, jigs and files; the
-		// call after it runs once the load step has ended.
-		Wait(() => Get<ProgressBar[]>("progressBarsList")[0] != null);
-		Do(() => { });
+		// The load step sets the progress bar list, then loads the ports, the jigs and, last, the
+		// firmware files.
+		string rom = CommonFunction.GetAppConfig("romFile", "ObnoNor.ini");
+		Wait(() => Get<ProgressBar[]>("progressBarsList")[0] != null && Text("romFilePathText") == rom);
 	}
 
 	public static object Wait(Func<object> found, int milliseconds = 20000)
