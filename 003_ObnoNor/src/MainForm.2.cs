@@ -97,7 +97,7 @@ namespace ObnoNor
 
                 // Only the start-all caption is reset here; the enabled state of start-all is left
                 // unchanged.
-                startAllButton.Text = "START_ALL_CAPTION";
+                startAllButton.Text = Strings.STR_START_ALL;
             }
         }
 

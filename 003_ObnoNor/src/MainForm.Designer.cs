@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -37,22 +38,22 @@ namespace ObnoNor
 			Controls.Add(toolStrip1);
 			toolStrip1.Font = Font;
 			groupBox1 = Put(this, new GroupBox(), 5, 30, 1000, 80, "");
-			Put(groupBox1, label3, 8, 22, 70, 20, "DA文件：");
-			daFilePathText = Put(groupBox1, new TextBox { ReadOnly = true }, 80, 18, 380, 22, "");
-			label4 = Put(groupBox1, new Label(), 8, 50, 70, 20, "ROM固件：");
-			romFilePathText = Put(groupBox1, new TextBox { ReadOnly = true }, 80, 46, 380, 22, "");
+			Put(groupBox1, label3, 8, 22, 110, 20, "DA文件：");
+			daFilePathText = Put(groupBox1, new TextBox { ReadOnly = true }, 120, 18, 345, 22, "");
+			label4 = Put(groupBox1, new Label(), 8, 50, 110, 20, "ROM固件：");
+			romFilePathText = Put(groupBox1, new TextBox { ReadOnly = true }, 120, 46, 345, 22, "");
 			typeLabel = Put(groupBox1, new Label(), 475, 22, 200, 20, "");
 			label16 = Put(groupBox1, new Label(), 475, 50, 70, 20, "内部代码：");
 			ocLabel = Put(groupBox1, new Label(), 545, 50, 70, 20, "");
 			ocLabel1 = Put(groupBox1, new Label(), 615, 50, 70, 20, "");
 			loopExecutionCheckBox = Put(groupBox1, new CheckBox(), 700, 16, 120, 24, "循环执行");
-			startAllButton = Put(groupBox1, new Button(), 700, 44, 180, 28, "START_ALL_CAPTION");
+			startAllButton = Put(groupBox1, new Button(), 700, 44, 180, 28, Strings.STR_START_ALL);
 			pictureBox1 = Put(groupBox1, new PictureBox { Image = Properties.Resources.Logo, SizeMode = PictureBoxSizeMode.StretchImage }, 900, 14, 90, 58, null);
 			tipBeforeLabel = Put(this, new Label(), 8, 114, 490, 20, "");
 			tipAfterLabel = Put(this, new Label(), 505, 114, 490, 20, "");
 
 			jigGroup1 = Put(this, new GroupBox(), 5, 136, 245, 540, "夹具1");
-			LayoutJig(jigGroup1, label1, portCombo1 = new ComboBox(), label2, baudCombo1 = new ComboBox(), null, startButton1 = new Button(), progressBar1 = new ProgressBar(),
+			LayoutJig(jigGroup1, label1, portCombo1 = new ComboBox(), label2, baudCombo1 = new ComboBox(), new Label(), startButton1 = new Button(), progressBar1 = new ProgressBar(),
 				daProcessLabel1 = new Label(), romProcessLabel1, resultMessageLabel1 = new Label(), jig1Text = new RichTextBox(),
 				groupBox2 = new GroupBox(), new[] { label17 = new Label(), label18 = new Label(), label19 = new Label(), dlTotalLabel1 = new Label(), dlFailLabel1 = new Label(), dlPassRateLabel1 = new Label() },
 				groupBox3 = new GroupBox(), new[] { label26 = new Label(), label27 = new Label(), label28 = new Label(), testTotalLabel1 = new Label(), testFailLabel1 = new Label(), testPassRateLabel1 = new Label() });
@@ -115,7 +116,7 @@ namespace ObnoNor
 			jig4Text.TextChanged += jig4Text_TextChanged;
 			daFilePathText.MouseDoubleClick += daFilePathText_MouseDoubleClick;
 			romFilePathText.MouseDoubleClick += romFilePathText_MouseDoubleClick;
-			ClientSize = new Size(1010, 705);
+			ClientSize = new Size(Math.Max(1010, toolStrip1.PreferredSize.Width), 705);
 			Text = "ObnoNor";
 			ResumeLayout(false);
 			PerformLayout();
@@ -123,9 +124,9 @@ namespace ObnoNor
 
 		private static T Put<T>(Control parent, T control, int x, int y, int width, int height, string text) where T : Control
 		{
+			control.AutoSize = false;
 			control.Location = new Point(x, y);
 			control.Size = new Size(width, height);
-			control.AutoSize = false;
 			control.BackColor = Color.Empty;
 			if (text != null)
 			{
@@ -148,10 +149,7 @@ namespace ObnoNor
 			Put(jig, baud, 60, 46, 175, 24, null).DropDownStyle = ComboBoxStyle.DropDownList;
 			baud.Items.AddRange(new object[] { "921600", "460800", "230400", "115200", "57600", "38400", "19200", "14400", "9600", "4800", "2400", "1200", "300", "110" });
 			Put(jig, start, 8, 76, 227, 30, Strings.STR_START);
-			if (progressLabel != null)
-			{
-				Put(jig, progressLabel, 8, 112, 40, 20, "进度");
-			}
+			Put(jig, progressLabel, 8, 112, 40, 20, "进度");
 			Put(jig, bar, 50, 112, 185, 20, null).Maximum = 300;
 			Put(jig, daProcess, 8, 138, 227, 20, "");
 			Put(jig, romProcess, 8, 158, 227, 20, "");

@@ -371,9 +371,9 @@ namespace ObnoNor
             groupBoxDLButton.Controls.Add(buttonExit);
             groupBoxDLButton.Controls.Add(buttonNextDL);
             groupBoxDLButton.Controls.Add(buttonMultiDL);
-            groupBoxDLButton.Location = new Point(3, 388);
+            groupBoxDLButton.Location = new Point(3, 340);
             groupBoxDLButton.Name = "groupBoxDLButton";
-            groupBoxDLButton.Size = new Size(145, 187);
+            groupBoxDLButton.Size = new Size(145, 235);
             groupBoxDLButton.TabIndex = 4;
             groupBoxDLButton.TabStop = false;
             // 
@@ -417,7 +417,7 @@ namespace ObnoNor
             // buttonMultiDL
             // 
             buttonMultiDL.Font = new Font("宋体", 10.8F, FontStyle.Regular, GraphicsUnit.Point, 134);
-            buttonMultiDL.Location = new Point(20, 124);
+            buttonMultiDL.Location = new Point(20, 172);
             buttonMultiDL.Name = "buttonMultiDL";
             buttonMultiDL.Size = new Size(105, 37);
             buttonMultiDL.TabIndex = 2;
@@ -1131,7 +1131,9 @@ namespace ObnoNor
             panelDLTool.Visible = !panelDLTool.Visible;
             if (panelDLTool.Visible)
             {
+                panelDLTool.Location = new Point(0, 0);
                 panelDLTool.BringToFront();
+                toolStrip1.BringToFront();
                 QcomportToolButtonDoubleClick(sender, e);
                 if (comboBoxBaudRate.Items.Count == 0)
                 {

@@ -7,6 +7,8 @@ namespace ObnoNor
     {
         /// <summary>The caption of an idle jig's start button.</summary>
         public const string STR_START = "开始";
+        /// <summary>The caption of the start-all button.</summary>
+        public const string STR_START_ALL = "全部开始";
         /// <summary>The download type shown as 内部代码: new (dlType 0) and traditional (dlType 1).</summary>
         public const string PROMPT_11 = "新型";
         public const string PROMPT_12 = "传统型";
