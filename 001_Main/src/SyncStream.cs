@@ -207,8 +207,15 @@ public partial class SyncStream : IDisposable
 			}
 		}		
 		
+	/// <summary>
+	/// Drops what waits at the port and in every read buffer.
+	/// </summary>
 	public void DiscardInBuffer()
 		{
+		foreach (FIFOStream f in this.StreamArr)
+			{
+			f.DiscardInBuffer();
+			}
 		}
 		
 	public FIFOStream GetReadBuffer()

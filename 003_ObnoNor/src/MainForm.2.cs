@@ -290,7 +290,9 @@ namespace ObnoNor
                     Thread.Sleep(990);
                     continue;
                 }
-                // Size is shown in thousands with integer division, so 25600 bytes shows as 25.
+                // Size is shown in thousands with integer division, so 25600 bytes shows as 25; what
+                // has been sent is shown beside it in the same unit.
+                ZArrayNew94[iChannelNo] = DLStatusClass.BaseDownLoadClass[iChannelNo].DownLoadCounter / 1000.0;
                 BeginInvoke(new MethodInvoker(delegate() { fileReadlabels[iChannelNo].Text = ZArrayNew94[iChannelNo].ToString("f") + "(" + DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize / 1000 + ")(" + BPFormnatLabels[iChannelNo].Text + ")" + "(" + RepeatDLLabels[iChannelNo].Text + ")"; }));
                 Thread.Sleep(990);
             }

@@ -135,7 +135,8 @@ namespace ObnoNor
                 string daFilePath = daFilePathText.Text;
                 string romFilePath = romFilePathText.Text;
 
-                if (daFilePath == string.Empty)
+                // Only the platforms that show the DA row take a DA file.
+                if (daFilePath == string.Empty && daFilePathText.Visible)
                 {
                     MessageBox.Show("DA文件路径为空!", "警告", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 

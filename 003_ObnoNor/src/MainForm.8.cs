@@ -22,7 +22,10 @@ namespace ObnoNor
         {
             using (LoadDLFileForm loadForm = new LoadDLFileForm())
             {
-                loadForm.ShowDialog();
+                if (loadForm.ShowDialog() == DialogResult.OK)
+                {
+                    LoadFile();
+                }
             }
         }
 

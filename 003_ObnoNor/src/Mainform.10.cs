@@ -1187,37 +1187,39 @@ namespace ObnoNor
         /// </summary>
         private void buttonNextDL_Click(object sender, EventArgs e)
         {
-            StartUpgrade(0, comboBoxDLComPort.Text, pathSelectionTextBox1.Text, UpdateProgressThread1);
+            StartUpgrade(0, comboBoxDLComPort.Text, pathSelectionTextBox1.Text, UpdateProgressThread1, labelFLASHType);
         }
 
         /// <summary>
-        /// Upgrades the module on jig N's port with the DownloadN file, for every DownloadN with a path.
+        /// Upgrades the module on jig N's port with the DownloadN file, for every DownloadN with a path;
+        /// jig N shows its progress and result.
         /// </summary>
         private void buttonMultiDL_Click(object sender, EventArgs e)
         {
             TextBox[] paths = { pathSelectionTextBox1, pathSelectionTextBox2, pathSelectionTextBox3, pathSelectionTextBox4 };
             ComboBox[] ports = { portCombo1, portCombo2, portCombo3, portCombo4 };
+            Label[] results = { resultMessageLabel1, resultMessageLabel2, resultMessageLabel3, resultMessageLabel4 };
             for (int channel = 0; channel < 4; channel++)
             {
                 int channelNo = channel;
                 if (paths[channel].Text != string.Empty)
                 {
-                    StartUpgrade(channel, ports[channel].Text, paths[channel].Text, (s, a) => OnGetPortsProcess(channelNo, s, a));
+                    StartUpgrade(channel, ports[channel].Text, paths[channel].Text, (s, a) => OnGetPortsProcess(channelNo, s, a), results[channel]);
                 }
             }
         }
 
         /// <summary>
         /// Runs one upgrade through ClassL89H_DL on a worker thread, with its progress shown by the
-        /// monitor, and labelFLASHType tells how it ended.
+        /// monitor, and the result label tells how it ended.
         /// </summary>
-        private void StartUpgrade(int channel, string portName, string filePath, DoWorkEventHandler monitor)
+        private void StartUpgrade(int channel, string portName, string filePath, DoWorkEventHandler monitor, Label result)
         {
             int rate = ChosenRate();
-            labelFLASHType.Text = "Downloading " + portName;
+            result.Text = "Downloading " + portName;
             BackgroundWorker upgrade = new BackgroundWorker();
             upgrade.DoWork += (s, e) => e.Result = Upgrade(channel, portName, filePath, rate, monitor);
-            upgrade.RunWorkerCompleted += (s, e) => labelFLASHType.Text = e.Error != null ? "FAIL " + portName + ": " + e.Error.Message : (string)e.Result;
+            upgrade.RunWorkerCompleted += (s, e) => result.Text = e.Error != null ? "FAIL " + portName + ": " + e.Error.Message : (string)e.Result;
             upgrade.RunWorkerAsync();
         }
 

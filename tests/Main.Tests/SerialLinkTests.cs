@@ -64,6 +64,13 @@ public unsafe class SerialLinkTests
 			module.ReadTimeout = 5000;
 			Assert.Equal("$PMTK605*31\r", module.ReadLine());
 
+			module.Write("$GPTXT,old\r\n");
+			System.Threading.Thread.Sleep(300);
+			stream.DiscardInBuffer();
+			module.Write("$GPTXT,new\r\n");
+			Assert.Equal("$GPTXT,new", Encoding.ASCII.GetString(first.ReadLine()));
+			Assert.Equal("$GPTXT,new", Encoding.ASCII.GetString(second.ReadLine()));
+
 			stream.BaudRate = 115200;
 			Assert.Equal(115200, stream.BaudRate);
 			stream.LogPath = null;

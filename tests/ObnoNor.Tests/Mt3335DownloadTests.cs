@@ -24,14 +24,14 @@ public class Mt3335DownloadTests
 	[Fact]
 	public void Firmware_reaches_the_module_whole_through_every_stage()
 	{
-		string rom = ProgramWindow.Firmware(200000), image = Path.GetTempFileName();
+		string rom = ProgramWindow.Firmware(2000000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
 		using (Process module = Module(pair, image))
 		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, rom))
 		{
-			List<string> box = window.Record("jig1Text");
+			List<string> box = window.Record("jig1Text"), sent = window.Record("daProcessLabel1");
 			window.Click("startButton1");
-			window.WaitFor("daProcessLabel1", t => t == "0.00(200)()()");
+			window.WaitFor("daProcessLabel1", t => t == "0.00(2000)()()");
 			Assert.Equal("Please connect phone and close the power of phone1!", ProgramWindow.Answer("Warning"));
 			window.WaitFor("dlTotalLabel1", t => t == "1");
 			window.WaitFor("startButton1", t => t == Strings.STR_START);
@@ -41,6 +41,11 @@ public class Mt3335DownloadTests
 				Assert.True(Shown(box, stage), stage);
 			}
 			Assert.Equal(File.ReadAllBytes(rom), File.ReadAllBytes(image));
+			// The monitor shows what has been sent, in thousands of bytes, while the blocks go.
+			lock (sent)
+			{
+				Assert.Contains(sent, t => double.Parse(t.Split('(')[0]) > 0 && double.Parse(t.Split('(')[0]) < 2000);
+			}
 			module.Kill();
 		}
 	}

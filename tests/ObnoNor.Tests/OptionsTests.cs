@@ -123,6 +123,7 @@ public class OptionsTests
 			load.Invoke(new Action(() => { load.FileName = rom; load.Controls.OfType<Button>().First(b => b.Text == "确定").PerformClick(); }));
 			ProgramWindow.Wait(() => !load.Visible);
 			Assert.Equal(rom, Setting("romFile"));
+			window.WaitFor("romFilePathText", t => t == rom);
 		}
 	}
 

@@ -98,6 +98,26 @@ sealed class ProgramWindow : IDisposable
 		Form.BeginInvoke(new Action(() => { object item = Get<object>(control); item.GetType().GetMethod("PerformClick").Invoke(item, null); }));
 	}
 
+	// The control that a mouse click at the centre of the named control reaches: the uppermost
+	// one there, or null outside the window.
+	public Control Under(string control)
+	{
+		return Do(() =>
+		{
+			Control target = Get<Control>(control), hit = Form;
+			System.Drawing.Point point = target.PointToScreen(new System.Drawing.Point(target.Width / 2, target.Height / 2));
+			if (!Form.ClientRectangle.Contains(Form.PointToClient(point)))
+			{
+				return null;
+			}
+			for (Control child; (child = hit.GetChildAtPoint(hit.PointToClient(point))) != null;)
+			{
+				hit = child;
+			}
+			return hit;
+		});
+	}
+
 	// Raises a control's event through its protected On... method, without waiting.
 	public void Raise(string control, string method, EventArgs arguments)
 	{

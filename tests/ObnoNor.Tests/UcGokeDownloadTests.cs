@@ -37,7 +37,7 @@ public class UcGokeDownloadTests
 	public void Goke_image_burns_with_the_library_log_in_the_jig_box()
 	{
 		using (PtyPair pair = new PtyPair())
-		using (ProgramWindow window = ProgramWindow.ForModule("合宙Air202_GOKE", "single", pair, ProgramWindow.Firmware(30000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("合宙Air202_GOKE", "single", pair, ProgramWindow.Firmware(30000), ""))
 		{
 			window.Click("startButton1");
 			window.WaitFor("jig1Text", t => t.Contains("==We will open FlashToolImg") && t.Contains("==HighBaudrateMode = UART_BAUD_460800, HighBaudrate = 460800"));

@@ -50,4 +50,25 @@ public class UpgradeToolTests
 			window.WaitFor("labelOpenCOMInfo", t => t == "Open /dev/ttyS_none fail");
 		}
 	}
+
+	[Fact]
+	public void Multi_channel_download_shows_each_jigs_result()
+	{
+		string rom = ProgramWindow.Firmware(30000), image = Path.GetTempFileName();
+		using (PtyPair pair = new PtyPair())
+		using (Process module = Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + pair.B + " " + image) { UseShellExecute = false }))
+		using (ProgramWindow window = OpenTool(pair.A))
+		{
+			window.Do(() => window.Get<ComboBox>("portCombo1").SelectedItem = pair.A);
+			window.Do(() => window.Get<TextBox>("pathSelectionTextBox1").Text = rom);
+			window.Do(() => window.Get<TextBox>("pathSelectionTextBox2").Text = "/nonexistent/fw.bin");
+			Assert.Same(window.Get<Control>("buttonMultiDL"), window.Under("buttonMultiDL"));
+			window.Click("buttonMultiDL");
+			window.WaitFor("resultMessageLabel1", t => t == "PASS " + pair.A);
+			window.WaitFor("resultMessageLabel2", t => t.StartsWith("FAIL ") && t.Contains("load firmware"));
+			Assert.Equal("PASS " + pair.A, window.Text("resultMessageLabel1"));
+			Assert.Equal(File.ReadAllBytes(rom), File.ReadAllBytes(image));
+			module.Kill();
+		}
+	}
 }
