@@ -1,7 +1,8 @@
 /*
  * Stand-in for an MT3335 GPS module in download mode, which cannot be had here: a small program
  * on one end of a serial line (a socat pseudo-terminal) that answers ClassL89H_DL's download in
- * ClassBaseDownLoad's frames. It answers the sync byte 0x5A with A5 5A, then frames
+ * ClassBaseDownLoad's frames. It answers the sync byte 0x5A with A5 5A at any time between frames,
+ * which starts a new session as a module powered again would, then frames
  *   AA cmd1 cmd2 len(2, big-endian) payload CRC-32(4, big-endian, over cmd..payload) 55
  * with 14-byte replies AA cmd1|0x80 cmd2 00 04 cmd1 cmd2 00 status CRC-32(bytes 1..8) 55, where a
  * frame whose CRC is wrong gets status 2 (CRC error). Commands: 01 start the download agent,
@@ -36,7 +37,6 @@ static class GpsModule
 		{
 			port.Open();
 			Stream line = port.BaseStream;
-			bool synced = false;
 			MemoryStream image = new MemoryStream();
 			uint size = 0, crc = 0;
 			while (true)
@@ -54,10 +54,9 @@ static class GpsModule
 				{
 					return 0;
 				}
-				if (!synced && head == 0x5A)
+				if (head == 0x5A)
 				{
 					Send(line, new byte[] { 0xA5, 0x5A });
-					synced = true;
 					continue;
 				}
 				if (head != 0xAA)
@@ -81,10 +80,6 @@ static class GpsModule
 				{
 					Thread.Sleep(50);
 					Send(line, new byte[] { 0xCC });
-				}
-				if (top[0] == 0x05)
-				{
-					synced = false;
 				}
 			}
 		}

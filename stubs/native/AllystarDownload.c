@@ -1,7 +1,8 @@
 /*
  * Stand-in for the ALLYSTAR module vendor's native download library, which cannot be had here,
  * exporting what ALLYSTARHelper binds. A download reads the firmware file of its channel in twenty
- * steps and keeps the channel's progress; no module is attached, so it ends once the file is read.
+ * steps and keeps the channel's progress; no module is attached, so each step takes the time its
+ * bytes would take on a serial line at the download baud rate (ten bits a byte).
  * Failures: an unknown channel (-1) or download type (-2), a firmware file that cannot be read (-3)
  * or is empty (-4).
  */
@@ -56,8 +57,9 @@ int ALLYSTAR_DownLoad(int dlType, const char *port, int testBaud, int dlBaud, co
             n += got;
             done += got;
         }
+        if (dlBaud > 0)
+            usleep((useconds_t)(step * 10 * 1000000LL / dlBaud));
         channel[ch].progress = (double)done / size;
-        usleep(50000);
         if (feof(firmware) || ferror(firmware))
             break;
     }

@@ -2,7 +2,8 @@
  * Stand-in for the GOKE maker's FlashTool_Core.dll, which cannot be had here, exporting what
  * GokeDownload binds. ProgramOpen reads the flash image; each channel (0 to 3) opens its port,
  * then ProgramStart burns the image in twenty steps while Get_ProgramWorkingStatus reports 1 and
- * Get_ProgramBurnBytes the bytes and percent done. No module is attached, so nothing is sent.
+ * Get_ProgramBurnBytes the bytes and percent done; the status stays 1 until the caller has read
+ * the whole image as burnt. No module is attached, so nothing is sent.
  * Errors: -1 for an unknown channel, -2 for a channel whose port is not open, -3 for an image
  * that cannot be read, -4 for no image.
  */
@@ -78,7 +79,6 @@ int ProgramStart(int ch)
         channel[ch].burnt = (int)(imageSize * step / 20);
         channel[ch].percent = step * 5;
     }
-    channel[ch].working = 0;
     return 0;
 }
 
@@ -91,7 +91,9 @@ int Get_ProgramBurnBytes(int ch, int *finishedBytes, int *percent)
 {
     if (ch < 0 || ch >= CHANNELS)
         return -1;
-    *finishedBytes = channel[ch].burnt;
     *percent = channel[ch].percent;
+    *finishedBytes = channel[ch].burnt;
+    if (*percent == 100)
+        channel[ch].working = 0;
     return 0;
 }

@@ -68,10 +68,10 @@ public class Mt3335DownloadTests
 	[Fact]
 	public void A_block_with_a_crc_error_fails_the_download()
 	{
-		string image = Path.GetTempFileName();
+		string rom = ProgramWindow.Firmware(5000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
 		using (Process module = Module(pair, image, "--line-noise"))
-		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, ProgramWindow.Firmware(5000)))
+		using (ProgramWindow window = ProgramWindow.ForModule("中科微MT3335", "single", pair, rom))
 		{
 			List<string> box = window.Record("jig1Text");
 			window.Click("startButton1");
@@ -80,6 +80,14 @@ public class Mt3335DownloadTests
 			Assert.True(Shown(box, "Format process success!"));
 			Assert.True(Shown(box, "Download process fail!"));
 			Assert.Equal(0, new FileInfo(image).Length);
+
+			// The module synced again by the retry takes the image whole.
+			window.WaitFor("startButton1", t => t == Strings.STR_START);
+			window.Click("startButton1");
+			ProgramWindow.Answer("Warning");
+			window.WaitFor("jig1Text", t => t == "--->烧录完成");
+			Assert.Equal("1", window.Text("dlFailLabel1"));
+			Assert.Equal(File.ReadAllBytes(rom), File.ReadAllBytes(image));
 			module.Kill();
 		}
 	}

@@ -46,6 +46,7 @@ public class UcGokeDownloadTests
 			window.WaitFor("startButton1", t => t == Strings.STR_START);
 			Assert.Equal("--->烧录完成", window.Text("jig1Text"));
 			Assert.Equal("0", window.Text("dlFailLabel1"));
+			Assert.Equal("100%", window.Text("romProcessLabel1"));
 		}
 	}
 

@@ -15,12 +15,18 @@ public class UpgradeToolTests
 		return window;
 	}
 
+	// The MT3335 module stand-in on the given port, keeping what it receives in image.
+	private static Process Module(string port, string image)
+	{
+		return Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + port + " " + image) { UseShellExecute = false });
+	}
+
 	[Fact]
 	public void Upgrade_sends_the_download_1_file_to_the_module_on_the_chosen_port()
 	{
 		string rom = ProgramWindow.Firmware(30000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
-		using (Process module = Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + pair.B + " " + image) { UseShellExecute = false }))
+		using (Process module = Module(pair.B, image))
 		using (ProgramWindow window = OpenTool(pair.A))
 		{
 			window.Click("pathSelectionButton1");
@@ -56,7 +62,7 @@ public class UpgradeToolTests
 	{
 		string rom = ProgramWindow.Firmware(30000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
-		using (Process module = Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + pair.B + " " + image) { UseShellExecute = false }))
+		using (Process module = Module(pair.B, image))
 		using (ProgramWindow window = OpenTool(pair.A))
 		{
 			window.Do(() => window.Get<ComboBox>("portCombo1").SelectedItem = pair.A);
