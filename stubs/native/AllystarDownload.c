@@ -50,7 +50,8 @@ int ALLYSTAR_DownLoad(int dlType, const char *port, int testBaud, int dlBaud, co
     char block[4096];
     long step = size / 20 + 1;
     while (done < size) {
-        for (long n = 0; n < step && done < size;) {
+        long n = 0;
+        while (n < step && done < size) {
             size_t got = fread(block, 1, step - n < (long)sizeof block ? (size_t)(step - n) : sizeof block, firmware);
             if (!got)
                 break;
@@ -58,7 +59,7 @@ int ALLYSTAR_DownLoad(int dlType, const char *port, int testBaud, int dlBaud, co
             done += got;
         }
         if (dlBaud > 0)
-            usleep((useconds_t)(step * 10 * 1000000LL / dlBaud));
+            usleep((useconds_t)(n * 10 * 1000000LL / dlBaud));
         channel[ch].progress = (double)done / size;
         if (feof(firmware) || ferror(firmware))
             break;

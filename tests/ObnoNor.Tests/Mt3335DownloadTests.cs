@@ -8,7 +8,8 @@ using Xunit;
 
 public class Mt3335DownloadTests
 {
-	private static Process Module(PtyPair pair, string image, string option = "")
+	// The MT3335 module stand-in on the pair's second port, keeping what it receives in image.
+	internal static Process Module(PtyPair pair, string image, string option = "")
 	{
 		return Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + pair.B + " " + image + " " + option) { UseShellExecute = false });
 	}
@@ -44,7 +45,7 @@ public class Mt3335DownloadTests
 			// The monitor shows what has been sent, in thousands of bytes, while the blocks go.
 			lock (sent)
 			{
-				Assert.Contains(sent, t => double.Parse(t.Split('(')[0]) > 0 && double.Parse(t.Split('(')[0]) < 2000);
+				Assert.Contains(sent.Select(t => double.Parse(t.Split('(')[0])), thousands => thousands > 0 && thousands < 2000);
 			}
 			module.Kill();
 		}

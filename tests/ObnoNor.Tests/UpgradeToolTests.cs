@@ -15,18 +15,12 @@ public class UpgradeToolTests
 		return window;
 	}
 
-	// The MT3335 module stand-in on the given port, keeping what it receives in image.
-	private static Process Module(string port, string image)
-	{
-		return Process.Start(new ProcessStartInfo("mono", "GpsModule.exe " + port + " " + image) { UseShellExecute = false });
-	}
-
 	[Fact]
 	public void Upgrade_sends_the_download_1_file_to_the_module_on_the_chosen_port()
 	{
 		string rom = ProgramWindow.Firmware(30000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
-		using (Process module = Module(pair.B, image))
+		using (Process module = Mt3335DownloadTests.Module(pair, image))
 		using (ProgramWindow window = OpenTool(pair.A))
 		{
 			window.Click("pathSelectionButton1");
@@ -62,7 +56,7 @@ public class UpgradeToolTests
 	{
 		string rom = ProgramWindow.Firmware(30000), image = Path.GetTempFileName();
 		using (PtyPair pair = new PtyPair())
-		using (Process module = Module(pair.B, image))
+		using (Process module = Mt3335DownloadTests.Module(pair, image))
 		using (ProgramWindow window = OpenTool(pair.A))
 		{
 			window.Do(() => window.Get<ComboBox>("portCombo1").SelectedItem = pair.A);
