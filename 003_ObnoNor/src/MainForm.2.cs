@@ -279,6 +279,13 @@ namespace ObnoNor
         private void AsyncDelegateFuntion(int myChannelNo)
         {
             int iChannelNo = myChannelNo - 1;
+            // Size is shown in thousands with integer division, so 25600 bytes shows as 25; what
+            // has been sent is shown beside it in the same unit.
+            MethodInvoker showSent = delegate()
+            {
+                ZArrayNew94[iChannelNo] = DLStatusClass.BaseDownLoadClass[iChannelNo].DownLoadCounter / 1000.0;
+                fileReadlabels[iChannelNo].Text = ZArrayNew94[iChannelNo].ToString("f") + "(" + DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize / 1000 + ")(" + BPFormnatLabels[iChannelNo].Text + ")" + "(" + RepeatDLLabels[iChannelNo].Text + ")";
+            };
 
             // The loop runs about once a second while this station's flag stays true. It skips the
             // label update until the file size is known.
@@ -290,11 +297,13 @@ namespace ObnoNor
                     Thread.Sleep(990);
                     continue;
                 }
-                // Size is shown in thousands with integer division, so 25600 bytes shows as 25; what
-                // has been sent is shown beside it in the same unit.
-                ZArrayNew94[iChannelNo] = DLStatusClass.BaseDownLoadClass[iChannelNo].DownLoadCounter / 1000.0;
-                BeginInvoke(new MethodInvoker(delegate() { fileReadlabels[iChannelNo].Text = ZArrayNew94[iChannelNo].ToString("f") + "(" + DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize / 1000 + ")(" + BPFormnatLabels[iChannelNo].Text + ")" + "(" + RepeatDLLabels[iChannelNo].Text + ")"; }));
+                BeginInvoke(showSent);
                 Thread.Sleep(990);
+            }
+            // Once the flag drops, the label shows all that was sent, not the last sample.
+            if (DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize != 0)
+            {
+                BeginInvoke(showSent);
             }
         }
 

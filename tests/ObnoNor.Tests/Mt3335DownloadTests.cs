@@ -42,7 +42,8 @@ public class Mt3335DownloadTests
 				Assert.True(Shown(box, stage), stage);
 			}
 			Assert.Equal(File.ReadAllBytes(rom), File.ReadAllBytes(image));
-			// The monitor shows what has been sent, in thousands of bytes, while the blocks go.
+			// The monitor shows what has been sent, in thousands of bytes, while the blocks go, and all of it at the end.
+			window.WaitFor("daProcessLabel1", t => t == "2000.00(2000)()()");
 			lock (sent)
 			{
 				Assert.Contains(sent.Select(t => double.Parse(t.Split('(')[0])), thousands => thousands > 0 && thousands < 2000);
