@@ -1123,18 +1123,30 @@ namespace ObnoNor
         }
     
         #region 升级工具
+        private int jigViewWidth;
+
         /// <summary>
-        /// Shows or hides the upgrade tool; its port and rate lists are filled as it opens.
+        /// Shows or hides the upgrade tool to the right of jig 4, the window widening to hold it; its
+        /// port and rate lists are filled the first time it opens.
         /// </summary>
         private void ObnoNorButtonClick(object sender, EventArgs e)
         {
             panelDLTool.Visible = !panelDLTool.Visible;
-            if (panelDLTool.Visible)
+            if (!panelDLTool.Visible)
             {
-                panelDLTool.Location = new Point(0, 0);
+                ClientSize = new Size(jigViewWidth, ClientSize.Height);
+            }
+            else
+            {
+                jigViewWidth = ClientSize.Width;
+                panelDLTool.Location = new Point(jigGroup4.Right + 5, 0);
+                ClientSize = new Size(panelDLTool.Right, ClientSize.Height);
                 panelDLTool.BringToFront();
                 toolStrip1.BringToFront();
-                QcomportToolButtonDoubleClick(sender, e);
+                if (comboBoxDLComPort.Items.Count == 0)
+                {
+                    QcomportToolButtonDoubleClick(sender, e);
+                }
                 if (comboBoxBaudRate.Items.Count == 0)
                 {
                     foreach (int rate in Main.ComConfigsWrapper.Baudlist)

@@ -23,6 +23,11 @@ public class UpgradeToolTests
 		using (Process module = Mt3335DownloadTests.Module(pair, image))
 		using (ProgramWindow window = OpenTool(pair.A))
 		{
+			int shown = window.Do(() => window.Form.ClientSize.Width);
+			window.Click("ObnoNor");
+			Assert.True(window.Do(() => window.Form.ClientSize.Width) < shown);
+			window.Click("ObnoNor");
+			Assert.Equal(pair.A, window.Text("comboBoxDLComPort"));
 			window.Click("pathSelectionButton1");
 			ProgramWindow.PickFile(rom);
 			window.WaitFor("pathSelectionTextBox1", t => t == rom);
@@ -67,6 +72,8 @@ public class UpgradeToolTests
 			window.WaitFor("resultMessageLabel1", t => t == "PASS " + pair.A);
 			window.WaitFor("resultMessageLabel2", t => t.StartsWith("FAIL ") && t.Contains("load firmware"));
 			Assert.Equal("PASS " + pair.A, window.Text("resultMessageLabel1"));
+			Assert.Same(window.Get<Control>("resultMessageLabel1"), window.Under("resultMessageLabel1"));
+			Assert.Same(window.Get<Control>("resultMessageLabel2"), window.Under("resultMessageLabel2"));
 			Assert.Equal(File.ReadAllBytes(rom), File.ReadAllBytes(image));
 			module.Kill();
 		}
