@@ -776,6 +776,7 @@ namespace ObnoNor
             // 
             DLQcomportInfo.AutoToolTip = false;
             DLQcomportInfo.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            DLQcomportInfo.DoubleClickEnabled = true;
             DLQcomportInfo.Image = Properties.Resources.qcomport64;
             DLQcomportInfo.ImageTransparentColor = Color.Magenta;
             DLQcomportInfo.Name = "DLQcomportInfo";
