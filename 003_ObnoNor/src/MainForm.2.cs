@@ -355,9 +355,10 @@ namespace ObnoNor
             ALLYSTARHelper.ALLYSTARStruct objectparaC = (ALLYSTARHelper.ALLYSTARStruct)objectpara;
             // While the flag stays up the bar follows the library's progress; it is set to 100 once
             // the flag drops, whether the download succeeded or failed.
+            AllystarProgressClosure progress = new AllystarProgressClosure { allystar = objectparaC.allystar, dltype = objectparaC.dlType, iChannelNo = objectparaC.jigId - 1, form = this };
             while (DLStatusClass.bStartDLStatus[objectparaC.jigId - 1])
             {
-                new AllystarProgressClosure { allystar = objectparaC.allystar, dltype = objectparaC.dlType, iChannelNo = objectparaC.jigId - 1, form = this }.UpdateProgress();
+                progress.UpdateProgress();
                 Thread.Sleep(990);
             }
             switch (objectparaC.jigId - 1)
