@@ -28,6 +28,7 @@ public class Com_Port : IDisposable
 		if (h != null)
 			{
 			Module1.delete((CCom_Interface *)h);
+			this.dllHandle = null;
 			}
 		}
 
@@ -89,16 +90,26 @@ public class Com_Port : IDisposable
 	/// </summary>
 	protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
 		{
-		// Only the explicit Dispose path passes the native object to Module1.delete; the false
-		// path does nothing.
+		// Both paths delete the native object once and clear dllHandle, so a second call frees
+		// nothing.
 		if (disposing)
 			{
 			var h = this.dllHandle;
 			if (h != null)
 				{
 				Module1.delete((CCom_Interface *)h);
+				this.dllHandle = null;
 				}
 			}
+		else
+			{
+			Finalise();
+			}
+		}
+
+	~Com_Port()
+		{
+		Dispose(false);
 		}
 
 	public void Dispose()

@@ -62,6 +62,7 @@ public class FIFOStream : IDisposable
 	public FIFOStream(int BufSize, DevConfigs.ReceiverBrand Brand)
 		{
 		this.InternalBuf = new byte[BufSize];
+		this.ReadWriteMut = new Mutex();
 		this.DiscardInBuffer();
 		
 		this.m_ReadTimeout = -1;
@@ -69,7 +70,6 @@ public class FIFOStream : IDisposable
 		this.m_ErrorOccured = false;
 		
 		this.m_LowBufThreshold = .5;
-		this.ReadWriteMut = new Mutex();
 		// Example: an HD frame reads its little-endian length from frame bytes 4 and 5, while an
 		// Ashtech frame reads a big-endian length from bytes 2 and 3.
 		if (Brand == DevConfigs.ReceiverBrand.HD)
@@ -180,9 +180,11 @@ public class FIFOStream : IDisposable
 			{
 			handler(this, (EventArgs) null);
 			}
+		this.ReadWriteMut.WaitOne();
 		this.ReadPos = 0;
 		this.WritePos = 0;
 		this.m_Count = 0;
+		this.ReadWriteMut.ReleaseMutex();
 		}
 	
 	
@@ -280,7 +282,8 @@ public class FIFOStream : IDisposable
 		}
 	
 	/// <summary>
-	/// Blocking single-byte read that returns -1 only when input has ended and the buffer is empty.
+	/// Blocking single-byte read that returns -1 only when input has ended and the buffer is empty,
+	/// and throws TimeoutException when no byte comes in time.
 	/// </summary>
 	public int ReadByte()
 		{
@@ -309,14 +312,14 @@ public class FIFOStream : IDisposable
 		if (this.m_Count == 0)
 			{
 			// Polls every 20 ms and raises LowBuffer each round so a subscriber can refill; the
-			// loop ends when data arrives or the timeout passes.
+			// loop ends when data arrives, and the timeout throws.
 			do
 				{
 				Thread.Sleep(20);
 				if ((this.m_ReadTimeout > 0) &&
 								(Environment.TickCount - start > this.m_ReadTimeout))
 					{
-					break;
+					throw new TimeoutException("ReadByte Timeout");
 					}
 				var handler = this.LowBuffer;
 				if (handler != null)
@@ -538,9 +541,10 @@ public class FIFOStream : IDisposable
 					}
 				if (this.m_EndOfStream)
 					{
-					// At end of input, leftover text with no final LF gets one appended and the
-					// loop runs again, so the last partial line is still returned.
-					if ((((this.m_Count > 0) && (frameType < 0)) && (this.InternalBuf[this.ReadPos] != 10)))
+					// At end of input, leftover text with no final LF, even a single byte too
+					// short to test for a prefix, gets one appended and the loop runs again, so
+					// the last partial line is still returned.
+					if ((((this.m_Count > 0) && (frameType <= 0)) && (this.InternalBuf[this.ReadPos] != 10)))
 						{
 						this.WriteByte(10);
 						continue;

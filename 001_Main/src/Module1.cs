@@ -1207,6 +1207,7 @@ internal partial class Module1
 		{
 			if (array3[num2] != array[num2])
 			{
+				gzipStream.Close();
 				return null;
 			}
 		}
@@ -1699,7 +1700,7 @@ internal partial class Module1
 							IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(*__pexit_list_size * 4U) + 8));
 							end = (delegate*<void>*)((nint)newBlock.ToPointer() - (nint)begin + (nint)end);
 							begin = (delegate*<void>*)newBlock.ToPointer();
-							*__pexit_list_size = *__pexit_list_size + 4U;
+							*__pexit_list_size = *__pexit_list_size + 2U;
 						}
 					}
 					*end = func;

@@ -1,9 +1,9 @@
 /*
  * Connects one serial port to any number of FIFOStream read buffers. GetReadBuffer wires each
  * buffer so its SendCmd output goes to Write, its StreamClosed removes it from StreamArr, and its
- * LowBuffer calls FillBuffer. Finalise closes the port and undoes that wiring. The port is opened,
- * reconfigured and closed through the shared Com_Port only when comExist is true. When it is
- * false, Open reports success without touching a port and IsOpen stays false.
+ * LowBuffer calls FillBuffer. Finalise closes the port and the log and undoes that wiring. The
+ * port is opened, reconfigured and closed through the shared Com_Port only when comExist is true.
+ * When it is false, Open reports success without touching a port and IsOpen stays false.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -118,6 +118,7 @@ public partial class SyncStream : IDisposable
 	private void Finalise()
 		{
 		Close();
+		this.LogPath = null;
 		var index = 0;
 		var streams = this.StreamArr;
 		if (0 < streams.Length)

@@ -69,6 +69,11 @@ public class FIFOStreamTests
 		FIFOStream fifo = Filled(32, DevConfigs.ReceiverBrand.Other, Encoding.ASCII.GetBytes("$GPZDA"));
 		fifo.ReadTimeout = 100;
 		Assert.Throws<TimeoutException>(() => fifo.ReadLine());
+		Assert.Equal((byte)'$', fifo.ReadByte());
+		fifo.Read(new byte[5], 0, 5);
+		Assert.Throws<TimeoutException>(() => fifo.ReadByte());
+		Assert.Equal(0, fifo.Count);
+		fifo.Write(Encoding.ASCII.GetBytes("$GPZDA"), 0, 6);
 		fifo.EndWrite();
 		Assert.True(fifo.IsOpen);
 		Assert.Equal("$GPZDA", Encoding.ASCII.GetString(fifo.ReadLine()));

@@ -38,6 +38,7 @@ public unsafe class SerialLinkTests
 			Marshal.FreeHGlobal(name);
 			IntPtr missing = Marshal.StringToHGlobalAnsi("/dev/ttyS_missing");
 			Assert.True(com.Open_Com((sbyte*)missing, 9600) == null);
+			com.Dispose();
 		}
 	}
 
@@ -73,11 +74,10 @@ public unsafe class SerialLinkTests
 
 			stream.BaudRate = 115200;
 			Assert.Equal(115200, stream.BaudRate);
-			stream.LogPath = null;
-			Assert.StartsWith("$GPGGA,092750.000", File.ReadAllText(log));
 
 			second.Dispose();
 			stream.Dispose();
+			Assert.StartsWith("$GPGGA,092750.000", File.ReadAllText(log));
 			Assert.False(stream.IsOpen);
 			Assert.Equal(-1, first.ReadByte());
 		}
@@ -112,6 +112,7 @@ public unsafe class SerialLinkTests
 		LogConfigsWrapper logAgain = new LogConfigsWrapper();
 		Assert.Equal(4096, logAgain.logConfigs->MaxFileSize);
 		again.comConfigs->Dev.Brand = DevConfigs.ReceiverBrand.HD;
+		again.Dispose();
 		again.Dispose();
 		logAgain.Dispose();
 	}

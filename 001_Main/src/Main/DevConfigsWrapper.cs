@@ -56,6 +56,7 @@ namespace Main
 				{
 				Module1.Store(h);
 				Module1.delete(h);
+				this.devConfigs = null;
 				}
 			}
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
@@ -67,6 +68,7 @@ namespace Main
 					{
 					Module1.Store(h);
 					Module1.delete(h);
+					this.devConfigs = null;
 					}
 				}
 			}
