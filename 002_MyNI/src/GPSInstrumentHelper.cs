@@ -12,6 +12,7 @@ namespace MyNI
 	{
 		//初始化GPS测试设备
 		[DllImport("GPS_Instrument.dll", EntryPoint = "?INIT_GPS_Tester@@YA_NHHHP6GXPB_W_NPAX@Z2@Z", CallingConvention = CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
 		static extern bool INIT_GPS_Tester(int gpibID, int gpibPrimaryAddress, int gpibSencondaryAddress, ShowInitMessage callbackFunc, System.IntPtr param4);
 
 		static public bool InitGPSTester(int gpibID, int gpibPrimaryAddress, int gpibSencondaryAddress, ShowInitMessage callbackFunc, System.IntPtr param4)

@@ -448,11 +448,10 @@ namespace MyNI
         static extern private int LP_AnalyzeFFT(double NFFT, double res_bw, string window_type);
         
         /// <summary>
-        /// Only one float is passed by ref for each buffer, while bufferLength is passed on to the
-        /// library as given.
+        /// The library fills bufferLength floats of each buffer.
         /// </summary>
         [DllImport("IQmeasure.dll", CallingConvention = CallingConvention.Cdecl)]
-        static extern private int LP_GetVectorMeasurement(string measurement, ref float bufferReal,ref float bufferImag, int bufferLength);
+        static extern private int LP_GetVectorMeasurement(string measurement, float[] bufferReal, float[] bufferImag, int bufferLength);
 
         /// <summary>
         /// The StringBuilder gives the library a writable buffer, and its result is read back after
@@ -864,20 +863,23 @@ namespace MyNI
 
         /// <summary>
         /// Returns a new dictionary holding exactly two entries, "REALBuf" and "IMAGBuf". Each
-        /// value is the float the native call wrote into the matching ref variable, turned into
-        /// text with the current culture's format. The native return code lands in errorCode, so
-        /// this method never throws for a failed read. Both floats start at 0, so a call that
-        /// writes nothing yields "0" for each.
+        /// value is the first float the native call wrote into the matching buffer, turned into
+        /// text with the current culture's format. A failed read throws with the native error's
+        /// name, as the other wrappers do.
         /// </summary>
         public Dictionary<string, string> LP_GetVectorMeasurement(string measurement, int bufferLength)
         {
             int errorCode=0;
-            float bufferRealValue = 0;
-            float bufferImageValue = 0;
+            float[] bufferRealValue = new float[Math.Max(1, bufferLength)];
+            float[] bufferImageValue = new float[Math.Max(1, bufferLength)];
             Dictionary<string, string> retList = new Dictionary<string, string>();
-            errorCode = LP_GetVectorMeasurement(measurement, ref bufferRealValue, ref bufferImageValue, bufferLength);
-            retList.Add("REALBuf", bufferRealValue.ToString());
-            retList.Add("IMAGBuf", bufferImageValue.ToString());
+            errorCode = LP_GetVectorMeasurement(measurement, bufferRealValue, bufferImageValue, bufferLength);
+            if (errorCode != (int)IQMEASURE_ERROR_CODES.ERR_OK)
+            {
+                throw new Exception(GetErrorStr(errorCode));
+            }
+            retList.Add("REALBuf", bufferRealValue[0].ToString());
+            retList.Add("IMAGBuf", bufferImageValue[0].ToString());
             return retList;
            
         }
@@ -921,8 +923,8 @@ namespace MyNI
 
             // Colons are removed and the text is trimmed before taking the first four characters.
             // This lets a value like ": 1.10.3" compare as "1.10".
-            State = Data_2[1].Replace(":", "").Trim();
-            State = State.Substring(0,4);
+            State = (Data_2.Length > 1 ? Data_2[1] : "").Replace(":", "").Trim();
+            State = State.Substring(0, Math.Min(4, State.Length));
 
             if (State== "1.10")
             {

@@ -60,7 +60,7 @@ namespace MyNI
 
 		public virtual void EnableStandardEventStatus()
 		{
-			this.session.Write("*ESE\n");
+			this.session.Write("*ESE 255\n");
 		}
 
 		public virtual bool IsEnableStandardEventStatus()
@@ -86,7 +86,7 @@ namespace MyNI
 
 		public virtual void EnableSeviceRequest()
 		{
-			this.session.Write("*SRE\n");
+			this.session.Write("*SRE 255\n");
 		}
 
 		public virtual bool IsEnableSeviceRequest()

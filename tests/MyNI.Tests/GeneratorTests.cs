@@ -79,6 +79,7 @@ public class GeneratorTests
 		Assert.True(IQ.VsaDataCapture(1e-3, 1, 80e6, 0, IQ.IQMEASURE_CAPTURE_NONBLOCKING_STATES.CHECK_DATA));
 		Assert.True(IQ.SaveVsaSignalFile(file));
 		Assert.Contains("samples=80000", File.ReadAllText(file));
+		Assert.Equal("ERR_NO_ANALYSIS_RESULT_AVAILABLE", Assert.Throws<Exception>(() => new IQ().LP_GetVectorMeasurement("evm", 1)).Message);
 		Assert.Equal(-20f, new IQ().LP_Agc(0));
 		File.Delete(file);
 	}

@@ -124,7 +124,9 @@ public class InstrumentTests
 			scpi.ClearStatus();
 			scpi.OperationComplete();
 			scpi.WaiteToContinue();
-			Assert.Equal(new[] { "*RST", "*CLS", "*OPC", "*WAI" }, new[] { instrument.Next(), instrument.Next(), instrument.Next(), instrument.Next() });
+			scpi.EnableStandardEventStatus();
+			scpi.EnableSeviceRequest();
+			Assert.Equal(new[] { "*RST", "*CLS", "*OPC", "*WAI", "*ESE 255", "*SRE 255" }, new[] { instrument.Next(), instrument.Next(), instrument.Next(), instrument.Next(), instrument.Next(), instrument.Next() });
 		}
 	}
 
