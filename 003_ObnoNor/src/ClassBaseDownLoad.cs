@@ -283,10 +283,11 @@ namespace ObnoNor
                                 {
                                     list.Add(buffer[i]);
                                 }
-                                // The tail check runs on every byte, even before a head has been
-                                // seen, so a stray 0x55 ahead of the head ends the scan of this
-                                // chunk. Bytes after the tail in the same read are dropped.
-                                if (buffer[i] == ST_TAIL)
+                                // A tail byte ends the frame only once a head has been seen and
+                                // a whole reply (ST_CMDRES_LEN bytes) has been collected, so a 0x55
+                                // ahead of the head or inside the reply is not taken for the tail.
+                                // Bytes after the tail in the same read are dropped.
+                                if (flag2 && (buffer[i] == ST_TAIL) && (list.Count >= ST_CMDRES_LEN))
                                 {
                                     flag3 = true;
                                     break;

@@ -104,9 +104,11 @@ namespace ObnoNor
             int i = default(int);
             byte[] bytes = new byte[len];
             // Rewinds to the start, so the checksum always covers the first len bytes of the
-            // underlying stream.
+            // underlying stream, then goes back to where the writer was.
+            long position = str.BaseStream.Position;
             str.BaseStream.Position = 0;
             str.BaseStream.Read(bytes, 0, len);
+            str.BaseStream.Position = position;
             crc32val = crc32val ^ 0xffffffff;
             for(i = 0; i < len; i++)
             {

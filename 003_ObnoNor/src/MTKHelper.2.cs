@@ -28,17 +28,19 @@ namespace ObnoNor
         }
 
         /// <summary>
-        /// Calling this after the constructor overwrites daHandle without destroying the earlier
-        /// one; ToInt32 throws OverflowException on a 64-bit process if the handle does not fit.
+        /// Calling this after the constructor destroys the earlier handle before making a new one;
+        /// ToInt32 throws OverflowException on a 64-bit process if the handle does not fit.
         /// </summary>
         public int DACreate()
         {
+            DA_Destroy(ref daHandle);
             DA_Create(ref daHandle);
             return daHandle.ToInt32();
         }
 
         public int DLCreate()
         {
+            DL_Destroy(ref dlHandle);
             DL_Create(ref dlHandle);
             return dlHandle.ToInt32();
         }

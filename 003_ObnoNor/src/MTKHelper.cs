@@ -400,7 +400,7 @@ namespace ObnoNor
         /// </summary>
         [DllImport("brom.dll")]
         static extern int GetROMSetting(string cfgFilePath, 
-            [MarshalAs(UnmanagedType.LPStruct),In, Out]ref ROMSetting romSetting, IntPtr dlHandle);
+            [In, Out]ref ROMSetting romSetting, IntPtr dlHandle);
 
         /// <summary>
         /// The absolute path ties these imports to one machine layout; the call fails with

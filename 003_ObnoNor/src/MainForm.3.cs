@@ -61,64 +61,74 @@ namespace ObnoNor
                 CountDLTotal(testJigID);
 
                 int result = -1;
-                switch (this.gpsPlatform)
+                try
                 {
-                    #region MTK
-                    case MyEnum.GPSPlatform.MTK:
-                        result = DownloadFWFunc(daFilePath, romFilePath, portNumber, ds, testJigID, baud);
-                        if (result == (int)FTReturnCode.FT_OK)
-                            ShowDLPASSResult(testJigID, dt);
-                        else
-                            ShowDLFAILResult(result, testJigID, dt);
-                        break;
-                    #endregion
-                    #region UC6226
-                    case MyEnum.GPSPlatform.UC6226:
-                        result = DownloadFWFunc(romFilePath, Convert.ToString(portNumber), callback, testJigID);
-                        // For UC6226, both 0 and 8 count as a pass. Every other value goes to the
-                        // UC6226 error table in ShowDLFAILResult.
-                        if (result == 0 || result == 8)
-                            ShowDLPASSResult(testJigID, dt);
-                        else
-                            ShowDLFAILResult(result, testJigID, dt);
-                        break;
-                    #endregion
-                    #region MT3335
-                    case MyEnum.GPSPlatform.MT3335:
-                        new ModuleSerialPort();
-                        result = DownloadFWFunc(romFilePath, comPortPrefix + Convert.ToString(portNumber), testJigID);
-                        if (result == 0)
-                            ShowDLPASSResult(testJigID, dt);
-                        else
-                            ShowDLFAILResult(result, testJigID, dt);
-                        break;
-                    #endregion
-                    #region ALLYSTAR
-                    case MyEnum.GPSPlatform.ALLYSTAR:
-                        new ModuleSerialPort();
-                        // 改变波特率为460800下载
-                        result = DownloadFWFunc(romFilePath, comPortPrefix + Convert.ToString(portNumber), 115200, 460800, testJigID);
-                        if (result == 0)
-                            ShowDLPASSResult(testJigID, dt);
-                        else
-                            ShowDLFAILResult(result, testJigID, dt);
-                        break;
-                    #endregion
-                    #region GOKE
-                    case MyEnum.GPSPlatform.GOKE:
-                        // The GOKE baud value is passed incremented by one, so a stored value of 2
-                        // reaches the downloader as 3.
-                        result = DownloadFWFunc(romFilePath, Convert.ToString(portNumber), dfp.gokedownloadbaud + 1, testJigID, richtextboxruninfo);
-                        if (result == 0)
-                            ShowDLPASSResult(testJigID, dt);
-                        else
-                            ShowDLFAILResult(result, testJigID, dt);
-                        break;
-                    #endregion
-                    // For an unrecognised platform nothing is shown as pass or fail, but the run
-                    // was already counted in the total and the rate is still recomputed.
-                    default:
-                        break;
+                    switch (this.gpsPlatform)
+                    {
+                        #region MTK
+                        case MyEnum.GPSPlatform.MTK:
+                            result = DownloadFWFunc(daFilePath, romFilePath, portNumber, ds, testJigID, baud);
+                            if (result == (int)FTReturnCode.FT_OK)
+                                ShowDLPASSResult(testJigID, dt);
+                            else
+                                ShowDLFAILResult(result, testJigID, dt);
+                            break;
+                        #endregion
+                        #region UC6226
+                        case MyEnum.GPSPlatform.UC6226:
+                            result = DownloadFWFunc(romFilePath, Convert.ToString(portNumber), callback, testJigID);
+                            // For UC6226, both 0 and 8 count as a pass. Every other value goes to the
+                            // UC6226 error table in ShowDLFAILResult.
+                            if (result == 0 || result == 8)
+                                ShowDLPASSResult(testJigID, dt);
+                            else
+                                ShowDLFAILResult(result, testJigID, dt);
+                            break;
+                        #endregion
+                        #region MT3335
+                        case MyEnum.GPSPlatform.MT3335:
+                            new ModuleSerialPort();
+                            result = DownloadFWFunc(romFilePath, comPortPrefix + Convert.ToString(portNumber), testJigID);
+                            if (result == 0)
+                                ShowDLPASSResult(testJigID, dt);
+                            else
+                                ShowDLFAILResult(result, testJigID, dt);
+                            break;
+                        #endregion
+                        #region ALLYSTAR
+                        case MyEnum.GPSPlatform.ALLYSTAR:
+                            new ModuleSerialPort();
+                            // 改变波特率为460800下载
+                            result = DownloadFWFunc(romFilePath, comPortPrefix + Convert.ToString(portNumber), 115200, 460800, testJigID);
+                            if (result == 0)
+                                ShowDLPASSResult(testJigID, dt);
+                            else
+                                ShowDLFAILResult(result, testJigID, dt);
+                            break;
+                        #endregion
+                        #region GOKE
+                        case MyEnum.GPSPlatform.GOKE:
+                            // The GOKE baud value is passed incremented by one, so a stored value of 2
+                            // reaches the downloader as 3.
+                            result = DownloadFWFunc(romFilePath, Convert.ToString(portNumber), dfp.gokedownloadbaud + 1, testJigID, richtextboxruninfo);
+                            if (result == 0)
+                                ShowDLPASSResult(testJigID, dt);
+                            else
+                                ShowDLFAILResult(result, testJigID, dt);
+                            break;
+                        #endregion
+                        // For an unrecognised platform nothing is shown as pass or fail, but the run
+                        // was already counted in the total and the rate is still recomputed.
+                        default:
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A downloader or helper that throws, a missing native library say, counts as
+                    // a failed run, so the rate and the USB reset below still follow.
+                    DisplayMessage(testJigID, ex.ToString(), MessageFlag.ERROR);
+                    ShowDLFAILResult(result, testJigID, dt);
                 }
 
                 // The rate is recomputed after the pass or fail handling has updated the counters.

@@ -12,7 +12,7 @@ namespace ObnoNor
         /// <summary>
         /// This port is replaced by the parameterless constructor and set to null by Close and
         /// Dispose. After either call, ExecuteCommand's write throws, which it catches and reports
-        /// as false.
+        /// as false, and data still arriving is read through the event's own port.
         /// </summary>
         public SerialPort sp = new SerialPort();
 
@@ -124,7 +124,16 @@ namespace ObnoNor
         private void sp_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             string received = string.Empty;
-            received = sp.ReadExisting();
+            // The port comes from the event, since Close and Dispose clear sp; a port already
+            // closed has nothing more to give.
+            try
+            {
+                received = ((SerialPort)sender).ReadExisting();
+            }
+            catch (InvalidOperationException)
+            {
+                return;
+            }
             TelleLix.Info(string.Format(Res(15344), received));
             analysisData = analysisData + received;
             // resultContainer is a second copy of the incoming text that ExecuteCommand watches
@@ -232,13 +241,15 @@ namespace ObnoNor
                                     TelleLix.Debug(string.Format(Res(15742), sentence, fields[4 + block * 4], ex.ToString()));
                                     return;
                                 }
+                                // A satellite in view but not tracked has no signal value; it is
+                                // passed over and the rest of the batch is still read.
                                 try
                                 {
                                     cno = Convert.ToInt32(fields[7 + block * 4]);
                                 }
                                 catch (Exception)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 // An empty second or third field in a block stops parsing the rest
                                 // of the batch, so satellites without those values are never

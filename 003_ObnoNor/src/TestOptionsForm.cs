@@ -46,6 +46,10 @@ namespace ObnoNor
 
             string tmpStr = (string)CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibNum, parasConfigFilePath);
             string tmpStr2 = (string)CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibAddr, parasConfigFilePath);
+            // The saved GPIB values are kept, so saving another instrument writes them back as
+            // they were.
+            gpibNum = Convert.ToInt32(tmpStr);
+            gpibAddr = Convert.ToInt32(tmpStr2);
 
             // Codes 1, 2 and 3 mean download, test and download plus test. okButton_Click writes
             // the same codes, so both methods must change together.
@@ -118,7 +122,7 @@ namespace ObnoNor
 
             // Keys are written only after both GPIB fields parse, so a failed parse leaves the
             // settings file as it was. When IQ2010 is chosen the text boxes are not read and
-            // gpibNum and gpibAddr keep whatever they already hold, 0 for a new form.
+            // gpibNum and gpibAddr keep the saved values that Load read.
             CommonFunction.UpdateAppConfig(Constant.ConfigFile_Name2_OpType, testOptionID.ToString(), parasConfigFilePath);
             CommonFunction.UpdateAppConfig(Constant.ConfigFile_Name2_Instrument, testInstrument.ToString(), parasConfigFilePath);
             CommonFunction.UpdateAppConfig(Constant.ConfigFile_Name2_GpibNum, gpibNum.ToString(), parasConfigFilePath);

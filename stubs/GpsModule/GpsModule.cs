@@ -8,8 +8,9 @@
  * frame whose CRC is wrong gets status 2 (CRC error). Commands: 01 start the download agent,
  * 02 firmware size and CRC, 03 erase an area (0xCC follows when it is erased), 04 a data block at
  * an offset, 05 end: the image is kept only if its size and CRC are the ones announced.
- * Usage: GpsModule <port> <image file to write> [--line-noise]; --line-noise flips a bit of the
- * first data block on its way in, as a noisy line would. On a pseudo-terminal it runs, as Mono's
+ * Usage: GpsModule <port> <image file to write> [--line-noise]; --line-noise puts a stray 0x55
+ * ahead of the first reply and flips a bit of the first data block on its way in, as a noisy line
+ * would. On a pseudo-terminal it runs, as Mono's
  * serial ports need, with bin/libptymodem.so preloaded.
  */
 using System;
@@ -32,7 +33,7 @@ static class GpsModule
 			}
 			table[n] = c;
 		}
-		bool noise = args.Length > 2 && args[2] == "--line-noise";
+		bool noise = args.Length > 2 && args[2] == "--line-noise", stray = noise;
 		using (SerialPort port = new SerialPort(args[0], 115200))
 		{
 			port.Open();
@@ -75,7 +76,8 @@ static class GpsModule
 					noise = false;
 				}
 				byte status = BigEndian(rest, length) == Crc(0, body) && rest[length + 4] == 0x55 ? Run(top[0], body, ref image, ref size, ref crc, args[1]) : (byte)2;
-				Reply(line, top[0], top[1], status);
+				Reply(line, top[0], top[1], status, stray);
+				stray = false;
 				if (top[0] == 0x03 && status == 0)
 				{
 					Thread.Sleep(50);
@@ -115,17 +117,18 @@ static class GpsModule
 		}
 	}
 
-	private static void Reply(Stream line, byte command1, byte command2, byte status)
+	private static void Reply(Stream line, byte command1, byte command2, byte status, bool stray)
 	{
-		byte[] reply = { 0xAA, (byte)(command1 | 0x80), command2, 0, 4, command1, command2, 0, status, 0, 0, 0, 0, 0x55 };
+		byte[] reply = { 0x55, 0xAA, (byte)(command1 | 0x80), command2, 0, 4, command1, command2, 0, status, 0, 0, 0, 0, 0x55 };
 		byte[] check = new byte[8];
-		Array.Copy(reply, 1, check, 0, 8);
+		Array.Copy(reply, 2, check, 0, 8);
 		uint crc = Crc(0, check);
 		for (int i = 0; i < 4; i++)
 		{
-			reply[9 + i] = (byte)(crc >> (24 - 8 * i));
+			reply[10 + i] = (byte)(crc >> (24 - 8 * i));
 		}
-		Send(line, reply);
+		line.Write(reply, stray ? 0 : 1, stray ? 15 : 14);
+		line.Flush();
 	}
 
 	private static void Send(Stream line, byte[] data)

@@ -79,6 +79,7 @@ public class Mt3335DownloadTests
 			window.Click("startButton1");
 			ProgramWindow.Answer("Warning");
 			window.WaitFor("dlFailLabel1", t => t == "1");
+			// The stray 0x55 ahead of the first reply is passed over.
 			Assert.True(Shown(box, "Format process success!"));
 			Assert.True(Shown(box, "Download process fail!"));
 			Assert.Equal(0, new FileInfo(image).Length);

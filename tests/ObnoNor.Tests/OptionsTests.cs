@@ -69,6 +69,14 @@ public class OptionsTests
 			Assert.Equal("GPIB卡仪器初始化不成功", ProgramWindow.Answer("警告"));
 			Assert.Equal("2", Setting("testOptionID"));
 			ProgramWindow.Wait(() => window.Get<int>("testOptionID") == 1);
+
+			window.Click("功能选项ToolStripMenuItem");
+			dialog = ProgramWindow.Dialog<TestOptionsForm>();
+			ProgramWindow.On<RadioButton>(dialog, "downloadRadioButton", r => r.Checked = true);
+			ProgramWindow.On<RadioButton>(dialog, "iq2010RradioButton", r => r.Checked = true);
+			ProgramWindow.Press(dialog, "okButton");
+			ProgramWindow.Wait(() => Setting("testInstrument") == "2");
+			Assert.Equal("28", Setting("gpibAddr"));
 		}
 	}
 
