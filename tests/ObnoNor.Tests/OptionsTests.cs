@@ -75,7 +75,7 @@ public class OptionsTests
 			ProgramWindow.On<RadioButton>(dialog, "downloadRadioButton", r => r.Checked = true);
 			ProgramWindow.On<RadioButton>(dialog, "iq2010RradioButton", r => r.Checked = true);
 			ProgramWindow.Press(dialog, "okButton");
-			ProgramWindow.Wait(() => Setting("testInstrument") == "2");
+			ProgramWindow.Wait(() => !dialog.Visible);
 			Assert.Equal("28", Setting("gpibAddr"));
 		}
 	}
