@@ -204,10 +204,11 @@ sealed class ProgramWindow : IDisposable
 		return file;
 	}
 
-	// Answers the next message box with the given caption and gives back its text.
+	// Answers the next message box with the given caption and gives back its text. A box already
+	// answered is hidden, though it may still be listed among the open forms.
 	public static string Answer(string caption)
 	{
-		Form box = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.GetType().Name == "MessageBoxForm"));
+		Form box = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == caption && f.GetType().Name == "MessageBoxForm"));
 		string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
 		box.Invoke(new Action(box.Close));
 		return text;
