@@ -123,10 +123,11 @@ namespace ObnoNor
                             break;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is ThreadAbortException))
                 {
                     // A downloader or helper that throws, a missing native library say, counts as
-                    // a failed run, so the rate and the USB reset below still follow.
+                    // a failed run, so the rate and the USB reset below still follow. A stop that
+                    // aborts the thread is no failure and passes on.
                     DisplayMessage(testJigID, ex.ToString(), MessageFlag.ERROR);
                     ShowDLFAILResult(result, testJigID, dt);
                 }

@@ -172,10 +172,12 @@ sealed class ProgramWindow : IDisposable
 		}));
 	}
 
-	// The dialog of type T that is open now, and its control of the given name.
+	// The dialog of type T that is open now, once it has loaded and shown (Mono's Windows Forms
+	// may pump other calls before its Load runs), and its control of the given name.
 	public static T Dialog<T>() where T : Form
 	{
-		return (T)Wait(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
+		FieldInfo shown = typeof(Form).GetField("shown_raised", BindingFlags.NonPublic | BindingFlags.Instance);
+		return (T)Wait(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (bool)shown.GetValue(f)));
 	}
 
 	public static void On<T>(Form dialog, string name, Action<T> action) where T : Control
@@ -204,13 +206,14 @@ sealed class ProgramWindow : IDisposable
 		return file;
 	}
 
-	// Answers the next message box with the given caption and gives back its text. A box already
-	// answered is hidden, though it may still be listed among the open forms.
+	// Answers the next message box with the given caption and gives back its text, once the box's
+	// modal loop has ended: a window closed while that loop still runs would not end its own.
 	public static string Answer(string caption)
 	{
-		Form box = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == caption && f.GetType().Name == "MessageBoxForm"));
+		Form box = (Form)Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == caption && f.GetType().Name == "MessageBoxForm"));
 		string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
 		box.Invoke(new Action(box.Close));
+		Wait(() => !box.Modal);
 		return text;
 	}
 
