@@ -90,21 +90,9 @@ public class Com_Port : IDisposable
 	/// </summary>
 	protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
 		{
-		// Both paths delete the native object once and clear dllHandle, so a second call frees
-		// nothing.
-		if (disposing)
-			{
-			var h = this.dllHandle;
-			if (h != null)
-				{
-				Module1.delete((CCom_Interface *)h);
-				this.dllHandle = null;
-				}
-			}
-		else
-			{
-			Finalise();
-			}
+		// Dispose and the finalizer both delete the native object through Finalise, which clears
+		// dllHandle, so a second call frees nothing.
+		Finalise();
 		}
 
 	~Com_Port()

@@ -10,12 +10,13 @@
  * an offset, 05 end: the image is kept only if its size and CRC are the ones announced.
  * Usage: GpsModule <port> <image file to write> [--line-noise]; --line-noise puts a stray 0x55
  * ahead of the first reply and flips a bit of the first data block on its way in, as a noisy line
- * would. On a pseudo-terminal it runs, as Mono's
- * serial ports need, with bin/libptymodem.so preloaded.
+ * would. On a pseudo-terminal it runs, as Mono's serial ports need, with bin/libptymodem.so
+ * preloaded.
  */
 using System;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Threading;
 
 static class GpsModule
@@ -119,16 +120,15 @@ static class GpsModule
 
 	private static void Reply(Stream line, byte command1, byte command2, byte status, bool stray)
 	{
-		byte[] reply = { 0x55, 0xAA, (byte)(command1 | 0x80), command2, 0, 4, command1, command2, 0, status, 0, 0, 0, 0, 0x55 };
+		byte[] reply = { 0xAA, (byte)(command1 | 0x80), command2, 0, 4, command1, command2, 0, status, 0, 0, 0, 0, 0x55 };
 		byte[] check = new byte[8];
-		Array.Copy(reply, 2, check, 0, 8);
+		Array.Copy(reply, 1, check, 0, 8);
 		uint crc = Crc(0, check);
 		for (int i = 0; i < 4; i++)
 		{
-			reply[10 + i] = (byte)(crc >> (24 - 8 * i));
+			reply[9 + i] = (byte)(crc >> (24 - 8 * i));
 		}
-		line.Write(reply, stray ? 0 : 1, stray ? 15 : 14);
-		line.Flush();
+		Send(line, stray ? new byte[] { 0x55 }.Concat(reply).ToArray() : reply);
 	}
 
 	private static void Send(Stream line, byte[] data)

@@ -63,13 +63,7 @@ namespace Main
 			{
 			if (disposing)
 				{
-				var h = this.devConfigs;
-				if (h != null)
-					{
-					Module1.Store(h);
-					Module1.delete(h);
-					this.devConfigs = null;
-					}
+				Finalise();
 				}
 			}
 
