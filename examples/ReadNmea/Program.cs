@@ -1,4 +1,4 @@
-// Example: reads one NMEA sentence from a serial port through 001_Main's SyncStream and FIFOStream.
+// Example: reads one NMEA sentence from a serial port through Main's SyncStream and FIFOStream.
 // Usage: mono bin/ReadNmea.exe /dev/ttyS0 9600
 using System;
 using System.Text;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the C++ runtime pieces of the mixed-mode assembly that 001_Main was taken from:
+ * Stand-in for the C++ runtime pieces of the mixed-mode assembly that Main was taken from:
  * the MSVC std:: types, the module start-up types and helpers, and the runtime's own fields that
  * Module1's start-up, exit and string code refers to. Plain stand-ins, compiled into Main.dll: no
  * job of the library reaches them; the std::string helpers say so if one is ever called.
