@@ -6,7 +6,7 @@ namespace ObnoNor
 {
 	partial class MainForm
 	{
-		// The upgrade tool's controls that Mainform.10's InitializeComponent creates.
+		// The upgrade tool's controls that MainForm.UpgradeTool's InitializeComponent creates.
 		private Panel panelDLTool;
 		private GroupBox GroupControlPort, groupBoxFileInfo, GroupControlDLButton, groupBoxDLButton, groupBoxProcessInfo, groupBoxInfo;
 		private Label labelFWStudio, labelComPort, labelBaudRate, labelTargetType, labelVersion, labelFLASHInfo, labelFLASHType, labelOpenCOMInfo, labelTargetInfo, labelChipID, labelDLToolInfo;
