@@ -93,7 +93,7 @@ namespace ObnoNor
         /// <summary>
         /// Used as the index into every two-entry message array, so it must stay 0 or 1.
         /// </summary>
-        protected int az;
+        protected int language;
         protected string ba = "";
         protected BinaryWriter mWriter;
         protected BinaryReader mReader;
@@ -193,35 +193,35 @@ namespace ObnoNor
             {
                 if (this.classSerialPort.sp.IsOpen)
                 {
-                    int num = 0;
-                    int num2 = 0;
+                    int waited = 0;
+                    int matched = 0;
                     while (true)
                     {
                         // The sync pattern is resent on every 10 ms pass until the acknowledge
                         // sequence is seen or the time runs out.
                         this.classSerialPort.sp.Write(dataSend, 0, dataSend.Length);
                         Thread.Sleep(10);
-                        int num3 = this.classSerialPort.sp.BytesToRead;
-                        if (num3 > 0)
+                        int count = this.classSerialPort.sp.BytesToRead;
+                        if (count > 0)
                         {
-                            byte[] buffer = new byte[num3];
-                            this.classSerialPort.sp.Read(buffer, 0, num3);
+                            byte[] buffer = new byte[count];
+                            this.classSerialPort.sp.Read(buffer, 0, count);
                             strResFrameInfo = strResFrameInfo + BitConverter.ToString(buffer);
                             // The match position is kept across reads, so an acknowledge split
                             // over two reads is still found. On a mismatch it resets to zero
                             // without rechecking the current byte as a new start.
-                            for (int i = 0; (i < num3) && (num2 < dataAck.Length); i++)
+                            for (int i = 0; (i < count) && (matched < dataAck.Length); i++)
                             {
-                                if (dataAck[num2] == buffer[i])
+                                if (dataAck[matched] == buffer[i])
                                 {
-                                    num2++;
+                                    matched++;
                                 }
                                 else
                                 {
-                                    num2 = 0;
+                                    matched = 0;
                                 }
                             }
-                            if (num2 == dataAck.Length)
+                            if (matched == dataAck.Length)
                             {
                                 flag = true;
                                 break;
@@ -229,8 +229,8 @@ namespace ObnoNor
                         }
                         // Only the 10 ms sleeps are counted toward iTimeOut, not the write and
                         // read time.
-                        num += 10;
-                        if (num >= iTimeOut)
+                        waited += 10;
+                        if (waited >= iTimeOut)
                         {
                             break;
                         }
@@ -257,29 +257,29 @@ namespace ObnoNor
                 List<byte> list = new List<byte>();
                 if (this.classSerialPort.sp.IsOpen)
                 {
-                    int num = 0;
+                    int waited = 0;
                     this.classSerialPort.sp.Write(dataSend, 0, dataSend.Length);
-                    bool flag2 = false;
-                    bool flag3 = false;
+                    bool headSeen = false;
+                    bool tailSeen = false;
                     while (true)
                     {
-                        int num2 = this.classSerialPort.sp.BytesToRead;
-                        if (num2 > 0)
+                        int count = this.classSerialPort.sp.BytesToRead;
+                        if (count > 0)
                         {
-                            byte[] buffer = new byte[num2];
-                            this.classSerialPort.sp.Read(buffer, 0, num2);
+                            byte[] buffer = new byte[count];
+                            this.classSerialPort.sp.Read(buffer, 0, count);
                             strResFrameInfo = strResFrameInfo + BitConverter.ToString(buffer);
                             for (int i = 0; i < buffer.Length; i++)
                             {
                                 // Collection starts at the first head byte and is not restarted by
                                 // a later head byte; a head value inside the payload is stored as
                                 // data.
-                                if ((buffer[i] == ST_HEAD) && !flag2)
+                                if ((buffer[i] == ST_HEAD) && !headSeen)
                                 {
                                     list.Clear();
-                                    flag2 = true;
+                                    headSeen = true;
                                 }
-                                if (flag2)
+                                if (headSeen)
                                 {
                                     list.Add(buffer[i]);
                                 }
@@ -287,33 +287,33 @@ namespace ObnoNor
                                 // a whole reply (ST_CMDRES_LEN bytes) has been collected, so a 0x55
                                 // ahead of the head or inside the reply is not taken for the tail.
                                 // Bytes after the tail in the same read are dropped.
-                                if (flag2 && (buffer[i] == ST_TAIL) && (list.Count >= ST_CMDRES_LEN))
+                                if (headSeen && (buffer[i] == ST_TAIL) && (list.Count >= ST_CMDRES_LEN))
                                 {
-                                    flag3 = true;
+                                    tailSeen = true;
                                     break;
                                 }
                             }
                             // A frame is parsed only once both a head and a tail byte have been
                             // seen and at least ST_CMDRES_LEN (14) bytes were collected; a shorter
                             // frame keeps polling until the timeout.
-                            if ((flag2 & flag3) && (list.Count >= ST_CMDRES_LEN))
+                            if ((headSeen & tailSeen) && (list.Count >= ST_CMDRES_LEN))
                             {
                                 // The CRC covers everything after the head byte up to, but not
                                 // including, the four CRC bytes and the tail, so the span is Count
                                 // - 6. For a 14-byte reply that is bytes 1..8.
                                 uint crc32val = ClassCommon.calculate_ether_crc32(0, list.ToArray(), 1, list.Count - 6);
-                                byte[] buffer2 = this.UINTToByteArray(crc32val);
+                                byte[] crcBytes = this.UINTToByteArray(crc32val);
                                 // A reply is accepted only if bytes 1-2 echo the expected response
                                 // code, bytes 5-6 echo the two command bytes of the sent frame
                                 // (dataSend[1], dataSend[2]), and byte 7 is zero; byte 8 then
                                 // carries the status.
                                 if ((list[1] != bCmdRes1) || (list[2] != bCmdRes2) || (list[5] != dataSend[1]) || (list[6] != dataSend[2]) || (list[7] != 0))
                                 {
-                                    strLogString = STCMDSTAFORMAT2_ERROR[this.az];
+                                    strLogString = STCMDSTAFORMAT2_ERROR[this.language];
                                 }
-                                else if ((buffer2[0] != list[list.Count - 5]) || (buffer2[1] != list[list.Count - 4]) || (buffer2[2] != list[list.Count - 3]) || (buffer2[3] != list[list.Count - 2]))
+                                else if ((crcBytes[0] != list[list.Count - 5]) || (crcBytes[1] != list[list.Count - 4]) || (crcBytes[2] != list[list.Count - 3]) || (crcBytes[3] != list[list.Count - 2]))
                                 {
-                                    strLogString = STCCMDRESCRC_ERROR[this.az];
+                                    strLogString = STCCMDRESCRC_ERROR[this.language];
                                 }
                                 else
                                 {
@@ -324,55 +324,55 @@ namespace ObnoNor
                                             break;
 
                                         case ST_CMDRES_STATUS_FAIL:
-                                            strLogString = STCMDFAIL_ERROR[this.az];
+                                            strLogString = STCMDFAIL_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_CRCERROR:
-                                            strLogString = STCMDCRC_ERROR[this.az];
+                                            strLogString = STCMDCRC_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_TIMEOUT:
-                                            strLogString = STCMDTIMEOUT_ERROR[this.az];
+                                            strLogString = STCMDTIMEOUT_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_NONSUPPORT:
-                                            strLogString = STCMDNONSUPPORT_ERROR[this.az];
+                                            strLogString = STCMDNONSUPPORT_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_PACKETERROR:
-                                            strLogString = STCMDPACKET_ERROR[this.az];
+                                            strLogString = STCMDPACKET_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_STASYNCERROR:
-                                            strLogString = STCMDSTASYNC_ERROR[this.az];
+                                            strLogString = STCMDSTASYNC_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_STACHANGEBAUDERROR:
-                                            strLogString = STCMDSTACHANGEBAUD_ERROR[this.az];
+                                            strLogString = STCMDSTACHANGEBAUD_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_STABOOTERROR:
-                                            strLogString = STCMDSTABOOT_ERROR[this.az];
+                                            strLogString = STCMDSTABOOT_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_STAFWERROR:
-                                            strLogString = STCMDSTAFW_ERROR[this.az];
+                                            strLogString = STCMDSTAFW_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_STAFWDATAERROR:
-                                            strLogString = STCMDSTAFWDATA_ERROR[this.az];
+                                            strLogString = STCMDSTAFWDATA_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_MCUERASEERROR:
-                                            strLogString = STCMDMCUERASE_ERROR[this.az];
+                                            strLogString = STCMDMCUERASE_ERROR[this.language];
                                             break;
 
                                         case ST_CMDRES_STATUS_MCUWRITEERROR:
-                                            strLogString = STCMDMCUWRITE_ERROR[this.az];
+                                            strLogString = STCMDMCUWRITE_ERROR[this.language];
                                             break;
 
                                         default:
-                                            strLogString = STCMDUNKNOWN_ERROR[this.az];
+                                            strLogString = STCMDUNKNOWN_ERROR[this.language];
                                             break;
                                     }
                                 }
@@ -384,13 +384,13 @@ namespace ObnoNor
                             // This format message is set on every chunk that does not complete a
                             // frame. It stays as the prefix of the timeout text if no valid reply
                             // arrives.
-                            strLogString = STCMDSTAFORMAT1_ERROR[this.az];
+                            strLogString = STCMDSTAFORMAT1_ERROR[this.language];
                         }
                         // The counter counts 1 ms sleeps, so iTimeOut is in milliseconds only
                         // approximately; the time spent reading and parsing is not counted.
-                        num++;
+                        waited++;
                         Thread.Sleep(1);
-                        if (num >= iTimeOut)
+                        if (waited >= iTimeOut)
                         {
                             break;
                         }
@@ -399,13 +399,13 @@ namespace ObnoNor
                     // frame reports both its cause and the send failure.
                     if (!flag)
                     {
-                        strLogString = strLogString + STCMDSENDTIMEOUT_ERROR[this.az];
+                        strLogString = strLogString + STCMDSENDTIMEOUT_ERROR[this.language];
                     }
                 }
             }
             catch
             {
-                strLogString = STCMDSENDCATCH_ERROR[this.az];
+                strLogString = STCMDSENDCATCH_ERROR[this.language];
             }
             strResFrameInfo = "Send: " + BitConverter.ToString(dataSend) + " Receive: " + strResFrameInfo + "\r\n";
             return flag;
@@ -423,7 +423,7 @@ namespace ObnoNor
                     // Frame layout: head (ST_HEAD), command bytes, 16-bit big-endian length,
                     // payload, CRC32 big-endian, tail (ST_TAIL). With a two-byte command and a
                     // 3-byte payload this is 1+2+2+3+4+1 = 13 bytes.
-                    list.Add(170);
+                    list.Add(ST_HEAD);
                     list.AddRange(bCmd);
                     list.Add((byte) (iLength >> 8));
                     list.Add((byte) iLength);
@@ -433,13 +433,13 @@ namespace ObnoNor
                     uint crc32val = ClassCommon.calculate_ether_crc32(0, list.ToArray(), 1, list.Count - 1);
                     byte[] buffer = this.UINTToByteArray(crc32val);
                     list.AddRange(buffer);
-                    list.Add(0x55);
+                    list.Add(ST_TAIL);
                     return this.SendCommandFrame(list.ToArray(), bCmdRes1, bCmdRes2, ref strLogString, ref strResFrameInfo, iTimeOut);
                 }
             }
             catch
             {
-                strLogString = STCMDSENDCATCH_ERROR[this.az];
+                strLogString = STCMDSENDCATCH_ERROR[this.language];
             }
             return false;
         }
@@ -464,7 +464,7 @@ namespace ObnoNor
             bool flag = this.WaitForResponse(ref strLogString, ref strRunLogString, iTimeOut);
             if (!flag)
             {
-                strLogString = ERASE_PROGRAM_ERROR[this.az];
+                strLogString = ERASE_PROGRAM_ERROR[this.language];
             }
             return flag;
         }
@@ -474,7 +474,7 @@ namespace ObnoNor
             bool flag = this.WaitForResponse(ref strLogString, ref strRunLogString, iTimeOut);
             if (!flag)
             {
-                strLogString = ERASE_NVM_ERROR[this.az];
+                strLogString = ERASE_NVM_ERROR[this.language];
             }
             return flag;
         }
@@ -484,36 +484,36 @@ namespace ObnoNor
             bool flag = this.WaitForResponse(ref strLogString, ref strRunLogString, iTimeOut);
             if (!flag)
             {
-                strLogString = ERASE_LTO_ERROR[this.az];
+                strLogString = ERASE_LTO_ERROR[this.language];
             }
             return flag;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool WaitForResponse(ref string strLogString, ref string strResFrameInfo, int timeout)
         {
-            int num2 = 0;
+            int waited = 0;
             try
             {
-                while (num2 < timeout)
+                while (waited < timeout)
                 {
                     if (this.classSerialPort.sp.BytesToRead > 0)
                     {
                         // Reads through mReader, so mReader must wrap the same stream as
                         // classSerialPort.sp, or BytesToRead will not match what is read.
-                        byte num = this.mReader.ReadByte();
-                        strResFrameInfo = "Receive data: " + num.ToString() + "\r\n";
-                        if (num == DEVICE_ACK)
+                        byte received = this.mReader.ReadByte();
+                        strResFrameInfo = "Receive data: " + received.ToString() + "\r\n";
+                        if (received == DEVICE_ACK)
                         {
                             return true;
                         }
                     }
                     Thread.Sleep(10);
-                    num2 += 10;
+                    waited += 10;
                 }
             }
             catch
             {
-                strLogString = DEVICE_ACK_ERROR[this.az];
+                strLogString = DEVICE_ACK_ERROR[this.language];
             }
             return false;
         }

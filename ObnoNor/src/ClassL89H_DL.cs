@@ -36,7 +36,7 @@ namespace ObnoNor
         public ClassL89H_DL(string portName, string firmwarePath, int language, int baudRate = 115200)
         {
             this.firmwarePath = firmwarePath;
-            this.az = language;
+            this.language = language;
             this.classSerialPort = new ModuleSerialPort();
             SerialPort sp = this.classSerialPort.sp;
             sp.PortName = portName;
@@ -53,12 +53,12 @@ namespace ObnoNor
             uint size = 0;
             if (!this.GetUpgrateFirmCRC(this.firmwarePath, ref size, ref this.imageCRC))
             {
-                errorString = FIRMWARE_LOADCATCH_ERROR[this.az] + this.firmwarePath;
+                errorString = FIRMWARE_LOADCATCH_ERROR[this.language] + this.firmwarePath;
                 return Done(false);
             }
             if (size == 0)
             {
-                errorString = FIRMWARE_CODESIZE_ERROR[this.az] + this.firmwarePath;
+                errorString = FIRMWARE_CODESIZE_ERROR[this.language] + this.firmwarePath;
                 return Done(false);
             }
             this.image = File.ReadAllBytes(this.firmwarePath);
@@ -77,7 +77,7 @@ namespace ObnoNor
             this.strLogString.Add(frames);
             if (!synced)
             {
-                errorString = STSYNC_ERROR[this.az] + errorString;
+                errorString = STSYNC_ERROR[this.language] + errorString;
                 return Done(false);
             }
             return Done(Command(CMD_START_DA, new byte[] { (byte)BBCHIP_TYPE.MT3335 }, CMD_TIMEOUT, ref errorString));
@@ -114,7 +114,7 @@ namespace ObnoNor
                 block.AddRange(new ArraySegment<byte>(this.image, this.DownLoadCounter, count));
                 if (!Command(CMD_DATA, block.ToArray(), CMD_TIMEOUT, ref errorString))
                 {
-                    errorString = WRITEFLASHDATA_ERROR[this.az] + errorString;
+                    errorString = WRITEFLASHDATA_ERROR[this.language] + errorString;
                     return Done(false);
                 }
                 this.DownLoadCounter += count;

@@ -47,7 +47,7 @@ namespace ObnoNor
         private Label[] fileReadlabels = new Label[4];
         private Label[] BPFormnatLabels = { new Label(), new Label(), new Label(), new Label() };
         private Label[] RepeatDLLabels = { new Label(), new Label(), new Label(), new Label() };
-        private double[] ZArrayNew94 = new double[4];
+        private double[] sentKilobytes = new double[4];
 
         /// <summary>
         /// Readies a jig for its run on the UI thread: running caption, stop flags cleared, and the

@@ -347,7 +347,7 @@ namespace ObnoNor
                     {
                         // The new option and instrument are already stored when GPIB init fails,
                         // so a failure leaves them in place.
-                        if (!GPSInstrumentHelper.InitGPSTester(gpibNum, gpibAddr, 0, new GPSInstrumentHelper.ShowInitMessage(fun), IntPtr.Zero))
+                        if (!GPSInstrumentHelper.InitGPSTester(gpibNum, gpibAddr, 0, new GPSInstrumentHelper.ShowInitMessage(IgnoreInitMessage), IntPtr.Zero))
                         {
                             MessageBox.Show("选择LTE测试仪器未插GPIB卡！请插入GPIB USB后重试!", "警告", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return;
@@ -358,7 +358,7 @@ namespace ObnoNor
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void fun(string message, bool flag, IntPtr ptr)
+        public void IgnoreInitMessage(string message, bool flag, IntPtr ptr)
         {
         }
 

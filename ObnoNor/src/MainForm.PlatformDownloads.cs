@@ -224,19 +224,19 @@ namespace ObnoNor
 
                 if (BaseClass.LoadDownLoadFirmware(ref stPkgStruct, ref ErrorString))
                 {
-                    DisplayMessage(jigID, (string)"Load firmware success!\r\n", MessageFlag.NORMAL);
+                    DisplayMessage(jigID, "Load firmware success!\r\n", MessageFlag.NORMAL);
                     // This modal box blocks the station's worker thread until the operator
                     // confirms; the sync step only runs after that.
-                    MessageBox.Show((string)("Please connect phone and close the power of phone" + jigID + "!"), ("Warning"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show("Please connect phone and close the power of phone" + jigID + "!", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     if (BaseClass.SyncWithDeviceAndDownLoadDA(ref ErrorString))
                     {
-                        DisplayMessage(jigID, (string)"Sync with device success!Now start to download DA!\r\n", MessageFlag.NORMAL);
+                        DisplayMessage(jigID, "Sync with device success!Now start to download DA!\r\n", MessageFlag.NORMAL);
                         if (BaseClass.FormnatArgProcess(ref ErrorString))
                         {
-                            DisplayMessage(jigID, (string)"Format process success!\r\n", MessageFlag.NORMAL);
+                            DisplayMessage(jigID, "Format process success!\r\n", MessageFlag.NORMAL);
                             if (BaseClass.DownloadArgProcess(ref ErrorString))
                             {
-                                DisplayMessage(jigID, (string)"Download process success!\r\n", MessageFlag.NORMAL);
+                                DisplayMessage(jigID, "Download process success!\r\n", MessageFlag.NORMAL);
                                 // The stages run in a fixed order: load firmware, sync and send
                                 // DA, format, then download. The first stage that fails stops the
                                 // chain and leads to a return of 1.
@@ -244,22 +244,22 @@ namespace ObnoNor
                             }
                             else
                             {
-                                DisplayMessage(jigID, (string)"Download process fail!\r\n", MessageFlag.ERROR);
+                                DisplayMessage(jigID, "Download process fail!\r\n", MessageFlag.ERROR);
                             }
                         }
                         else
                         {
-                            DisplayMessage(jigID, (string)"Format process fail!\r\n", MessageFlag.ERROR);
+                            DisplayMessage(jigID, "Format process fail!\r\n", MessageFlag.ERROR);
                         }
                     }
                     else
                     {
-                        DisplayMessage(jigID, (string)"Sync with device fail! Now start to download DA!\r\n", MessageFlag.ERROR);
+                        DisplayMessage(jigID, "Sync with device fail! Now start to download DA!\r\n", MessageFlag.ERROR);
                     }
                 }
                 else
                 {
-                    DisplayMessage(jigID, (string)"Load firmware fail!\r\n", MessageFlag.ERROR);
+                    DisplayMessage(jigID, "Load firmware fail!\r\n", MessageFlag.ERROR);
                 }
             }
             catch (Exception ex)
@@ -283,8 +283,8 @@ namespace ObnoNor
             // has been sent is shown beside it in the same unit.
             MethodInvoker showSent = delegate()
             {
-                ZArrayNew94[iChannelNo] = DLStatusClass.BaseDownLoadClass[iChannelNo].DownLoadCounter / 1000.0;
-                fileReadlabels[iChannelNo].Text = ZArrayNew94[iChannelNo].ToString("f") + "(" + DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize / 1000 + ")(" + BPFormnatLabels[iChannelNo].Text + ")" + "(" + RepeatDLLabels[iChannelNo].Text + ")";
+                sentKilobytes[iChannelNo] = DLStatusClass.BaseDownLoadClass[iChannelNo].DownLoadCounter / 1000.0;
+                fileReadlabels[iChannelNo].Text = sentKilobytes[iChannelNo].ToString("f") + "(" + DLStatusClass.BaseDownLoadClass[iChannelNo].m_GetDownloadFileSize / 1000 + ")(" + BPFormnatLabels[iChannelNo].Text + ")" + "(" + RepeatDLLabels[iChannelNo].Text + ")";
             };
 
             // The loop runs about once a second while this station's flag stays true. It skips the

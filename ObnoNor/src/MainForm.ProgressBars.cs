@@ -22,35 +22,35 @@ namespace ObnoNor
 		/// <summary>
 		/// Each channel's bar has two helpers: one sets it to 0, the next to 100.
 		/// </summary>
-		private void bn() {
+		private void ResetProgressBar1() {
 			ThreadSafety( progressBar1 , 0) ;
 		}
 		
-		private void bo() {
+		private void FillProgressBar1() {
 			ThreadSafety( progressBar1 , 100) ;
 		}
 		
-		private void bp() {
+		private void ResetProgressBar2() {
 			ThreadSafety( progressBar2 , 0) ;
 		}
 		
-		private void bq() {
+		private void FillProgressBar2() {
 			ThreadSafety( progressBar2 , 100) ;
 		}
 		
-		private void br() {
+		private void ResetProgressBar3() {
 			ThreadSafety( progressBar3 , 0) ;
 		}
 		
-		private void bs() {
+		private void FillProgressBar3() {
 			ThreadSafety( progressBar3 , 100) ;
 		}
 		
-		private void bt() {
+		private void ResetProgressBar4() {
 			ThreadSafety( progressBar4 , 0) ;
 		}
 		
-		private void bu() {
+		private void FillProgressBar4() {
 			ThreadSafety( progressBar4 , 100) ;
 		}
 		#endregion

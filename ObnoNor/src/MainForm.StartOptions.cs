@@ -29,14 +29,14 @@ namespace ObnoNor
                     dlType = form.DLType;
                     // The module the dialog's OK accepted; OK needs one chosen.
                     model = form.Model;
-                    this.typeLabel.Text = (model);
+                    this.typeLabel.Text = model;
                     if (dlType == 1)
                     {
-                        this.ocLabel.Text = (Strings.PROMPT_12);
+                        this.ocLabel.Text = Strings.PROMPT_12;
                     }
                     else
                     {
-                        this.ocLabel.Text = (Strings.PROMPT_11);
+                        this.ocLabel.Text = Strings.PROMPT_11;
                     }
 
                     // Each platform fixes a baud-rate index and decides whether the operator may
@@ -45,58 +45,58 @@ namespace ObnoNor
                     if (gpsPlatform == MyEnum.GPSPlatform.UC6226)
                     {
                         this.label3.Visible = false;
-                        this.daFilePathText.Visible = (false);
-                        this.label4.Text = (Strings.STRING_PROMPT_4);
-                        baudCombo1.SelectedIndex = (3);
-                        baudCombo1.Enabled = (false);
+                        this.daFilePathText.Visible = false;
+                        this.label4.Text = Strings.STRING_PROMPT_4;
+                        baudCombo1.SelectedIndex = 3;
+                        baudCombo1.Enabled = false;
                         // Progress bars use a maximum of 100 on the fixed-speed platforms and 300
                         // on the default platform, so the worker's progress values must stay
                         // within the matching range.
                         this.progressBar1.Maximum = 100;
-                        baudCombo2.SelectedIndex = (3);
-                        baudCombo2.Enabled = (false);
+                        baudCombo2.SelectedIndex = 3;
+                        baudCombo2.Enabled = false;
                         this.progressBar2.Maximum = 100;
-                        baudCombo3.SelectedIndex = (3);
-                        baudCombo3.Enabled = (false);
+                        baudCombo3.SelectedIndex = 3;
+                        baudCombo3.Enabled = false;
                         this.progressBar3.Maximum = 100;
-                        baudCombo4.SelectedIndex = (3);
-                        baudCombo4.Enabled = (false);
+                        baudCombo4.SelectedIndex = 3;
+                        baudCombo4.Enabled = false;
                         this.progressBar4.Maximum = 100;
                     }
                     else if (gpsPlatform == MyEnum.GPSPlatform.MT3335)
                     {
                         this.label3.Visible = false;
-                        this.daFilePathText.Visible = (false);
-                        this.label4.Text = (Strings.STRING_PROMPT_1);
-                        baudCombo1.SelectedIndex = (0);
-                        baudCombo1.Enabled = (false);
+                        this.daFilePathText.Visible = false;
+                        this.label4.Text = Strings.STRING_PROMPT_1;
+                        baudCombo1.SelectedIndex = 0;
+                        baudCombo1.Enabled = false;
                         this.progressBar1.Maximum = 100;
-                        baudCombo2.SelectedIndex = (0);
-                        baudCombo2.Enabled = (false);
+                        baudCombo2.SelectedIndex = 0;
+                        baudCombo2.Enabled = false;
                         this.progressBar2.Maximum = 100;
-                        baudCombo3.SelectedIndex = (0);
-                        baudCombo3.Enabled = (false);
+                        baudCombo3.SelectedIndex = 0;
+                        baudCombo3.Enabled = false;
                         this.progressBar3.Maximum = 100;
-                        baudCombo4.SelectedIndex = (0);
-                        baudCombo4.Enabled = (false);
+                        baudCombo4.SelectedIndex = 0;
+                        baudCombo4.Enabled = false;
                         this.progressBar4.Maximum = 100;
                     }
                     else if (gpsPlatform == MyEnum.GPSPlatform.ALLYSTAR)
                     {
                         this.label3.Visible = false;
-                        this.daFilePathText.Visible = (false);
-                        this.label4.Text = (Strings.STRING_PROMPT_5);
-                        baudCombo1.SelectedIndex = (1);
-                        baudCombo1.Enabled = (false);
+                        this.daFilePathText.Visible = false;
+                        this.label4.Text = Strings.STRING_PROMPT_5;
+                        baudCombo1.SelectedIndex = 1;
+                        baudCombo1.Enabled = false;
                         this.progressBar1.Maximum = 100;
-                        baudCombo2.SelectedIndex = (1);
-                        baudCombo2.Enabled = (false);
+                        baudCombo2.SelectedIndex = 1;
+                        baudCombo2.Enabled = false;
                         this.progressBar2.Maximum = 100;
-                        baudCombo3.SelectedIndex = (1);
-                        baudCombo3.Enabled = (false);
+                        baudCombo3.SelectedIndex = 1;
+                        baudCombo3.Enabled = false;
                         this.progressBar3.Maximum = 100;
-                        baudCombo4.SelectedIndex = (1);
-                        baudCombo4.Enabled = (false);
+                        baudCombo4.SelectedIndex = 1;
+                        baudCombo4.Enabled = false;
                         this.progressBar4.Maximum = 100;
                         // Only the ALLYSTAR platform runs a helper initialisation when it is
                         // selected.
@@ -105,20 +105,20 @@ namespace ObnoNor
                     else if (gpsPlatform == MyEnum.GPSPlatform.GOKE)
                     {
                         this.label3.Visible = false;
-                        this.daFilePathText.Visible = (false);
-                        this.label4.Text = (Strings.STRING_PROMPT_6);
-                        baudCombo1.SelectedIndex = (1);
+                        this.daFilePathText.Visible = false;
+                        this.label4.Text = Strings.STRING_PROMPT_6;
+                        baudCombo1.SelectedIndex = 1;
                         // GOKE keeps the speed list enabled, unlike the other named platforms.
-                        baudCombo1.Enabled = (true);
+                        baudCombo1.Enabled = true;
                         this.progressBar1.Maximum = 100;
-                        baudCombo2.SelectedIndex = (1);
-                        baudCombo2.Enabled = (true);
+                        baudCombo2.SelectedIndex = 1;
+                        baudCombo2.Enabled = true;
                         this.progressBar2.Maximum = 100;
-                        baudCombo3.SelectedIndex = (1);
-                        baudCombo3.Enabled = (true);
+                        baudCombo3.SelectedIndex = 1;
+                        baudCombo3.Enabled = true;
                         this.progressBar3.Maximum = 100;
-                        baudCombo4.SelectedIndex = (1);
-                        baudCombo4.Enabled = (true);
+                        baudCombo4.SelectedIndex = 1;
+                        baudCombo4.Enabled = true;
                         this.progressBar4.Maximum = 100;
                     }
                     else
@@ -126,19 +126,19 @@ namespace ObnoNor
                         // Only the default platform shows the DA file path, so it is the only one
                         // that takes that extra file.
                         this.label3.Visible = true;
-                        this.daFilePathText.Visible = (true);
-                        this.label4.Text = (Strings.STRING_PROMPT_3);
-                        baudCombo1.SelectedIndex = (1);
-                        baudCombo1.Enabled = (true);
+                        this.daFilePathText.Visible = true;
+                        this.label4.Text = Strings.STRING_PROMPT_3;
+                        baudCombo1.SelectedIndex = 1;
+                        baudCombo1.Enabled = true;
                         this.progressBar1.Maximum = 300;
-                        baudCombo2.SelectedIndex = (1);
-                        baudCombo2.Enabled = (true);
+                        baudCombo2.SelectedIndex = 1;
+                        baudCombo2.Enabled = true;
                         this.progressBar2.Maximum = 300;
-                        baudCombo3.SelectedIndex = (1);
-                        baudCombo3.Enabled = (true);
+                        baudCombo3.SelectedIndex = 1;
+                        baudCombo3.Enabled = true;
                         this.progressBar3.Maximum = 300;
-                        baudCombo4.SelectedIndex = (1);
-                        baudCombo4.Enabled = (true);
+                        baudCombo4.SelectedIndex = 1;
+                        baudCombo4.Enabled = true;
                         this.progressBar4.Maximum = 300;
                     }
                     // Runs after the controls are set up for the platform, so anything

@@ -11,7 +11,7 @@ namespace ObnoNor
     {
         public delegate void AsyncALLYSTARDelegateSelect(object objectpara);
 
-        public delegate void AsyncAsyncGokeDelegateFuntionDelegateSelect(object objectpara);
+        public delegate void AsyncGokeDelegateSelect(object objectpara);
 
         /// <summary>
         /// Takes the channel number directly, unlike the two object-parameter delegates above.

@@ -1099,12 +1099,10 @@ namespace ObnoNor
                         (double)DLStatusClass.BaseDownLoadClass[iChannelNo].FileSize * 100);
 
                     // 比较信道，调用函数处理界面GUI
-                    int channeNo = iChannelNo;
-
                     // Channel numbers start at 0, while the progress helpers are numbered from 1.
                     // Channel 0 drives DLProgressFunc1, and so on up to channel 3. Any other
                     // number updates nothing.
-                    switch (channeNo)
+                    switch (iChannelNo)
                     {
                         case 0:
                             DLProgressFunc1(rate);
