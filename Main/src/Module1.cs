@@ -16,22 +16,22 @@ internal partial class Module1
 	internal static int uninitialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State vtablesState;
+	internal static CrtImplementationDetails.Progress.State vtablesState;
 
 	[FixedAddressValueType]
 	internal static bool isDefaultDomain;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State nativeState;
+	internal static CrtImplementationDetails.Progress.State nativeState;
 
 	[FixedAddressValueType]
 	internal static int initialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State perProcessState;
+	internal static CrtImplementationDetails.Progress.State perProcessState;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State perAppDomainState;
+	internal static CrtImplementationDetails.Progress.State perAppDomainState;
 
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
@@ -74,41 +74,41 @@ internal partial class Module1
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void comSetFlags(CCom_Interface* p0, void* p1, [MarshalAs(UnmanagedType.U1)] bool p2, [MarshalAs(UnmanagedType.U1)] bool p3)
+	internal static unsafe void comSetFlags(CCom_Interface* com, void* hCom, [MarshalAs(UnmanagedType.U1)] bool dtr, [MarshalAs(UnmanagedType.U1)] bool rts)
 	{
-		SerialPort port = comPort(p1);
-		port.DtrEnable = p2;
-		port.RtsEnable = p3;
+		SerialPort port = comPort(hCom);
+		port.DtrEnable = dtr;
+		port.RtsEnable = rts;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe test_info* comGetTestInfo(CCom_Interface* p0, test_info* p1, void* p2)
+	internal static unsafe test_info* comGetTestInfo(CCom_Interface* com, test_info* info, void* hCom)
 	{
-		SerialPort port = comPort(p2);
-		p1->Cts = port.CtsHolding;
-		p1->Dsr = port.DsrHolding;
-		p1->Cd = port.CDHolding;
-		p1->Dtr = port.DtrEnable;
-		p1->Rts = port.RtsEnable;
-		p1->BaudRate = port.BaudRate;
-		p1->BytesToRead = port.BytesToRead;
-		return p1;
+		SerialPort port = comPort(hCom);
+		info->Cts = port.CtsHolding;
+		info->Dsr = port.DsrHolding;
+		info->Cd = port.CDHolding;
+		info->Dtr = port.DtrEnable;
+		info->Rts = port.RtsEnable;
+		info->BaudRate = port.BaudRate;
+		info->BytesToRead = port.BytesToRead;
+		return info;
 	}
 
 	/// <summary>
-	/// Reads what has already arrived, at most p3 bytes, without waiting; false when the port fails.
+	/// Reads what has already arrived, at most size bytes, without waiting; false when the port fails.
 	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool comTryRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4)
+	internal static unsafe bool comTryRead(CCom_Interface* com, void* hCom, sbyte* buffer, int size, int* read)
 	{
-		*p4 = 0;
+		*read = 0;
 		try
 		{
-			SerialPort port = comPort(p1);
-			byte[] data = new byte[Math.Min(p3, port.BytesToRead)];
-			*p4 = data.Length == 0 ? 0 : port.Read(data, 0, data.Length);
-			Marshal.Copy(data, 0, (IntPtr)p2, *p4);
+			SerialPort port = comPort(hCom);
+			byte[] data = new byte[Math.Min(size, port.BytesToRead)];
+			*read = data.Length == 0 ? 0 : port.Read(data, 0, data.Length);
+			Marshal.Copy(data, 0, (IntPtr)buffer, *read);
 			return true;
 		}
 		catch (Exception)
@@ -118,17 +118,17 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Waits up to the port's read timeout and reads at most p3 bytes; gives the count, 0 when
+	/// Waits up to the port's read timeout and reads at most size bytes; gives the count, 0 when
 	/// nothing came, -1 when the port fails.
 	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe int comRead(CCom_Interface* p0, void* p1, sbyte* p2, int p3, int* p4)
+	internal static unsafe int comRead(CCom_Interface* com, void* hCom, sbyte* buffer, int size, int* read)
 	{
-		byte[] data = new byte[p3];
-		*p4 = 0;
+		byte[] data = new byte[size];
+		*read = 0;
 		try
 		{
-			*p4 = comPort(p1).Read(data, 0, p3);
+			*read = comPort(hCom).Read(data, 0, size);
 		}
 		catch (TimeoutException)
 		{
@@ -137,33 +137,33 @@ internal partial class Module1
 		{
 			return -1;
 		}
-		Marshal.Copy(data, 0, (IntPtr)p2, *p4);
-		return *p4;
+		Marshal.Copy(data, 0, (IntPtr)buffer, *read);
+		return *read;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe int comWrite(CCom_Interface* p0, void* p1, sbyte* p2, int p3)
+	internal static unsafe int comWrite(CCom_Interface* com, void* hCom, sbyte* buffer, int count)
 	{
-		byte[] data = new byte[p3];
-		Marshal.Copy((IntPtr)p2, data, 0, p3);
-		comPort(p1).Write(data, 0, p3);
-		return p3;
+		byte[] data = new byte[count];
+		Marshal.Copy((IntPtr)buffer, data, 0, count);
+		comPort(hCom).Write(data, 0, count);
+		return count;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void comConfigure(CCom_Interface* p0, void* p1, int p2, int p3, int p4, int p5)
+	internal static unsafe void comConfigure(CCom_Interface* com, void* hCom, int baudRate, int dataBits, int parity, int stopBits)
 	{
-		SerialPort port = comPort(p1);
-		port.BaudRate = p2;
-		port.DataBits = p3;
-		port.Parity = (Parity)p4;
-		port.StopBits = (StopBits)p5;
+		SerialPort port = comPort(hCom);
+		port.BaudRate = baudRate;
+		port.DataBits = dataBits;
+		port.Parity = (Parity)parity;
+		port.StopBits = (StopBits)stopBits;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void comRelease(CCom_Interface* p0, void* p1)
+	internal static unsafe void comRelease(CCom_Interface* com, void* hCom)
 	{
-		GCHandle handle = GCHandle.FromIntPtr((IntPtr)p1);
+		GCHandle handle = GCHandle.FromIntPtr((IntPtr)hCom);
 		((SerialPort)handle.Target).Close();
 		handle.Free();
 	}
@@ -172,9 +172,9 @@ internal partial class Module1
 	/// Opens the named port at the given rate; a port that cannot be opened gives a null handle.
 	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void* comCreate(CCom_Interface* p0, sbyte* p1, int p2)
+	internal static unsafe void* comCreate(CCom_Interface* com, sbyte* name, int baudRate)
 	{
-		SerialPort port = new SerialPort(new string(p1), p2);
+		SerialPort port = new SerialPort(new string(name), baudRate);
 		port.ReadTimeout = 500;
 		port.WriteTimeout = 500;
 		try
@@ -379,7 +379,7 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	internal unsafe static std.ax* badCastAssign(std.ax* s, std.ax* t)
+	internal unsafe static std.bad_cast* badCastAssign(std.bad_cast* s, std.bad_cast* t)
 	{
 		return s;
 	}
@@ -410,7 +410,7 @@ internal partial class Module1
 
 	unsafe internal static void* devConfigsDelete(DevConfigs* s, uint t)
 	{
-		mo(s);
+		devConfigsDestroy(s);
 		if ((t & 1U) != 0U)
 		{
 			delete(s);
@@ -420,7 +420,7 @@ internal partial class Module1
 
 	unsafe internal static void* comConfigsDelete(ComConfigs* s, uint t)
 	{
-		mr(s);
+		comConfigsDestroy(s);
 		if ((t & 1U) != 0U)
 		{
 			delete(s);
@@ -490,16 +490,16 @@ internal partial class Module1
 	{
 	}
 
-	unsafe internal static void mo(DevConfigs* s)
+	unsafe internal static void devConfigsDestroy(DevConfigs* s)
 	{
 	}
 
-	unsafe internal static void mr(ComConfigs* s)
+	unsafe internal static void comConfigsDestroy(ComConfigs* s)
 	{
-		mo((DevConfigs*)s);
+		devConfigsDestroy((DevConfigs*)s);
 	}
 
-	unsafe internal static std.ay* stringConstruct(std.ay* s)
+	unsafe internal static std.@string* stringConstruct(std.@string* s)
 	{
 		*(int*)((sbyte*)s + 20) = 15;
 		*(int*)((sbyte*)s + 16) = 0;
@@ -507,7 +507,7 @@ internal partial class Module1
 		return s;
 	}
 
-	unsafe internal static void stringTidy(std.ay* s)
+	unsafe internal static void stringTidy(std.@string* s)
 	{
 		if (16U <= (uint)(*(int*)((sbyte*)s + 20)))
 		{
@@ -519,16 +519,16 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	unsafe internal static std.bi* wstringConstruct(std.bi* s, std.bi* _Right)
+	unsafe internal static std.wstring* wstringConstruct(std.wstring* s, std.wstring* _Right)
 	{
 		*(int*)((sbyte*)s + 20) = 7;
 		*(int*)((sbyte*)s + 16) = 0;
 		*(short*)s = 0;
-		nj(s, _Right, 0U, uint.MaxValue);
+		wstringAssign(s, _Right, 0U, uint.MaxValue);
 		return s;
 	}
 
-	unsafe internal static void wstringTidy(std.bi* s)
+	unsafe internal static void wstringTidy(std.wstring* s)
 	{
 		if (8U <= (uint)(*(int*)((sbyte*)s + 20)))
 		{
@@ -541,7 +541,7 @@ internal partial class Module1
 
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
-	unsafe internal static cf* fwDownRootCreate(cf* s)
+	unsafe internal static FwDownRoot* fwDownRootCreate(FwDownRoot* s)
 	{
 		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
 		*(int*)s = (int)handle;
@@ -550,7 +550,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	unsafe internal static void fwDownRootFree(cf* s)
+	unsafe internal static void fwDownRootFree(FwDownRoot* s)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
@@ -560,7 +560,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	unsafe internal static cf* fwDownRootSet(cf* s, FirmwareDll.FwDown t)
+	unsafe internal static FwDownRoot* fwDownRootSet(FwDownRoot* s, FirmwareDll.FwDown t)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
@@ -569,55 +569,55 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	unsafe internal static FirmwareDll.FwDown fwDownRootGet(cf* s)
+	unsafe internal static FirmwareDll.FwDown fwDownRootGet(FwDownRoot* s)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
 		return (FirmwareDll.FwDown)gchandle.Target;
 	}
 
-	unsafe internal static std.cl* listValConstruct(std.cl* s, std.cg* _Al)
+	unsafe internal static std._List_val* listValConstruct(std._List_val* s, std.char_allocator* _Al)
 	{
 		return s;
 	}
 
-	unsafe internal static void listValDestroy(std.cl* s) {}
+	unsafe internal static void listValDestroy(std._List_val* s) {}
 
-	unsafe internal static std.cg* charAllocatorConstruct(std.cg* s)
+	unsafe internal static std.char_allocator* charAllocatorConstruct(std.char_allocator* s)
 	{
 		return s;
 	}
 
 	[SpecialName]
-	unsafe internal static std.cg* charAllocatorConstruct(std.cg* s, std.cg* t)
+	unsafe internal static std.char_allocator* charAllocatorConstruct(std.char_allocator* s, std.char_allocator* t)
 	{
 		return s;
 	}
 
-	unsafe internal static uint wstringSize(std.bi* s)
+	unsafe internal static uint wstringSize(std.wstring* s)
 	{
 		return (uint)(*(int*)((sbyte*)s + 16));
 	}
 
-	unsafe internal static std.co* vectorValConstruct(std.co* s, std.ci* _Al)
+	unsafe internal static std._Vector_val* vectorValConstruct(std._Vector_val* s, std.wchar_allocator* _Al)
 	{
 		return s;
 	}
 
-	unsafe internal static void vectorValDestroy(std.co* s) {}
+	unsafe internal static void vectorValDestroy(std._Vector_val* s) {}
 
 	[SpecialName]
-	unsafe internal static std.ci* wcharAllocatorAssign(std.ci* s, std.ci* t)
+	unsafe internal static std.wchar_allocator* wcharAllocatorAssign(std.wchar_allocator* s, std.wchar_allocator* t)
 	{
 		return s;
 	}
 
-	unsafe internal static void charAllocatorDeallocate(std.cg* s, sbyte* _Ptr, uint __unnamed001)
+	unsafe internal static void charAllocatorDeallocate(std.char_allocator* s, sbyte* _Ptr, uint __unnamed001)
 	{
 		delete(_Ptr);
 	}
 
-	unsafe internal static void wstringEos(std.bi* s, uint _Newsize)
+	unsafe internal static void wstringEos(std.wstring* s, uint _Newsize)
 	{
 		*(int*)((sbyte*)s + 16) = (int)_Newsize;
 		char* ptr;
@@ -632,22 +632,22 @@ internal partial class Module1
 		*(short*)((sbyte*)ptr + _Newsize * 2U) = 0;
 	}
 
-	unsafe internal static void wcharAllocatorDeallocate(std.ci* s, char* _Ptr, uint __unnamed001)
+	unsafe internal static void wcharAllocatorDeallocate(std.wchar_allocator* s, char* _Ptr, uint __unnamed001)
 	{
 		delete(_Ptr);
 	}
 
-	unsafe internal static uint wstringMaxSize(std.bi* s)
+	unsafe internal static uint wstringMaxSize(std.wstring* s)
 	{
 		return 2147483646U;
 	}
 
-	unsafe internal static char* wcharAllocatorAllocate(std.ci* s, uint _Count)
+	unsafe internal static char* wcharAllocatorAllocate(std.wchar_allocator* s, uint _Count)
 	{
-		return od(_Count, 0);
+		return wcharAllocate(_Count, 0);
 	}
 
-	unsafe internal static uint wcharAllocatorMaxSize(std.ci* s)
+	unsafe internal static uint wcharAllocatorMaxSize(std.wchar_allocator* s)
 	{
 		return 2147483647U;
 	}
@@ -770,7 +770,7 @@ internal partial class Module1
 
 	unsafe internal static void ggaDestroy(GGA* s)
 	{
-		std.ay* ptr = (std.ay*)((sbyte*)s + 60);
+		std.@string* ptr = (std.@string*)((sbyte*)s + 60);
 		if (16u <= (uint)(*(int*)((sbyte*)ptr + 20)))
 		{
 			delete((void*)(*(int*)ptr));
@@ -782,7 +782,7 @@ internal partial class Module1
 
 	unsafe internal static void nmeaDestroy(NMEA* s)
 	{
-		std.ay* ptr = (std.ay*)((sbyte*)s + 60);
+		std.@string* ptr = (std.@string*)((sbyte*)s + 60);
 		if (16u <= (uint)(*(int*)((sbyte*)ptr + 20)))
 		{
 			delete((void*)(*(int*)ptr));
@@ -815,7 +815,7 @@ internal partial class Module1
 		return 0 != ((uint)(*(int*)((sbyte*)s + 2892)) >> (int)type & 1);
 	}
 
-	unsafe internal static NMEA.MsgType txtParse(TXT* Obj, std.ay* SeparatedFields, int NumOfFields)
+	unsafe internal static NMEA.MsgType txtParse(TXT* Obj, std.@string* SeparatedFields, int NumOfFields)
 	{
 		return NMEA.MsgType.TXT;
 	}
@@ -938,16 +938,16 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	unsafe internal static std.ay* stringConstruct(std.ay* s, std.ay* _Right)
+	unsafe internal static std.@string* stringConstruct(std.@string* s, std.@string* _Right)
 	{
 		*(int*)((sbyte*)s + 20) = 15;
 		*(int*)((sbyte*)s + 16) = 0;
 		*(sbyte*)s = 0;
-		rx(s, _Right, 0U, uint.MaxValue);
+		stringAssign(s, _Right, 0U, uint.MaxValue);
 		return s;
 	}
 
-	unsafe internal static std.ay* stringConstruct(std.ay* s, sbyte* _Ptr)
+	unsafe internal static std.@string* stringConstruct(std.@string* s, sbyte* _Ptr)
 	{
 		*(int*)((sbyte*)s + 20) = 15;
 		*(int*)((sbyte*)s + 16) = 0;
@@ -962,21 +962,21 @@ internal partial class Module1
 			while ((int)(*(ptr)) != 0);
 		}
 		int count = (int)(ptr - _Ptr);
-		rx(s, _Ptr, (uint)count);
+		stringAssign(s, _Ptr, (uint)count);
 		return s;
 	}
 
-	unsafe internal static std.ay* stringAssignOperator(std.ay* s, std.ay* _Right)
+	unsafe internal static std.@string* stringAssignOperator(std.@string* s, std.@string* _Right)
 	{
 		return stringAssign(s, _Right);
 	}
 
-	unsafe internal static std.ay* stringCopyAssign(std.ay* s, std.ay* _Right)
+	unsafe internal static std.@string* stringCopyAssign(std.@string* s, std.@string* _Right)
 	{
-		return rx(s, _Right, 0U, uint.MaxValue);
+		return stringAssign(s, _Right, 0U, uint.MaxValue);
 	}
 
-	unsafe internal static std.ay* stringAssignOperator(std.ay* s, sbyte* _Ptr)
+	unsafe internal static std.@string* stringAssignOperator(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if ((int)(*_Ptr) != 0)
@@ -988,15 +988,15 @@ internal partial class Module1
 			while ((int)(*(ptr)) != 0);
 		}
 		int count = (int)(ptr - _Ptr);
-		return rx(s, _Ptr, (uint)count);
+		return stringAssign(s, _Ptr, (uint)count);
 	}
 
-	unsafe internal static uint stringSize(std.ay* s)
+	unsafe internal static uint stringSize(std.@string* s)
 	{
 		return (uint)(*(int*)((sbyte*)s + 16));
 	}
 
-	unsafe internal static int stringCompare(std.ay* s, sbyte* _Ptr)
+	unsafe internal static int stringCompare(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if ((int)(*_Ptr) != 0)
@@ -1008,19 +1008,19 @@ internal partial class Module1
 			while ((int)(*(ptr)) != 0);
 		}
 		int count = (int)(ptr - _Ptr);
-		return rw(s, 0U, (uint)(*(int*)((sbyte*)s + 16)), _Ptr, (uint)count);
+		return stringCompare(s, 0U, (uint)(*(int*)((sbyte*)s + 16)), _Ptr, (uint)count);
 	}
 
-	unsafe internal static std.ay* stringConstruct(std.ay* s, std.ay* _Right, uint _Roff, uint _Count, std.cg* _Al)
+	unsafe internal static std.@string* stringConstruct(std.@string* s, std.@string* _Right, uint _Roff, uint _Count, std.char_allocator* _Al)
 	{
 		*(int*)((sbyte*)s + 20) = 15;
 		*(int*)((sbyte*)s + 16) = 0;
 		*(sbyte*)s = 0;
-		rx(s, _Right, _Roff, _Count);
+		stringAssign(s, _Right, _Roff, _Count);
 		return s;
 	}
 
-	unsafe internal static std.ay* stringAssign(std.ay* s, std.ay* _Right)
+	unsafe internal static std.@string* stringAssign(std.@string* s, std.@string* _Right)
 	{
 		if (s != _Right)
 		{
@@ -1048,12 +1048,12 @@ internal partial class Module1
 		return s;
 	}
 
-	unsafe internal static std.ay* stringCopyAssignOperator(std.ay* s, std.ay* _Right)
+	unsafe internal static std.@string* stringCopyAssignOperator(std.@string* s, std.@string* _Right)
 	{
-		return rx(s, _Right, 0U, uint.MaxValue);
+		return stringAssign(s, _Right, 0U, uint.MaxValue);
 	}
 
-	unsafe internal static std.ay* stringAssign(std.ay* s, sbyte* _Ptr)
+	unsafe internal static std.@string* stringAssign(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if ((int)(*_Ptr) != 0)
@@ -1065,26 +1065,26 @@ internal partial class Module1
 			while ((int)(*(ptr)) != 0);
 		}
 		int count = (int)(ptr - _Ptr);
-		return rx(s, _Ptr, (uint)count);
+		return stringAssign(s, _Ptr, (uint)count);
 	}
 
-	unsafe internal static uint stringLength(std.ay* s)
+	unsafe internal static uint stringLength(std.@string* s)
 	{
 		return (uint)(*(int*)((sbyte*)s + 16));
 	}
 
-	unsafe internal static std.cg* stringGetAllocator(std.ay* s, std.cg* t)
+	unsafe internal static std.char_allocator* stringGetAllocator(std.@string* s, std.char_allocator* t)
 	{
 		return t;
 	}
 
-	unsafe internal static uint stringMaxSize(std.ay* s)
+	unsafe internal static uint stringMaxSize(std.@string* s)
 	{
 		return 4294967294U;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool stringInside(std.ay* s, sbyte* _Ptr)
+	unsafe internal static bool stringInside(std.@string* s, sbyte* _Ptr)
 	{
 		if (_Ptr != null)
 		{
@@ -1118,24 +1118,24 @@ internal partial class Module1
 		return false;
 	}
 
-	unsafe internal static uint charAllocatorMaxSize(std.cg* s)
+	unsafe internal static uint charAllocatorMaxSize(std.char_allocator* s)
 	{
 		return 4294967295U;
 	}
 
-	unsafe internal static std.ay* stringMove(std.ay* _Arg)
+	unsafe internal static std.@string* stringMove(std.@string* _Arg)
 	{
 		return _Arg;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool allocatorNotEqual(std.cg* _Left, std.cg* _Right)
+	unsafe internal static bool allocatorNotEqual(std.char_allocator* _Left, std.char_allocator* _Right)
 	{
 		return false;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool allocatorEqual(std.cg* s, std.cg* t)
+	unsafe internal static bool allocatorEqual(std.char_allocator* s, std.char_allocator* t)
 	{
 		return true;
 	}
@@ -1248,7 +1248,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static int intToString(int _Value, a.el* _Dest, int _Radix)
+	unsafe internal static int intToString(int _Value, DigitBuffer* _Dest, int _Radix)
 	{
 		return _itoa_s(_Value, (sbyte*)_Dest, 20u, _Radix);
 	}
@@ -1285,22 +1285,22 @@ internal partial class Module1
 
 	internal static void throwNestedModuleLoadException(Exception innerException, Exception nestedException)
 	{
-	  throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+	  throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
 	internal static void throwModuleLoadException(string errorMessage)
 	{
-	  throw new b.ModuleLoadException(errorMessage);
+	  throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
 	}
 
 	internal static void throwModuleLoadException(string errorMessage, Exception innerException)
 	{
-	  throw new b.ModuleLoadException(errorMessage, innerException);
+	  throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
 	}
 
 	internal static void registerModuleUninitializer(EventHandler handler)
 	{
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+		CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
 
 	[SecuritySafeCritical]
@@ -1320,13 +1320,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool needsInitialization()
 	{
-		return tg() && !ku || th() && !kw && __native_startup_state == __enative_startup_state.__uninitialized;
+		return defaultDomainHasPerProcess() && !initializedPerProcess || defaultDomainHasNative() && !initializedNative && __native_startup_state == __enative_startup_state.__uninitialized;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool hasNative()
 	{
-		return kv;
+		return hasNativeCode;
 	}
 
 	internal static void resetInitialized()
@@ -1346,38 +1346,38 @@ internal partial class Module1
 
 	internal static void resetPerProcessState()
 	{
-		perProcessState = b.Progress.State.Uninitialized;
+		perProcessState = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void resetNativeState()
 	{
-		nativeState = b.Progress.State.Uninitialized;
+		nativeState = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void resetPerAppDomainState()
 	{
-		perAppDomainState = b.Progress.State.Uninitialized;
+		perAppDomainState = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void resetVtablesState()
 	{
-		vtablesState = b.Progress.State.Uninitialized;
+		vtablesState = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	[SecurityCritical]
-	internal unsafe static void initializeDefaultDomain(b.LanguageSupport* s)
+	internal unsafe static void initializeDefaultDomain(CrtImplementationDetails.LanguageSupport* s)
 	{
-		stringRootSet((er*)s, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		tk();
+		stringRootSet((StringRoot*)s, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		initializeDefaultDomainCore();
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void initializeUninitializer(b.LanguageSupport* s)
+	internal unsafe static void initializeUninitializer(CrtImplementationDetails.LanguageSupport* s)
 	{
-		stringRootSet((er*)s, "The C++ module failed to load during registration for the unload events.\n");
+		stringRootSet((StringRoot*)s, "The C++ module failed to load during registration for the unload events.\n");
 		EventHandler handler = new EventHandler(domainUnload);
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+		CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
 
 	[SecurityCritical]
@@ -1390,14 +1390,14 @@ internal partial class Module1
 	internal unsafe static int exitCallbackForDomain(void* cookie)
 	{
 		_exit_callback();
-		ku = false;
-		if (lf)
+		initializedPerProcess = false;
+		if (initializedNativeFromCctor)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.__uninitialized;
-			lf = false;
+			initializedNativeFromCctor = false;
 		}
-		kw = false;
+		initializedNative = false;
 		return 0;
 	}
 
@@ -1414,26 +1414,26 @@ internal partial class Module1
 		{
 			return;
 		}
-		bool flag = Interlocked.Decrement(ref kx) == 0;
+		bool flag = Interlocked.Decrement(ref domainCount) == 0;
 		_app_exit_callback();
 		if (flag)
 		{
-			uc();
+			uninitializeDefaultDomain();
 		}
 	}
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static void cleanup(b.LanguageSupport* s, Exception innerException)
+	internal unsafe static void cleanup(CrtImplementationDetails.LanguageSupport* s, Exception innerException)
 	{
 		try
 		{
-			bool flag = Interlocked.Decrement(ref kx) == 0;
+			bool flag = Interlocked.Decrement(ref domainCount) == 0;
 			appExitCallback();
 			if (flag)
 			{
-				uc();
+				uninitializeDefaultDomain();
 			}
 		}
 		catch (Exception nestedException)
@@ -1447,38 +1447,38 @@ internal partial class Module1
 	}
 
 	[SecurityCritical]
-	internal unsafe static b.LanguageSupport* languageSupportConstruct(b.LanguageSupport* s)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* languageSupportConstruct(CrtImplementationDetails.LanguageSupport* s)
 	{
-		stringRootCreate((er*)s);
+		stringRootCreate((StringRoot*)s);
 		return s;
 	}
 
 	[SecurityCritical]
-	internal unsafe static void languageSupportDestroy(b.LanguageSupport* s)
+	internal unsafe static void languageSupportDestroy(CrtImplementationDetails.LanguageSupport* s)
 	{
-		stringRootFree((er*)s);
+		stringRootFree((StringRoot*)s);
 	}
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static void languageSupportInitialize(b.LanguageSupport* s)
+	internal unsafe static void languageSupportInitialize(CrtImplementationDetails.LanguageSupport* s)
 	{
 		bool flag = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			stringRootSet((er*)s, "The C++ module failed to load.\n");
+			stringRootSet((StringRoot*)s, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
 			}
 			finally
 			{
-				Interlocked.Increment(ref kx);
+				Interlocked.Increment(ref domainCount);
 				flag = true;
 			}
-			tz(s);
+			languageSupportInitializeCore(s);
 		}
 		catch (Exception ex)
 		{
@@ -1486,7 +1486,7 @@ internal partial class Module1
 			{
 				cleanup(s, ex);
 			}
-			throw new b.ModuleLoadException(stringRootGet((er*)s), ex);
+			throw new CrtImplementationDetails.ModuleLoadException(stringRootGet((StringRoot*)s), ex);
 		}
 		catch
 		{
@@ -1494,13 +1494,13 @@ internal partial class Module1
 			{
 				cleanup(s, null);
 			}
-			throw new b.ModuleLoadException(stringRootGet((er*)s), (Exception)null);
+			throw new CrtImplementationDetails.ModuleLoadException(stringRootGet((StringRoot*)s), (Exception)null);
 		}
 	}
 
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
-	internal unsafe static er* stringRootCreate(er* s)
+	internal unsafe static StringRoot* stringRootCreate(StringRoot* s)
 	{
 		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
 		*(int*)s = (int)handle;
@@ -1509,7 +1509,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static void stringRootFree(er* s)
+	internal unsafe static void stringRootFree(StringRoot* s)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
@@ -1519,7 +1519,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static er* stringRootSet(er* s, string t)
+	internal unsafe static StringRoot* stringRootSet(StringRoot* s, string t)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
@@ -1528,7 +1528,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static string stringRootGet(er* s)
+	internal unsafe static string stringRootGet(StringRoot* s)
 	{
 		IntPtr pointer = new IntPtr(*(int*)s);
 		GCHandle gchandle = (GCHandle)pointer;
@@ -1551,7 +1551,7 @@ internal partial class Module1
 	internal unsafe static void setLockObject(object value)
 	{
 		lockHandle = null;
-		up(value);
+		lockRootSet(value);
 	}
 
 	[SecuritySafeCritical]
@@ -1559,7 +1559,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool isLockInitialized()
 	{
-		return uq() != null;
+		return lockRootGet() != null;
 	}
 
 	[SecurityCritical]
@@ -1569,7 +1569,7 @@ internal partial class Module1
 		if (!isLockInitialized())
 		{
 			lockHandle = null;
-			up(new object());
+			lockRootSet(new object());
 			lockRefCount = 0;
 		}
 		lockRefCount++;
@@ -1582,7 +1582,7 @@ internal partial class Module1
 		lockRefCount--;
 		if (lockRefCount == 0)
 		{
-			ur();
+			lockRootFree();
 		}
 	}
 
@@ -1590,14 +1590,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void enterLock()
 	{
-		Monitor.Enter(uq());
+		Monitor.Enter(lockRootGet());
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
 	internal static void exitLock()
 	{
-		Monitor.Exit(uq());
+		Monitor.Exit(lockRootGet());
 	}
 
 	[DebuggerStepThrough]
@@ -1608,7 +1608,7 @@ internal partial class Module1
 		bool result = false;
 		if (isLockInitialized())
 		{
-			Monitor.Enter(uq());
+			Monitor.Enter(lockRootGet());
 			result = true;
 		}
 		return result;
@@ -1622,7 +1622,7 @@ internal partial class Module1
 		bool result = false;
 		if (isLockInitialized())
 		{
-			Monitor.Exit(uq());
+			Monitor.Exit(lockRootGet());
 			result = true;
 		}
 		return result;
@@ -1644,7 +1644,7 @@ internal partial class Module1
 		lockRefCount--;
 		if (lockRefCount == 0)
 		{
-			ur();
+			lockRootFree();
 		}
 	}
 
@@ -1734,9 +1734,9 @@ internal partial class Module1
 		if (initializeLock() == flag)
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			lk = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-			ll = lk;
-			lj = 32u;
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -1760,7 +1760,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle getModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]

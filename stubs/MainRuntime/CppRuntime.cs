@@ -8,13 +8,13 @@ using System;
 
 namespace std
 {
-	public struct ay { }
-	public struct bi { }
-	public struct ax { }
-	public struct cg { }
-	public struct ci { }
-	public struct cl { }
-	public struct co { }
+	public struct @string { }
+	public struct wstring { }
+	public struct bad_cast { }
+	public struct char_allocator { }
+	public struct wchar_allocator { }
+	public struct _List_val { }
+	public struct _Vector_val { }
 	public struct exception { }
 	public struct runtime_error { }
 	public struct system_error { }
@@ -25,12 +25,7 @@ namespace std
 	public struct ios_base { public struct failure { } }
 }
 
-namespace a
-{
-	public struct el { }
-}
-
-namespace b
+namespace CrtImplementationDetails
 {
 	public struct LanguageSupport { }
 
@@ -63,8 +58,9 @@ namespace b
 	}
 }
 
-public struct er { }
-public struct cf { }
+public struct DigitBuffer { }
+public struct StringRoot { }
+public struct FwDownRoot { }
 public struct _GUID { }
 public struct _EXCEPTION_POINTERS { }
 public struct _s__ThrowInfo { }
@@ -75,29 +71,29 @@ internal partial class Module1
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 	internal static uint __native_vcclrit_reason = uint.MaxValue;
 	internal static __enative_startup_state __native_startup_state;
-	internal static bool ku, kv, kw, lf;
-	internal static int kx;
-	internal static uint lj;
-	internal static unsafe delegate*<void>* lk;
-	internal static unsafe delegate*<void>* ll;
+	internal static bool initializedPerProcess, hasNativeCode, initializedNative, initializedNativeFromCctor;
+	internal static int domainCount;
+	internal static uint __exit_list_size;
+	internal static unsafe delegate*<void>* __onexitbegin_m;
+	internal static unsafe delegate*<void>* __onexitend_m;
 	private static object lockObject;
 
-	internal static bool tg() { return false; }
-	internal static bool th() { return false; }
-	internal static void tk() { }
-	internal static unsafe void tz(b.LanguageSupport* s) { }
-	internal static void uc() { }
-	internal static void up(object value) { lockObject = value; }
-	internal static object uq() { return lockObject; }
-	internal static void ur() { lockObject = null; }
+	internal static bool defaultDomainHasPerProcess() { return false; }
+	internal static bool defaultDomainHasNative() { return false; }
+	internal static void initializeDefaultDomainCore() { }
+	internal static unsafe void languageSupportInitializeCore(CrtImplementationDetails.LanguageSupport* s) { }
+	internal static void uninitializeDefaultDomain() { }
+	internal static void lockRootSet(object value) { lockObject = value; }
+	internal static object lockRootGet() { return lockObject; }
+	internal static void lockRootFree() { lockObject = null; }
 	internal static void _app_exit_callback() { }
 	internal static void _exit_callback() { }
 
-	internal static unsafe std.ay* rx(std.ay* s, std.ay* right, uint offset, uint count) { throw NoStdString(); }
-	internal static unsafe std.ay* rx(std.ay* s, sbyte* text, uint count) { throw NoStdString(); }
-	internal static unsafe int rw(std.ay* s, uint offset, uint count, sbyte* text, uint textCount) { throw NoStdString(); }
-	internal static unsafe std.bi* nj(std.bi* s, std.bi* right, uint offset, uint count) { throw NoStdString(); }
-	internal static unsafe char* od(uint count, int hint) { throw NoStdString(); }
+	internal static unsafe std.@string* stringAssign(std.@string* s, std.@string* right, uint offset, uint count) { throw NoStdString(); }
+	internal static unsafe std.@string* stringAssign(std.@string* s, sbyte* text, uint count) { throw NoStdString(); }
+	internal static unsafe int stringCompare(std.@string* s, uint offset, uint count, sbyte* text, uint textCount) { throw NoStdString(); }
+	internal static unsafe std.wstring* wstringAssign(std.wstring* s, std.wstring* right, uint offset, uint count) { throw NoStdString(); }
+	internal static unsafe char* wcharAllocate(uint count, int hint) { throw NoStdString(); }
 
 	private static Exception NoStdString()
 	{
