@@ -15,7 +15,7 @@ using System.Runtime.InteropServices;
 
 public class FIFOStream : IDisposable
 	{
-	public delegate void SendCommand(byte[] p0, int p1, int p2);
+	public delegate void SendCommand(byte[] buf, int offset, int count);
 	
 	
 	/// <summary>
@@ -115,7 +115,7 @@ public class FIFOStream : IDisposable
 		EventHandler handler = this.StreamClosed;
 		if (handler != null)
 			{
-			handler(this, (EventArgs) null);
+			handler(this, null);
 			}
 		}
 		
@@ -163,7 +163,7 @@ public class FIFOStream : IDisposable
 		EventHandler handler = this.StreamClosed;
 		if (handler != null)
 			{
-			handler(this, (EventArgs) null);
+			handler(this, null);
 			}
 		}
 	
@@ -178,7 +178,7 @@ public class FIFOStream : IDisposable
 		EventHandler handler = this.LowBuffer;
 		if (handler != null)
 			{
-			handler(this, (EventArgs) null);
+			handler(this, null);
 			}
 		this.ReadWriteMut.WaitOne();
 		this.ReadPos = 0;
@@ -220,16 +220,16 @@ public class FIFOStream : IDisposable
 			EventHandler handler = this.LowBuffer;
 			if (handler != null)
 				{
-				handler(this, (EventArgs) null);
+				handler(this, null);
 				}
 			}
 		if (this.m_Count != 0)
 			{
-			return(int) this.InternalBuf[this.ReadPos];
+			return this.InternalBuf[this.ReadPos];
 			}
 		else
 			{
-			return(int) -1;
+			return -1;
 			}
 		}
 	
@@ -246,7 +246,7 @@ public class FIFOStream : IDisposable
 			EventHandler handler = this.LowBuffer;
 			if (handler != null)
 				{
-				handler(this, (EventArgs) null);
+				handler(this, null);
 				}
 			}
 		this.ReadWriteMut.WaitOne();
@@ -293,7 +293,7 @@ public class FIFOStream : IDisposable
 			{
 			if (this.m_Count == 0)
 				{
-				return(int) -1;
+				return -1;
 				}
 			}
 		else if (this.m_Count < this.InternalBuf.Length * this.m_LowBufThreshold)
@@ -301,7 +301,7 @@ public class FIFOStream : IDisposable
 			var handler = this.LowBuffer;
 			if (handler != null)
 				{
-				handler(this, (EventArgs) null);
+				handler(this, null);
 				}
 			}
 
@@ -324,7 +324,7 @@ public class FIFOStream : IDisposable
 				var handler = this.LowBuffer;
 				if (handler != null)
 					{
-					handler(this, (EventArgs) null);
+					handler(this, null);
 					}
 				}
 			while (this.m_Count == 0);
@@ -377,7 +377,7 @@ public class FIFOStream : IDisposable
 					handler = this.LowBuffer;
 					if (handler != null)
 						{
-						handler(this, (EventArgs) null);
+						handler(this, null);
 						}
 					}
 				var available = this.m_Count;
@@ -574,8 +574,7 @@ public class FIFOStream : IDisposable
 	/// </summary>
 	public void SetLength(int value)
 		{
-		byte[] destinationArray = null;
-		destinationArray = new byte[this.InternalBuf.Length];
+		byte[] destinationArray = new byte[this.InternalBuf.Length];
 		this.ReadWriteMut.WaitOne();
 		
 		var tailSource = this.InternalBuf;

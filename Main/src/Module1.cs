@@ -392,9 +392,9 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static std.locale* localeAssign(std.locale* s, std.locale* _Right)
 	{
-		int num = *(int*)_Right;
-		*(int*)s = num;
-		facetIncref((std.locale.facet*)num);
+		int facet = *(int*)_Right;
+		*(int*)s = facet;
+		facetIncref((std.locale.facet*)facet);
 		return s;
 	}
 
@@ -690,20 +690,20 @@ internal partial class Module1
 	unsafe internal static uint charLength(sbyte* _First)
 	{
 		sbyte* ptr = _First;
-		if ((int)(*_First) != 0)
+		if (*_First != 0)
 		{
 			do
 			{
 				ptr++;
 			}
-			while ((int)(*(ptr)) != 0);
+			while (*ptr != 0);
 		}
 		return (uint)(int)(ptr - _First);
 	}
 
 	unsafe internal static sbyte* charFind(sbyte* _First, uint _Count, sbyte* _Ch)
 	{
-		return (sbyte*)memchr(_First, (int)(*_Ch), _Count);
+		return (sbyte*)memchr(_First, *_Ch, _Count);
 	}
 
 	unsafe internal static sbyte* charMove(sbyte* _First1, sbyte* _First2, uint _Count)
@@ -830,11 +830,11 @@ internal partial class Module1
 
 	unsafe internal static string ggaTime(NMEA* s)
 	{
-		int num = (int)(*(short*)((sbyte*)s + 4)) / 100;
-		sbyte b = *(sbyte*)((sbyte*)s + 2);
-		sbyte b2 = *(sbyte*)((sbyte*)s + 1);
-		sbyte b3 = *(sbyte*)((sbyte*)s);
-		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+		int tenths = *(short*)((sbyte*)s + 4) / 100;
+		sbyte second = *(sbyte*)((sbyte*)s + 2);
+		sbyte minute = *(sbyte*)((sbyte*)s + 1);
+		sbyte hour = *(sbyte*)((sbyte*)s);
+		return hour.ToString("D2") + ":" + minute.ToString("D2") + ":" + second.ToString("D2") + "." + tenths.ToString("D1");
 	}
 
 	unsafe internal static double ggaLatitude(NMEA* s) { return *(double*)((sbyte*)s + 8); }
@@ -850,11 +850,11 @@ internal partial class Module1
 
 	unsafe internal static string gllTime(NMEA* s)
 	{
-		int num = (int)(*(short*)((sbyte*)s + 104 + 4)) / 100;
-		sbyte b = *(sbyte*)((sbyte*)s + 104 + 2);
-		sbyte b2 = *(sbyte*)((sbyte*)s + 104 + 1);
-		sbyte b3 = *(sbyte*)((sbyte*)s + 104);
-		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+		int tenths = *(short*)((sbyte*)s + 104 + 4) / 100;
+		sbyte second = *(sbyte*)((sbyte*)s + 104 + 2);
+		sbyte minute = *(sbyte*)((sbyte*)s + 104 + 1);
+		sbyte hour = *(sbyte*)((sbyte*)s + 104);
+		return hour.ToString("D2") + ":" + minute.ToString("D2") + ":" + second.ToString("D2") + "." + tenths.ToString("D1");
 	}
 
 	unsafe internal static GLL.GLLQuality gllQuality(NMEA* s) { return (GLL.GLLQuality)(*(int*)((sbyte*)s + 112)); }
@@ -862,11 +862,11 @@ internal partial class Module1
 
 	unsafe internal static string gllFixTime(NMEA* s)
 	{
-		int num = (int)(*(short*)((sbyte*)s + 120 + 4)) / 100;
-		sbyte b = *(sbyte*)((sbyte*)s + 120 + 2);
-		sbyte b2 = *(sbyte*)((sbyte*)s + 120 + 1);
-		sbyte b3 = *(sbyte*)((sbyte*)s + 120);
-		return b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+		int tenths = *(short*)((sbyte*)s + 120 + 4) / 100;
+		sbyte second = *(sbyte*)((sbyte*)s + 120 + 2);
+		sbyte minute = *(sbyte*)((sbyte*)s + 120 + 1);
+		sbyte hour = *(sbyte*)((sbyte*)s + 120);
+		return hour.ToString("D2") + ":" + minute.ToString("D2") + ":" + second.ToString("D2") + "." + tenths.ToString("D1");
 	}
 
 	unsafe internal static GSA.GSAMode gsaMode(NMEA* s) { return (GSA.GSAMode)(*(int*)((sbyte*)s + 780)); }
@@ -875,18 +875,18 @@ internal partial class Module1
 
 	unsafe internal static int[] gsaSatellites(NMEA* s)
 	{
-		int[] array = new int[*(int*)((sbyte*)s + 1428)];
-		int num = 0;
-		if (0 < array.Length)
+		int[] satellites = new int[*(int*)((sbyte*)s + 1428)];
+		int index = 0;
+		if (0 < satellites.Length)
 		{
 			do
 			{
-				array[num] = *(int*)((sbyte*)s + 788 + num * 4);
-				num++;
+				satellites[index] = *(int*)((sbyte*)s + 788 + index * 4);
+				index++;
 			}
-			while (num < array.Length);
+			while (index < satellites.Length);
 		}
-		return array;
+		return satellites;
 	}
 
 	unsafe internal static double gsaPdop(NMEA* s) { return *(double*)((sbyte*)s + 1432); }
@@ -907,13 +907,12 @@ internal partial class Module1
 
 	unsafe internal static string rmcDateTime(NMEA* s)
 	{
-		int num = (int)(*(short*)((sbyte*)s + 2752 + 4)) / 100;
-		string str = "/";
-		sbyte b = *(sbyte*)((sbyte*)s + 2752 + 2);
-		sbyte b2 = *(sbyte*)((sbyte*)s + 2752 + 1);
-		sbyte b3 = *(sbyte*)((sbyte*)s + 2752);
-		int num2 = *(int*)((sbyte*)s + 2800);
-		return (*(int*)((sbyte*)s + 2800 + 8)).ToString() + str + (*(int*)((sbyte*)s + 2800 + 4)) + str + num2.ToString("D4") + " " + b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+		int tenths = *(short*)((sbyte*)s + 2752 + 4) / 100;
+		sbyte second = *(sbyte*)((sbyte*)s + 2752 + 2);
+		sbyte minute = *(sbyte*)((sbyte*)s + 2752 + 1);
+		sbyte hour = *(sbyte*)((sbyte*)s + 2752);
+		int year = *(int*)((sbyte*)s + 2800);
+		return (*(int*)((sbyte*)s + 2800 + 8)).ToString() + "/" + (*(int*)((sbyte*)s + 2800 + 4)) + "/" + year.ToString("D4") + " " + hour.ToString("D2") + ":" + minute.ToString("D2") + ":" + second.ToString("D2") + "." + tenths.ToString("D1");
 	}
 
 	unsafe internal static double rmcLatitude(NMEA* s) { return *(double*)((sbyte*)s + 2768); }
@@ -928,13 +927,12 @@ internal partial class Module1
 
 	unsafe internal static string zdaDateTime(NMEA* s)
 	{
-		int num = (int)(*(short*)((sbyte*)s + 2864 + 4)) / 100;
-		string str = "/";
-		sbyte b = *(sbyte*)((sbyte*)s + 2864 + 2);
-		sbyte b2 = *(sbyte*)((sbyte*)s + 2864 + 1);
-		sbyte b3 = *(sbyte*)((sbyte*)s + 2864);
-		int num2 = *(int*)((sbyte*)s + 2872);
-		return (*(int*)((sbyte*)s + 2872 + 8)).ToString() + str + (*(int*)((sbyte*)s + 2872 + 4)) + str + num2.ToString("D4") + " " + b3.ToString("D2") + ":" + b2.ToString("D2") + ":" + b.ToString("D2") + "." + num.ToString("D1");
+		int tenths = *(short*)((sbyte*)s + 2864 + 4) / 100;
+		sbyte second = *(sbyte*)((sbyte*)s + 2864 + 2);
+		sbyte minute = *(sbyte*)((sbyte*)s + 2864 + 1);
+		sbyte hour = *(sbyte*)((sbyte*)s + 2864);
+		int year = *(int*)((sbyte*)s + 2872);
+		return (*(int*)((sbyte*)s + 2872 + 8)).ToString() + "/" + (*(int*)((sbyte*)s + 2872 + 4)) + "/" + year.ToString("D4") + " " + hour.ToString("D2") + ":" + minute.ToString("D2") + ":" + second.ToString("D2") + "." + tenths.ToString("D1");
 	}
 
 	[SpecialName]
@@ -953,13 +951,13 @@ internal partial class Module1
 		*(int*)((sbyte*)s + 16) = 0;
 		*(sbyte*)s = 0;
 		sbyte* ptr = _Ptr;
-		if ((int)(*_Ptr) != 0)
+		if (*_Ptr != 0)
 		{
 			do
 			{
 				ptr++;
 			}
-			while ((int)(*(ptr)) != 0);
+			while (*ptr != 0);
 		}
 		int count = (int)(ptr - _Ptr);
 		stringAssign(s, _Ptr, (uint)count);
@@ -979,13 +977,13 @@ internal partial class Module1
 	unsafe internal static std.@string* stringAssignOperator(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
-		if ((int)(*_Ptr) != 0)
+		if (*_Ptr != 0)
 		{
 			do
 			{
 				ptr++;
 			}
-			while ((int)(*(ptr)) != 0);
+			while (*ptr != 0);
 		}
 		int count = (int)(ptr - _Ptr);
 		return stringAssign(s, _Ptr, (uint)count);
@@ -999,13 +997,13 @@ internal partial class Module1
 	unsafe internal static int stringCompare(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
-		if ((int)(*_Ptr) != 0)
+		if (*_Ptr != 0)
 		{
 			do
 			{
 				ptr++;
 			}
-			while ((int)(*(ptr)) != 0);
+			while (*ptr != 0);
 		}
 		int count = (int)(ptr - _Ptr);
 		return stringCompare(s, 0U, (uint)(*(int*)((sbyte*)s + 16)), _Ptr, (uint)count);
@@ -1056,13 +1054,13 @@ internal partial class Module1
 	unsafe internal static std.@string* stringAssign(std.@string* s, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
-		if ((int)(*_Ptr) != 0)
+		if (*_Ptr != 0)
 		{
 			do
 			{
 				ptr++;
 			}
-			while ((int)(*(ptr)) != 0);
+			while (*ptr != 0);
 		}
 		int count = (int)(ptr - _Ptr);
 		return stringAssign(s, _Ptr, (uint)count);
@@ -1088,9 +1086,9 @@ internal partial class Module1
 	{
 		if (_Ptr != null)
 		{
-			uint num = (uint)(*(int*)((sbyte*)s + 20));
+			uint capacity = (uint)(*(int*)((sbyte*)s + 20));
 			sbyte* ptr;
-			if (16u <= num)
+			if (16u <= capacity)
 			{
 				ptr = (sbyte*)(*(int*)s);
 			}
@@ -1100,16 +1098,16 @@ internal partial class Module1
 			}
 			if ((nuint)_Ptr >= (nuint)ptr)
 			{
-				sbyte* ptr2;
-				if (16u <= num)
+				sbyte* end;
+				if (16u <= capacity)
 				{
-					ptr2 = (sbyte*)(*(int*)s);
+					end = (sbyte*)(*(int*)s);
 				}
 				else
 				{
-					ptr2 = (sbyte*)s;
+					end = (sbyte*)s;
 				}
-				if ((nuint)(ptr2 + *(int*)((sbyte*)s + 16)) > (nuint)_Ptr)
+				if ((nuint)(end + *(int*)((sbyte*)s + 16)) > (nuint)_Ptr)
 				{
 					return true;
 				}
@@ -1152,30 +1150,30 @@ internal partial class Module1
 
 	unsafe internal static int ymodemCrc16(sbyte* s, int t)
 	{
-		int num = 0;
+		int crc = 0;
 		t--;
 		if (t >= 0)
 		{
 			do
 			{
-				num ^= (int)(*s) << 8;
+				crc ^= *s << 8;
 				s++;
 				for (int bit = 0; bit < 8; bit++)
 				{
-					if ((num & 32768) != 0)
+					if ((crc & 32768) != 0)
 					{
-						num = (num << 1 ^ 4129);
+						crc = (crc << 1 ^ 4129);
 					}
 					else
 					{
-						num *= 2;
+						crc *= 2;
 					}
 				}
 				t--;
 			}
 			while (t >= 0);
 		}
-		return num & 65535;
+		return crc & 65535;
 	}
 
 	unsafe internal static MemoryStream ymodemUnpackFirmware(Ymodem* s, FileStream File)
@@ -1195,23 +1193,23 @@ internal partial class Module1
 			}
 			decompressed.Write(chunk, 0, read);
 		}
-		byte[] array = decompressed.GetBuffer();
-		int num = (int)decompressed.Length;
-		if (num < 16)
+		byte[] data = decompressed.GetBuffer();
+		int length = (int)decompressed.Length;
+		if (length < 16)
 		{
 			gzipStream.Close();
 			return null;
 		}
-		byte[] array3 = new MD5CryptoServiceProvider().ComputeHash(array, 16, num - 16);
-		for (int num2 = 0; num2 < 16; num2++)
+		byte[] digest = new MD5CryptoServiceProvider().ComputeHash(data, 16, length - 16);
+		for (int i = 0; i < 16; i++)
 		{
-			if (array3[num2] != array[num2])
+			if (digest[i] != data[i])
 			{
 				gzipStream.Close();
 				return null;
 			}
 		}
-		memoryStream.Write(array, 16, num - 16);
+		memoryStream.Write(data, 16, length - 16);
 		gzipStream.Close();
 		memoryStream.Position = 0L;
 		return memoryStream;
@@ -1219,28 +1217,28 @@ internal partial class Module1
 
 	unsafe internal static void ymodemCancel(Ymodem* s, FIFOStream t)
 	{
-		byte[] array = new byte[1];
-		array[0] = 24;
-		uint num = 5U;
+		byte[] cancel = new byte[1];
+		cancel[0] = 24;
+		uint count = 5U;
 		do
 		{
-			t.SendCmd(array, 0, 1);
-			num -= 1U;
+			t.SendCmd(cancel, 0, 1);
+			count -= 1U;
 		}
-		while (num > 0U);
+		while (count > 0U);
 	}
 
 	unsafe internal static void ymodemCancel(Ymodem* s, SerialPort t)
 	{
-		int num = 0;
-		byte[] array = new byte[1];
-		array[0] = 24;
+		int count = 0;
+		byte[] cancel = new byte[1];
+		cancel[0] = 24;
 		try
 		{
-			while (num < 5)
+			while (count < 5)
 			{
-				t.Write(array, 0, 1);
-				num++;
+				t.Write(cancel, 0, 1);
+				count++;
 			}
 		}
 		catch (IOException)
@@ -1414,9 +1412,9 @@ internal partial class Module1
 		{
 			return;
 		}
-		bool flag = Interlocked.Decrement(ref domainCount) == 0;
+		bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 		_app_exit_callback();
-		if (flag)
+		if (lastDomain)
 		{
 			uninitializeDefaultDomain();
 		}
@@ -1429,9 +1427,9 @@ internal partial class Module1
 	{
 		try
 		{
-			bool flag = Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 			appExitCallback();
-			if (flag)
+			if (lastDomain)
 			{
 				uninitializeDefaultDomain();
 			}
@@ -1464,7 +1462,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void languageSupportInitialize(CrtImplementationDetails.LanguageSupport* s)
 	{
-		bool flag = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -1476,13 +1474,13 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref domainCount);
-				flag = true;
+				counted = true;
 			}
 			languageSupportInitializeCore(s);
 		}
 		catch (Exception ex)
 		{
-			if (flag)
+			if (counted)
 			{
 				cleanup(s, ex);
 			}
@@ -1490,7 +1488,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (counted)
 			{
 				cleanup(s, null);
 			}

@@ -25,8 +25,8 @@ namespace ObnoNor
         }
         public static uint calculate_ether_crc32(uint crc32val, byte[] s, int len)
         {
-            int i = default(int);
-            if(ReferenceEquals(s, null))
+            int i = 0;
+            if(s == null)
             {
                 return 0;
             }
@@ -41,8 +41,8 @@ namespace ObnoNor
         }
         public static uint calculate_ether_crc32(uint crc32val, byte[] s, uint iStart, int len)
         {
-            uint i = default(uint);
-            if(ReferenceEquals(s, null))
+            uint i = 0;
+            if(s == null)
             {
                 return 0;
             }
@@ -57,7 +57,7 @@ namespace ObnoNor
         }
         public static uint calculate_ether_crc32(uint crc32val, uint integer)
         {
-            int i = default(int);
+            int i = 0;
             // GetBytes follows machine byte order, so on little-endian hosts the low byte is
             // hashed first.
             byte[] bytes = BitConverter.GetBytes(integer);
@@ -70,8 +70,8 @@ namespace ObnoNor
         }
         public static uint calculate_ether_crc32(uint crc32val, System.IO.Stream str)
         {
-            int i = default(int);
-            int flen = default(int);
+            int i = 0;
+            int flen = 0;
             byte b = 0;
             try
             {
@@ -101,7 +101,7 @@ namespace ObnoNor
         }
         public static uint calculate_ether_crc32(uint crc32val, System.IO.BinaryWriter str, int len)
         {
-            int i = default(int);
+            int i = 0;
             byte[] bytes = new byte[len];
             // Rewinds to the start, so the checksum always covers the first len bytes of the
             // underlying stream, then goes back to where the writer was.

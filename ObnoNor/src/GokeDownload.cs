@@ -112,8 +112,8 @@ namespace ObnoNor
             {
                 richTextBox.AppendText(String.Format("==We will open FlashToolImg: {0}\r\n", imgFile));
                 richTextBox.AppendText(String.Format("==Doing on ComPort: {0}\r\n", ComNum));
-                richTextBox.AppendText(String.Format("==OriBaudRateMode = {0}, OriBaudRate = {1}\r\n", (PROGRAM_UART_BAUDRATE)OriBaudRateMode, OriBaudRate.ToString()));
-                richTextBox.AppendText(String.Format("==HighBaudrateMode = {0}, HighBaudrate = {1}\r\n", (PROGRAM_UART_BAUDRATE)HighBaudrateMode, HighBaudrate.ToString()));
+                richTextBox.AppendText(String.Format("==OriBaudRateMode = {0}, OriBaudRate = {1}\r\n", OriBaudRateMode, OriBaudRate.ToString()));
+                richTextBox.AppendText(String.Format("==HighBaudrateMode = {0}, HighBaudrate = {1}\r\n", HighBaudrateMode, HighBaudrate.ToString()));
             }));
 
             err = OpenSerialPort(threadId, ComNum, OriBaudRateMode, HighBaudrateMode);
