@@ -72,7 +72,7 @@ namespace ObnoNor
                 portCombo3.Items.AddRange(Spts);
                 portCombo4.Items.AddRange(Spts);
 
-                var lastPort1 = (CommonFunction.GetAppConfig("SerialPort_1", parasConfigFilePath));
+                var lastPort1 = CommonFunction.GetAppConfig("SerialPort_1", parasConfigFilePath);
 
                 //若默认配置的串口在当前电脑中存在，则载入
                 if (Spts.Contains(lastPort1)) 
@@ -85,7 +85,7 @@ namespace ObnoNor
                     portCombo1.SelectedIndex = 0;
                 }
 
-                var lastPort2 = (CommonFunction.GetAppConfig("SerialPort_2", parasConfigFilePath));
+                var lastPort2 = CommonFunction.GetAppConfig("SerialPort_2", parasConfigFilePath);
 
                 if (Spts.Contains(lastPort2))
                 {
@@ -96,7 +96,7 @@ namespace ObnoNor
                     portCombo2.SelectedIndex = 0;
                 }
 
-                var lastPort3 = (CommonFunction.GetAppConfig("SerialPort_3", parasConfigFilePath));
+                var lastPort3 = CommonFunction.GetAppConfig("SerialPort_3", parasConfigFilePath);
 
                 if (Spts.Contains(lastPort3))
                 {
@@ -107,7 +107,7 @@ namespace ObnoNor
                     portCombo3.SelectedIndex = 0;
                 }
 
-                var lastPort4 = (CommonFunction.GetAppConfig("SerialPort_4", parasConfigFilePath));
+                var lastPort4 = CommonFunction.GetAppConfig("SerialPort_4", parasConfigFilePath);
 
                 if (Spts.Contains(lastPort4))
                 {

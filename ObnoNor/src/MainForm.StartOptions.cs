@@ -32,11 +32,11 @@ namespace ObnoNor
                     this.typeLabel.Text = model;
                     if (dlType == 1)
                     {
-                        this.ocLabel.Text = Strings.PROMPT_12;
+                        this.ocLabel.Text = Strings.STR_DL_TYPE_TRADITIONAL;
                     }
                     else
                     {
-                        this.ocLabel.Text = Strings.PROMPT_11;
+                        this.ocLabel.Text = Strings.STR_DL_TYPE_NEW;
                     }
 
                     // Each platform fixes a baud-rate index and decides whether the operator may
@@ -46,7 +46,7 @@ namespace ObnoNor
                     {
                         this.label3.Visible = false;
                         this.daFilePathText.Visible = false;
-                        this.label4.Text = Strings.STRING_PROMPT_4;
+                        this.label4.Text = Strings.STR_FIRMWARE_UC6226;
                         baudCombo1.SelectedIndex = 3;
                         baudCombo1.Enabled = false;
                         // Progress bars use a maximum of 100 on the fixed-speed platforms and 300
@@ -67,7 +67,7 @@ namespace ObnoNor
                     {
                         this.label3.Visible = false;
                         this.daFilePathText.Visible = false;
-                        this.label4.Text = Strings.STRING_PROMPT_1;
+                        this.label4.Text = Strings.STR_FIRMWARE_MT3335;
                         baudCombo1.SelectedIndex = 0;
                         baudCombo1.Enabled = false;
                         this.progressBar1.Maximum = 100;
@@ -85,7 +85,7 @@ namespace ObnoNor
                     {
                         this.label3.Visible = false;
                         this.daFilePathText.Visible = false;
-                        this.label4.Text = Strings.STRING_PROMPT_5;
+                        this.label4.Text = Strings.STR_FIRMWARE_ALLYSTAR;
                         baudCombo1.SelectedIndex = 1;
                         baudCombo1.Enabled = false;
                         this.progressBar1.Maximum = 100;
@@ -106,7 +106,7 @@ namespace ObnoNor
                     {
                         this.label3.Visible = false;
                         this.daFilePathText.Visible = false;
-                        this.label4.Text = Strings.STRING_PROMPT_6;
+                        this.label4.Text = Strings.STR_FIRMWARE_GOKE;
                         baudCombo1.SelectedIndex = 1;
                         // GOKE keeps the speed list enabled, unlike the other named platforms.
                         baudCombo1.Enabled = true;
@@ -127,7 +127,7 @@ namespace ObnoNor
                         // that takes that extra file.
                         this.label3.Visible = true;
                         this.daFilePathText.Visible = true;
-                        this.label4.Text = Strings.STRING_PROMPT_3;
+                        this.label4.Text = Strings.STR_FIRMWARE_ROM;
                         baudCombo1.SelectedIndex = 1;
                         baudCombo1.Enabled = true;
                         this.progressBar1.Maximum = 300;

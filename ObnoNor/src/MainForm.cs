@@ -273,7 +273,7 @@ namespace ObnoNor
             testOptionID = int.Parse(CommonFunction.GetAppConfig("testOptionID", parasConfigFilePath));            //测试方案编号
             testInstrument = int.Parse(CommonFunction.GetAppConfig("testInstrument", parasConfigFilePath));        //测试仪器编号
             scanTriggerCmd = CommonFunction.GetAppConfig("scanTriggerCmd", parasConfigFilePath);    //条码扫描触发命令
-            scanCmdFooter = (CommonFunction.GetAppConfig("scanCmdFooter", parasConfigFilePath))
+            scanCmdFooter = CommonFunction.GetAppConfig("scanCmdFooter", parasConfigFilePath)
                 .Replace("\\r", "\r")
                 .Replace("\\n", "\n");                                                                     //条码扫描字符结尾符
             waveFilePath = CommonFunction.GetAppConfig("waveFilePath", parasConfigFilePath);        //波形文件路径

@@ -31,10 +31,10 @@ namespace ObnoNor
             catch (Exception ex)
             {
                 string text = string.Empty;
-                string text2 = string.Concat("************** " + "Exception Text" + " **************" + Environment.NewLine, DateTime.Now.ToString(), Environment.NewLine);
+                string banner = string.Concat("************** " + "Exception Text" + " **************" + Environment.NewLine, DateTime.Now.ToString(), Environment.NewLine);
                 if (ex != null)
                 {
-                    text = string.Format(string.Concat(text2, "Source Site: {0}" + Environment.NewLine + "Error Message: {1}" + Environment.NewLine + "{2}"), ex.GetType().Name, ex.Message, ex.StackTrace);
+                    text = string.Format(string.Concat(banner, "Source Site: {0}" + Environment.NewLine + "Error Message: {1}" + Environment.NewLine + "{2}"), ex.GetType().Name, ex.Message, ex.StackTrace);
                 }
                 else
                 {

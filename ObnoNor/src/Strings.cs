@@ -10,14 +10,14 @@ namespace ObnoNor
         /// <summary>The caption of the start-all button.</summary>
         public const string STR_START_ALL = "全部开始";
         /// <summary>The download type shown as 内部代码: new (dlType 0) and traditional (dlType 1).</summary>
-        public const string PROMPT_11 = "新型";
-        public const string PROMPT_12 = "传统型";
+        public const string STR_DL_TYPE_NEW = "新型";
+        public const string STR_DL_TYPE_TRADITIONAL = "传统型";
         /// <summary>The firmware path caption of each platform: MT3335, MTK, UC6226, ALLYSTAR and GOKE.</summary>
-        public const string STRING_PROMPT_1 = "MT3335固件：";
-        public const string STRING_PROMPT_3 = "ROM固件：";
-        public const string STRING_PROMPT_4 = "UC6226固件包：";
-        public const string STRING_PROMPT_5 = "ALLYSTAR固件：";
-        public const string STRING_PROMPT_6 = "GOKE固件：";
+        public const string STR_FIRMWARE_MT3335 = "MT3335固件：";
+        public const string STR_FIRMWARE_ROM = "ROM固件：";
+        public const string STR_FIRMWARE_UC6226 = "UC6226固件包：";
+        public const string STR_FIRMWARE_ALLYSTAR = "ALLYSTAR固件：";
+        public const string STR_FIRMWARE_GOKE = "GOKE固件：";
     }
 
     /// <summary>

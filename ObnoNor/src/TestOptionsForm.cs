@@ -44,12 +44,12 @@ namespace ObnoNor
             testOptionID = Convert.ToInt32(CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_OpType, parasConfigFilePath));
             testInstrument = Convert.ToInt32(CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_Instrument, parasConfigFilePath));
 
-            string tmpStr = (string)CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibNum, parasConfigFilePath);
-            string tmpStr2 = (string)CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibAddr, parasConfigFilePath);
+            string savedGpibNum = CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibNum, parasConfigFilePath);
+            string savedGpibAddr = CommonFunction.GetAppConfig(Constant.ConfigFile_Name2_GpibAddr, parasConfigFilePath);
             // The saved GPIB values are kept, so saving another instrument writes them back as
             // they were.
-            gpibNum = Convert.ToInt32(tmpStr);
-            gpibAddr = Convert.ToInt32(tmpStr2);
+            gpibNum = Convert.ToInt32(savedGpibNum);
+            gpibAddr = Convert.ToInt32(savedGpibAddr);
 
             // Codes 1, 2 and 3 mean download, test and download plus test. okButton_Click writes
             // the same codes, so both methods must change together.
@@ -67,8 +67,8 @@ namespace ObnoNor
             if (1 == testInstrument)
             {
                 this.smu200RadioButton.Checked = true;
-                this.gpibNumText.Text = tmpStr;
-                this.gpibAddrText.Text = tmpStr2;
+                this.gpibNumText.Text = savedGpibNum;
+                this.gpibAddrText.Text = savedGpibAddr;
             }
             else if (2 == testInstrument)
                 this.iq2010RradioButton.Checked = true;

@@ -34,13 +34,13 @@ public class OptionsTests
 
 			Assert.Equal(MyEnum.GPSPlatform.MT3335, window.Get<MyEnum.GPSPlatform>("gpsPlatform"));
 			Assert.Equal(new[] { true, true, false, false }, window.Do(() => new[] { "jigGroup1", "jigGroup2", "jigGroup3", "jigGroup4" }.Select(g => window.Get<Control>(g).Enabled).ToArray()));
-			Assert.Equal(Strings.STRING_PROMPT_1, window.Text("label4"));
+			Assert.Equal(Strings.STR_FIRMWARE_MT3335, window.Text("label4"));
 			Assert.False(window.Do(() => window.Get<Control>("daFilePathText").Visible));
 			Assert.Equal("921600", window.Text("baudCombo2"));
 			Assert.False(window.Do(() => window.Get<Control>("baudCombo2").Enabled));
 			Assert.Equal(100, window.Do(() => window.Get<ProgressBar>("progressBar4").Maximum));
 			Assert.Equal("中科微MT3335", window.Text("typeLabel"));
-			Assert.Equal(Strings.PROMPT_12, window.Text("ocLabel"));
+			Assert.Equal(Strings.STR_DL_TYPE_TRADITIONAL, window.Text("ocLabel"));
 		}
 	}
 

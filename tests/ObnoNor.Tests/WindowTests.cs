@@ -46,7 +46,7 @@ public class WindowTests
 		using (ProgramWindow window = ProgramWindow.ForModule("合宙AIR202_ALLYSTAR", "four", pair, "/fw/rom.bin"))
 		{
 			window.Do(() => AssertWhole(window.Form));
-			Assert.Equal(Strings.STRING_PROMPT_5, window.Text("label4"));
+			Assert.Equal(Strings.STR_FIRMWARE_ALLYSTAR, window.Text("label4"));
 			Assert.Equal(new string[0], window.Do(() => window.Get<ToolStrip>("toolStrip1").Items.Cast<ToolStripItem>().Where(i => i.Available && i.Placement != ToolStripItemPlacement.Main).Select(i => i.Text).ToArray()));
 		}
 	}
